@@ -1,0 +1,116 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace AutApi
+{
+    namespace S7Classic
+    {
+        // ---------------------------------------------------------------------
+        // S7 classic symbol
+        // ---------------------------------------------------------------------
+
+        internal class S7Symbol : S7Object, ISymbol
+        {
+            #region Protected constructors
+
+            protected S7Symbol( S7ObjectSet objectSet, UIntPtr hObject ) :
+                base( objectSet,
+                      hObject )
+            {
+            } // S7Symbol
+
+            // -----------------------------------------------------------------
+
+            protected S7Symbol() :
+                base()
+            {
+            } // S7Symbol
+
+            #endregion
+
+            #region Private methods
+
+            // ---------------------------------------------------------------------
+
+            private void DisposeManaged()
+            {
+                // Throws when already disposed, so disposing twice fails before the base cleanup
+                // repeats.
+                CheckDisposed();
+            }
+
+            #endregion
+
+            #region Public properties
+
+            // ---------------------------------------------------------------------
+            // [P] ISymbol.SymbolTable
+            // ---------------------------------------------------------------------
+
+            public virtual ISymbolTable SymbolTable
+            {
+                get
+                {
+                    unsafe
+                    {
+                        CheckDisposed();
+                        // The table is returned only when exactly one object is linked; otherwise
+                        // the symbol reports no table.
+                        S7ObjectArray linkedObjects = LinkedObjects( 27, 0 );
+                        if ( linkedObjects.Count == 1 )
+                            return ( ISymbolTable ) GetInstance(
+                                                        ObjectSet,
+                                                        linkedObjects[ 0 ],
+                                                        typeof( S7SymbolTable ) as Type );
+                        return null;
+                    }
+                } // get
+            } // SymbolTable
+
+            // ---------------------------------------------------------------------
+            // [P] ISymbol.DataType
+            // ---------------------------------------------------------------------
+
+            public virtual IDataType DataType
+            {
+                get
+                {
+                    CheckDisposed();
+                    // A new data type wrapper is created on each read and holds this symbol; it is
+                    // not cached.
+                    return new S7SymbolDataType( this );
+                } // get
+            } // DataType
+
+            #endregion
+
+            #region Protected methods
+
+            // -----------------------------------------------------------------
+            // [P] S7Symbol.Dispose
+            // -----------------------------------------------------------------
+
+            [HandleProcessCorruptedStateExceptions]
+            protected override void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
+            {
+                // Managed cleanup runs only on explicit dispose; the base object is disposed in
+                // either case.
+                if (disposing)
+                    // Execute symbol-specific cleanup code
+                    try
+                    {
+                        DisposeManaged();
+                    }
+                    finally
+                    {
+                        base.Dispose( disposing ); // Dispose base object
+                    }
+                else
+                    base.Dispose( disposing );     // Dispose base object
+            } // Dispose
+
+            #endregion
+        } // S7Symbol
+    }
+}

@@ -1,0 +1,63 @@
+using System.ComponentModel;//for Description
+using Siemens.Automation.AutApi.Common;
+
+namespace S7Classic
+{
+    /// <summary>
+    /// User-defined type wrapper; its type is fixed, so BlockType never reads the native object.
+    /// </summary>
+    internal class S7BlockUDT : S7Block, Siemens.Automation.AutApi.IBlockUDT
+    //!
+    //! \ingroup AutClassic	
+    //!<p>
+    //!user-defined data type
+    //!</p>
+    {
+        protected S7BlockUDT(S7ObjectSet objectSet, System.UIntPtr hObject) : base(objectSet, hObject) { }
+        protected S7BlockUDT()
+        { }
+
+        private void Dispose_()
+        {
+            CheckDisposed();
+        }
+
+        /// <summary>!!PUBLIC_API!!
+        /// See base class : <i>IBlock</i>.
+        /// </summary>
+        public override Siemens.Automation.AutApi.BLOCKTYPE BlockType
+        {
+            get
+            {
+                CheckDisposed();
+                // Constant result, but CheckDisposed still runs first so a disposed block is
+                // rejected the same way as for native reads.
+                return Siemens.Automation.AutApi.BLOCKTYPE.UDT;
+            }
+        }
+
+        #region Dispose implementation
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
+        protected override void Dispose(bool disposing)
+        {
+            // Dispose_ throws on an already disposed object; the finally still hands over to the
+            // base.
+            if (disposing)
+            {
+                try
+                {
+                    Dispose_();
+                }
+                finally
+                {
+                    base.Dispose(disposing);
+                }
+            }
+            else
+            {
+                base.Dispose(disposing);
+            }
+        }
+        #endregion Dispose implementation
+    }
+}
