@@ -275,4 +275,60 @@ namespace TagConverterPlugin {
 
     }
 
+    class ModuleNode : CheckNode {
+        public ModuleNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.Module; }
+        }
+    }
+
+    class ProgramFolderNode : CheckNode {
+        public ProgramFolderNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.ProgramFolder; }
+        }
+    }
+
+    class SymbolTableNode : CheckNode {
+        public SymbolTableNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.SymbolTable; }
+        }
+    }
+
+    class SymbolNode : CheckNode {
+        public SymbolNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.Symbol; }
+        }
+    }
+
+    class BlockDBNode : CheckNode {
+        public BlockDBNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.BlockDB; }
+        }
+    }
+
+    class BlockSDBNode : CheckNode {
+        public BlockSDBNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.BlockSDB; }
+        }
+    }
+
+    class VariableNode : CheckNode {
+        public VariableNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.Variable; }
+        }
+    }
+
 }
