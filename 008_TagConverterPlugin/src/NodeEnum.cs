@@ -13,6 +13,9 @@ namespace TagConverterPlugin
         Symbol,             //Symbol
         BlockDB,            //Block DB
         BlockSDB,           //Block SDB
-        Variable            //Block Variable
+        Variable,           //Block Variable
+        PLC,                //Allen-Bradley PLC
+        Controller,         //Allen-Bradley controller
+        Task                //Allen-Bradley task folder
     }
 }

@@ -213,12 +213,20 @@ namespace TagConverterPlugin {
                 case "BlockDB":       return new BlockDBNode();
                 case "BlockSDB":      return new BlockSDBNode();
                 case "Variable":      return new VariableNode();
+                case "PLC":           return new PLCNode();
+                case "Controller":    return new ControllerNode();
+                case "Task":          return new TaskNode();
             }
             return null;
         }
     }
 
+#if ALLENBRADLEY
+    // The Allen-Bradley tree shows the project as a check box of its own.
+    class ProjectNode : CheckNode {
+#else
     class ProjectNode : Node {
+#endif
         public ProjectNode() {
 
         }
@@ -237,6 +245,9 @@ namespace TagConverterPlugin {
     }
 
     abstract class CheckNode : Node {
+        // The state image indexes of TreeViewEx and ListViewEx.
+        public enum CheckState { UNCHECKED = 0, CHECKED = 1, PARTIAL_CHECKED = 2, NOT_AVAILABLE = 3 }
+
         protected CheckNode() {
             State = 0;
         }
@@ -328,6 +339,30 @@ namespace TagConverterPlugin {
         }
         public override NodeEnum Type {
             get { return NodeEnum.Variable; }
+        }
+    }
+
+    class PLCNode : CheckNode {
+        public PLCNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.PLC; }
+        }
+    }
+
+    class ControllerNode : CheckNode {
+        public ControllerNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.Controller; }
+        }
+    }
+
+    class TaskNode : CheckNode {
+        public TaskNode() {
+        }
+        public override NodeEnum Type {
+            get { return NodeEnum.Task; }
         }
     }
 
