@@ -141,7 +141,11 @@ namespace TagConverterDll.Interfaces
 		SUCCESS,
 		WRONG_FILE_EXTENSION,
 		NULL_FILE,
-		NO_DIR_PRESENT
+		NO_DIR_PRESENT,
+		// Names used by 006 and 008 for the same codes
+		Okay = SUCCESS,
+		INVALID_FILE_EXT = WRONG_FILE_EXTENSION, InvalidExtension = WRONG_FILE_EXTENSION,
+		INVALID_OUTPUT_DIRECTORY = NO_DIR_PRESENT, InvalidDirectory = NO_DIR_PRESENT
 	};
 
     internal interface ICommandParser
@@ -202,7 +206,10 @@ namespace TagConverterDll.Interfaces
         /// <summary>
         /// This is the value that XlsxOutput.SaveFile returns after an xlsx file is saved.
         /// </summary>
-        CAP_SAVE_XLSL
+        CAP_SAVE_XLSL,
+        // Names used by 008 for the same steps
+        variable = CAP_COV, postprocessVarTags = CAP_COV2, exportTags = CAP_WRITE,
+        CSV = CAP_SAVE, XML = CAP_SAVE_XML, BMP = CAP_SAVE_XLSL
     }
 
     /// <summary>

@@ -1,0 +1,31 @@
+using System;
+using System.Drawing;
+using TagConverterDll.Interfaces;
+
+namespace TagConverterDll
+{
+    /// <summary>
+    /// Base of a converter's info class. Subclasses carry a ConverterInfo attribute with the
+    /// GUID of their converter.
+    /// </summary>
+    public abstract class ConverterInfoBase : IConverterInfo
+    {
+        public Guid Id
+        {
+            get
+            {
+                object[] o = GetType().GetCustomAttributes(typeof(ConverterInfo), false);
+                if (o.Length == 1)
+                    return ((ConverterInfo)o[0]).Id;
+                else
+                    throw new Exception("Missing ConverterInfo Attribute");
+            }
+        }
+
+        public abstract string Name { get; }
+        public abstract string Description { get; }
+        public abstract Image Image { get; }
+        public abstract string Filter { get; }
+        public abstract string FileCaption { get; }
+    }
+}
