@@ -50,7 +50,7 @@ namespace TagConverterDll
 
             foreach (string header in HeaderList)
             {
-                // Fixed labels fill column 1, rows 1 to 4, or to 5 when the comment column is
+                // Fixed labels fill row 1, columns 1 to 4, or to 5 when the comment column is
                 // kept.
                 Excel.SetCellValue(Document, theSheet,               null,         uHeaderCounter, 1,            header,             false, false);
 
@@ -94,7 +94,7 @@ namespace TagConverterDll
                     }
                 }
 
-                // Header labels go down column 1 starting at row 1, one label per row, in the
+                // Header labels go along row 1 starting at column 1, one label per column, in the
                 // order of headerList.
                 Excel.SetCellValue(Document, HmiTagSheetData, null, uHeaderCounter, 1, ColumnName, false, false);
 
@@ -338,10 +338,10 @@ namespace TagConverterDll
 
         public void CreateRow(List<string> Items, int index)
         {
-            // Each list becomes one spreadsheet column, not one row: index 0 goes to column 2,
-            // index 1 to column 3, so column 1 stays free for the header labels.
+            // Each list becomes one spreadsheet row (SetCellValue takes column, then row): index 0
+            // goes to row 2, index 1 to row 3, so row 1 stays free for the header labels.
             uint uiColum = (uint)(index + 2);
-            // Items run down the column from row 1, so the first item sits beside the first header
+            // Items run along the row from column 1, so the first item sits under the first header
             // label.
             uint uiRow = 1;
 
@@ -354,8 +354,8 @@ namespace TagConverterDll
 
             foreach (string item in Items)
             {
-                // Empty items write no cell, but the row counter still advances so later items
-                // stay beside their own header.
+                // Empty items write no cell, but the column counter still advances so later items
+                // stay under their own header.
                 if (item != string.Empty)
                 {
                     Excel.SetCellValue(Document, HmiTagSheetData, sheetData, uiRow, uiColum, item, false, false);
