@@ -6,6 +6,7 @@ namespace AllenBradleyConverterPlugin
     using System.IO;
     using AllenbradelyConverter;
     using TagConverterDll;
+    using TagConverterPlugin;
 
     /// <summary>
     /// User interface for selecting AllenBradley tag types.
@@ -200,7 +201,7 @@ namespace AllenBradleyConverterPlugin
                     projectNode.Nodes.Add(plcNode);
                     plcNode.Text = string.Format("{0} [{1}]", this.Project.Controllers.ControllerName, this.Project.Controllers.ControllerName);
                     plcNode.Tag = this.NodeManager.Nodes.Lookup<PLCNode>("%0", new PLCNode());
-                    plcNode.StateImageIndex = ((CheckNode)projectNode.Tag).State;
+                    plcNode.StateImageIndex = ((CheckNode)plcNode.Tag).State;
                     plcNode.ImageIndex = 0;
                     ((CheckNode)plcNode.Tag).Tag = this.Project;
                     // This placeholder gives the PLC node an expand glyph without building its

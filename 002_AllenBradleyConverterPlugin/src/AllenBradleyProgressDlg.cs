@@ -10,6 +10,7 @@ using AllenbradelyConverter;
 using Language;
 using TagConverterDll;
 using TagConverterDll.Interfaces;
+using TagConverterPlugin;
 
 namespace AllenBradleyConverterPlugin
 {
@@ -599,17 +600,6 @@ namespace AllenBradleyConverterPlugin
                                     {
                                         return symbolinfo.ToArray();
                                     }
-                                    // If the counter is still at its start value, no tag was found
-                                    // in the controller tables or the main task. Unscheduled and
-                                    // general tasks are read after this test, so they are never
-                                    // reached when it fires. The null return tells the Load
-                                    // handler to stop.
-                                    if (symbolTotalCount == 1)
-                                    {
-                                        MessageBox.Show("Error message: No HMI tags are available to convert");
-                                        this.Close();
-                                        return null;
-                                    }
                                     
                                     
                                 }
@@ -715,6 +705,15 @@ namespace AllenBradleyConverterPlugin
                             }
 
                             #endregion
+
+                            // If the counter is still at its start value, no tag was found in any
+                            // table. The null return tells the Load handler to stop.
+                            if (symbolTotalCount == 1)
+                            {
+                                MessageBox.Show("Error message: No HMI tags are available to convert");
+                                this.Close();
+                                return null;
+                            }
                         }
                         #endregion
                     }
