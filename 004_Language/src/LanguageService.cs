@@ -15,6 +15,7 @@ namespace Language {
 
         private Dictionary<string, Dictionary<string, string>> m_Texts = new Dictionary<string, Dictionary<string, string>>();
         private string[] m_Languages = new string[] { };
+        private string m_Language = s_ActualLanguageString;
 
         public LanguageService(string name) {
             Name = name;
@@ -43,6 +44,7 @@ namespace Language {
                     instances = s_Instances.Select(r => r.Target as LanguageService).Where(s => s != null).ToList();
                 }
                 foreach (LanguageService service in instances) {
+                    service.m_Language = value;
                     PropertyChangedEventHandler handler = service.LanguageChanged;
                     if (handler != null)
                         handler(service, new PropertyChangedEventArgs("ActualLanguageString"));
@@ -58,6 +60,7 @@ namespace Language {
         /// a missing file leaves the table empty, so the identifiers are shown.
         /// </summary>
         public void ReadInLanguages(string relPath, char separator, string actualLanguage, string languages) {
+            m_Language = actualLanguage;
             m_Languages = languages.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             string path = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + relPath;
             try {
@@ -69,12 +72,13 @@ namespace Language {
         }
 
         /// <summary>
-        /// The text of id in the current language, or in the first offered language when the
+        /// The text of id in the current language (the one passed to ReadInLanguages, then each
+        /// shared change), or in the first offered language when the
         /// table lacks the current one; the id itself when there is no text.
         /// </summary>
         public string GetLanguageStringByIdentifier(string id) {
             Dictionary<string, string> texts;
-            if (!m_Texts.TryGetValue(s_ActualLanguageString, out texts) && m_Languages.Length > 0)
+            if (!m_Texts.TryGetValue(m_Language ?? "", out texts) && m_Languages.Length > 0)
                 m_Texts.TryGetValue(m_Languages[0], out texts);
             string text;
             if (texts != null && id != null && texts.TryGetValue(id, out text))

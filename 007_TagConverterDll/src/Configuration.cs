@@ -137,8 +137,15 @@ namespace TagConverterDll
         public bool SaveAs(string fileName)
         {
             string current = Path.Combine(FilePath ?? "", FileName ?? "");
-            if (!File.Exists(fileName) && File.Exists(current))
-                File.Copy(current, fileName);
+            try
+            {
+                if (!File.Exists(fileName) && File.Exists(current))
+                    File.Copy(current, fileName);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
             FileName = Path.GetFileName(fileName);
             FilePath = Path.GetDirectoryName(fileName);
             Name = Path.GetFileNameWithoutExtension(fileName);
