@@ -7,7 +7,6 @@ using Siemens.Engineering.CrossReferencing;
 using Siemens.Automation.TargetInterface;
 using Siemens.Automation.Simatic.Classic.Utils;
 using S7 = Siemens.Engineering.SW.Tags;
-using S7Classic         = Siemens.Automation.Simatic.Classic.ProgrammingInterface;
 using UDTPT = Siemens.Engineering.HW.Features.SymbolHandling;
 using TagConverterPlugin.Resources;
 using TagConverterDll;

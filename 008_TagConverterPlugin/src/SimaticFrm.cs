@@ -189,6 +189,7 @@ namespace TagConverterPlugin
             // Open project
             ProjectFile = TcDll.Application.Instance.Configuration.SourcePath;
             Project = S7Classic.Project.OpenProject(ProjectFile);
+            if (this.Project == null) { ParentTab.Log("Unable to open the STEP 7 project " + ProjectFile, (int)TcDll.Interfaces.MessageStateEnum.Error); return; }
 
             // Saved states belong to one project. If the stored tree has no node for this
             // project's id, it is cleared so that states from another project are not applied.
@@ -719,7 +720,7 @@ namespace TagConverterPlugin
         /// Only arrays are filtered. An array is rejected if its element type is one of the listed
         /// types or if it has more than one dimension. Non-array variables are always accepted.
         /// </summary>
-        private bool IsSupportedVariable(SimaticVariable variable)
+        internal static bool IsSupportedVariable(SimaticVariable variable)
         {
             if (variable.DataType.IsArray)
             {
@@ -784,7 +785,7 @@ namespace TagConverterPlugin
             }
         }
 
-        private bool IsSymbolSupported(SimaticSymbol symbol)
+        internal static bool IsSymbolSupported(SimaticSymbol symbol)
         {
             // DriveScopeType and Timer are listed only for visibility. They fall through to
             // default and are shown.
@@ -1256,9 +1257,6 @@ namespace TagConverterPlugin
         /// </summary>
         public void SortSymbols(int nSelectedColumn)
         {
-            // The header always shows an ascending arrow, and the list is always sorted ascending.
-            listView.SetSortIcon(nSelectedColumn, SortOrder.Ascending);
-
             try
             {
                 // When a block is current, it takes precedence and the symbol table is not sorted.
@@ -1306,6 +1304,8 @@ namespace TagConverterPlugin
                         }
                     }
                 }
+                // The header always shows an ascending arrow; it is set after the columns are added back.
+                listView.SetSortIcon(nSelectedColumn, SortOrder.Ascending);
             }
             catch (System.ArgumentException e)
             {

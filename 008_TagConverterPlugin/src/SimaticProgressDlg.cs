@@ -23,7 +23,7 @@ namespace TagConverterPlugin
         {
             get
             {
-                return hasCollision;
+                return m_Corefunctions.HasCollision;
             }
         }
         bool hasCollision;
@@ -139,6 +139,7 @@ namespace TagConverterPlugin
             m_Corefunctions.Language = this.Language;
             m_Corefunctions.IncludeStationName = IncludeStationName;
             m_Corefunctions.KeepComments = KeepComments;
+            m_Corefunctions.Settings = Settings;
             string directoryOfPath = " ";
             // Path.GetDirectoryName throws on over-long paths in .NET 4.0, so it is only called
             // under 260 characters. The " " default keeps the length test below from touching

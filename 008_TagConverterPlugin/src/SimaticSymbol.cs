@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Siemens.Engineering.CrossReferencing;
 using S7 = Siemens.Engineering.SW.Tags;
-using S7Classic = Siemens.Automation.Simatic.Classic.ProgrammingInterface;
 
 namespace TagConverterPlugin {
     #region SimaticSymbol

@@ -204,7 +204,7 @@ namespace TagConverterPlugin.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SIMATIC STEP7.
+        ///   Looks up a localized string similar to SIMATIC STEP 7 (the name the command line looks for).
         /// </summary>
         internal static string SIMATIC_NAME {
             get {
