@@ -16,7 +16,6 @@ using System.Collections.Specialized;
 using System.Security;
 using System.Threading;
 using TagConverterDll.Interfaces;
-using TagConverterDll.Enums;
 using ModbusPlugin.Resources;
 
 #endregion
@@ -640,7 +639,7 @@ namespace TagConverterLegacy
                 outputFormat = value;
                 // Setting Text on this drop-down list selects the matching item and raises
                 // SelectedIndexChanged, which reads outputFormat back from the text.
-                outputFormatComboBox.Text = TagConverterDll.Enums.OutputFormatsTypeConverter.TypeToString(value);
+                outputFormatComboBox.Text = OutputFormatsTypeConverter.TypeToString(value);
             }
         }
 

@@ -347,7 +347,7 @@ namespace TagConverterLegacy
             
             ReturnValue = this.CreateTagOutputLine(TagName, this.connectionName, Adress, DataType, "", "",
                             "", this.selectedCycle, "", "", "", "", "", "",
-                            "", "", "", "", "", "", Comment);
+                            "", "", "", "", "", Comment);
             //
             // schreibe die Adress-Zeile in den Stream
             //
@@ -377,11 +377,11 @@ namespace TagConverterLegacy
                 case "UINT":
                     return "Int";
                 case "INT":
-                    return "+/- Int";
+                    return "+/-Int";
                 case "UDINT":
                     return "Double";
                 case "DINT":
-                    return "+/- Double";
+                    return "+/-Double";
                 case "REAL":
                 case "FLOAT":
                     return "Float";

@@ -12,7 +12,7 @@ namespace TagConverterLegacy
     {
         public static OutputFormats StringToType(string resourceText)
         {
-            return (OutputFormats.TIAPortalV11SP1);
+            return ((OutputFormats)new OutputFormatsTypeConverter().ConvertFromString(resourceText));
         }
         public static string TypeToString(OutputFormats outputFormat)
         {

@@ -1,4 +1,3 @@
-using LanguageService.Attributes;
 
 namespace TagConverterPlugin.Languages
 {
