@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using TagConverterDll;
 using System.IO;
 using System.Runtime.InteropServices;
+using Application = System.Windows.Forms.Application;
 
 
 namespace TagConverter

@@ -89,9 +89,8 @@ namespace TagConverter
             }
             else
             {
-                // This path assumes a parser exists, which is only true for the command line
-                // constructor.
-                m_CommandParser.PrintError("Error: Unable to open conversion file, File not present. Check if proper privilege is available to run application");
+                // Only the command line constructor has a parser; the window sees the null page.
+                m_CommandParser?.PrintError("Error: Unable to open conversion file, File not present. Check if proper privilege is available to run application");
             }
             // If opening fails or no converter is set, the previously held page, or null, is
             // returned unchanged.
@@ -162,9 +161,7 @@ namespace TagConverter
             ConfigurationInfo configurationInfo = new ConfigurationInfo();
             configurationInfo.FilePath = Path.GetDirectoryName(covfilepath);
             configurationInfo.FileName = Path.GetFileName(covfilepath);
-            // Only the text ".conv" is removed, so a name ending in ".cov" such as "default.cov"
-            // keeps its extension in Name.
-            configurationInfo.Name = configurationInfo.FileName.Replace(".conv", "");
+            configurationInfo.Name = Path.GetFileNameWithoutExtension(covfilepath);
             configurationInfo.SourcePath = srcPath;
             // Every plugin is scanned and there is no break, so when two converters share the
             // selected name the last one found wins.
