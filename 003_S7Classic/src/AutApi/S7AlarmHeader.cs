@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace AutApi
+namespace S7Classic
 {
-    namespace S7Classic
-    {
         // ---------------------------------------------------------------------
         // S7 classic alarm header
         // ---------------------------------------------------------------------
@@ -173,4 +171,3 @@ namespace AutApi
             #endregion
         } // S7AlarmHeader
     }
-}

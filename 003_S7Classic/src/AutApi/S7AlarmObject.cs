@@ -2,10 +2,8 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace AutApi
+namespace S7Classic
 {
-    namespace S7Classic
-    {
         // ---------------------------------------------------------------------
         // S7 classic alarm object
         // ---------------------------------------------------------------------
@@ -105,4 +103,3 @@ namespace AutApi
             #endregion
         } // S7AlarmObject
     }
-}

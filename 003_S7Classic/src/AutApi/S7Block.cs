@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace AutApi
+namespace S7Classic
 {
-    namespace S7Classic
-    {
         // ---------------------------------------------------------------------
         // Block variables
         // ---------------------------------------------------------------------
@@ -606,4 +604,3 @@ namespace AutApi
             #endregion
         } // S7BlockSDB
     }
-}

@@ -2,10 +2,8 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace AutApi
+namespace S7Classic
 {
-    namespace S7Classic
-    {
         // ---------------------------------------------------------------------
         // S7 classic offline program
         // ---------------------------------------------------------------------
@@ -170,4 +168,3 @@ namespace AutApi
             #endregion
         } // S7OfflineProgram
     }
-}

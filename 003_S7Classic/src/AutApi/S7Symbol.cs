@@ -2,10 +2,8 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace AutApi
+namespace S7Classic
 {
-    namespace S7Classic
-    {
         // ---------------------------------------------------------------------
         // S7 classic symbol
         // ---------------------------------------------------------------------
@@ -69,6 +67,34 @@ namespace AutApi
             } // SymbolTable
 
             // ---------------------------------------------------------------------
+            // [P] ISymbol.Address / ISymbol.Comment
+            // ---------------------------------------------------------------------
+
+            public virtual string Address
+            {
+                get
+                {
+                    return GetTextAttribute( AutIds.AttrSymbolAddress );
+                } // get
+            } // Address
+
+            public virtual string Comment
+            {
+                get
+                {
+                    return GetTextAttribute( AutIds.AttrComment );
+                } // get
+            } // Comment
+
+            internal string DataTypeText
+            {
+                get
+                {
+                    return GetTextAttribute( AutIds.AttrSymbolDataType );
+                } // get
+            } // DataTypeText
+
+            // ---------------------------------------------------------------------
             // [P] ISymbol.DataType
             // ---------------------------------------------------------------------
 
@@ -113,4 +139,3 @@ namespace AutApi
             #endregion
         } // S7Symbol
     }
-}

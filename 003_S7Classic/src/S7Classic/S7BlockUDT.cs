@@ -1,12 +1,11 @@
 using System.ComponentModel;//for Description
-using Siemens.Automation.AutApi.Common;
 
 namespace S7Classic
 {
     /// <summary>
     /// User-defined type wrapper; its type is fixed, so BlockType never reads the native object.
     /// </summary>
-    internal class S7BlockUDT : S7Block, Siemens.Automation.AutApi.IBlockUDT
+    internal class S7BlockUDT : S7Block, IBlockUDT
     //!
     //! \ingroup AutClassic	
     //!<p>
@@ -25,14 +24,14 @@ namespace S7Classic
         /// <summary>!!PUBLIC_API!!
         /// See base class : <i>IBlock</i>.
         /// </summary>
-        public override Siemens.Automation.AutApi.BLOCKTYPE BlockType
+        public override BLOCKTYPE BlockType
         {
             get
             {
                 CheckDisposed();
                 // Constant result, but CheckDisposed still runs first so a disposed block is
                 // rejected the same way as for native reads.
-                return Siemens.Automation.AutApi.BLOCKTYPE.UDT;
+                return BLOCKTYPE.UDT;
             }
         }
 

@@ -1,4 +1,3 @@
-using Siemens.Automation.AutApi.Common;
 
 namespace S7Classic
 {
@@ -25,26 +24,26 @@ namespace S7Classic
         /// <summary>!!PUBLIC_API!!
         /// See base class : <i>IBlock</i>.
         /// </summary>
-        public override Siemens.Automation.AutApi.BLOCKTYPE BlockType
+        public override BLOCKTYPE BlockType
         {
             get
             {
                 CheckDisposed();
-                return Siemens.Automation.AutApi.BLOCKTYPE.UNKNOWN;
+                return BLOCKTYPE.UNKNOWN;
             }
         }
 
         /// <summary>!!PUBLIC_API!!
         /// See base class : <i>IBlock</i>
         /// </summary>
-        public override Siemens.Automation.AutApi.IVariable[] Variables
+        public override IVariable[] Variables
         {
             // Variables of an unknown block are not read from the native object.
             get
             {
                 CheckDisposed();
                 // An empty array, never null, so callers can loop over the result without a check.
-                return new Siemens.Automation.AutApi.IVariable[] { };
+                return new IVariable[] { };
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace S7Classic
@@ -67,6 +68,17 @@ namespace S7Classic
                     return string.Format("0x{0:X8}", this.Type.Id) + string.Format(":0x{0:X8}", this.Id);
                 }
                 return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The object's name (native name attribute), e.g. "DB10" for a block.
+        /// </summary>
+        public virtual string Name
+        {
+            get
+            {
+                return GetTextAttribute(AutIds.AttrName);
             }
         }
 
@@ -270,6 +282,40 @@ namespace S7Classic
         #endregion
 
         #region S7Object Members
+
+        /// <summary>
+        /// A text attribute, or an empty string when the object has none.
+        /// </summary>
+        protected unsafe string GetTextAttribute(int tAttrID)
+        {
+            byte* buffer = stackalloc byte[1024];
+            if (GetAttribute(tAttrID, buffer, 1024))
+            {
+                return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(buffer));
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// One wrapper per native handle: the one already registered in the set, otherwise a new
+        /// wrapper of the given type (through its (S7ObjectSet, UIntPtr) constructor), registered.
+        /// A null handle gives null.
+        /// </summary>
+        internal static unsafe S7Object GetInstance(S7ObjectSet objectSet, tagTOD* hObject, Type type)
+        {
+            if (hObject == null)
+            {
+                return null;
+            }
+            S7Object instance = objectSet.GetInstance(new UIntPtr(hObject));
+            if (instance == null)
+            {
+                instance = (S7Object)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+                                                              null, new object[] { objectSet, new UIntPtr(hObject) }, null);
+                objectSet.AddInstance(instance);
+            }
+            return instance;
+        }
 
         /// <summary>
         /// Setting this to true from a derived class makes every guarded member throw, while the

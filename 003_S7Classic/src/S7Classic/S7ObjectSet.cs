@@ -57,6 +57,36 @@ namespace S7Classic
             return false;
         }
 
+        /// <summary>
+        /// The wrapper registered for a handle, or null.
+        /// </summary>
+        public S7Object GetInstance(UIntPtr hObject)
+        {
+            S7Object instance;
+            if (m_Instances != null && m_Instances.TryGetValue(hObject, out instance))
+            {
+                return instance;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Disposes every wrapper of the set, drops the instance map and closes the native set.
+        /// </summary>
+        public unsafe void Close()
+        {
+            foreach (S7Object instance in m_Instances.Values)
+            {
+                if (!instance.Disposed)
+                {
+                    instance.Dispose();
+                }
+            }
+            m_Instances = null;
+            Module1.AUTCloseObjectSet(m_hOSet);
+            m_hOSet = null;
+        }
+
         protected virtual void Dispose(bool t)
         {
             if (t)

@@ -1,5 +1,5 @@
+using System;
 using System.ComponentModel;//for Description
-using Siemens.Automation.AutApi.Common;
 
 namespace S7Classic
 {
@@ -7,7 +7,7 @@ namespace S7Classic
     /// Symbol table of a program; wraps a native handle held by the base object and is released
     /// through Dispose.
     /// </summary>
-    internal class S7SymbolTable : S7Object, Siemens.Automation.AutApi.ISymbolTable
+    internal unsafe class S7SymbolTable : S7Object, ISymbolTable
     //!
     //! \ingroup AutClassic	
     //!<p>
@@ -39,7 +39,7 @@ namespace S7Classic
                 {
                     // The cast yields null if the linked object does not implement
                     // IOfflineProgram.
-                    return GetInstance(li.Items.Value, li[0], ObjectSet) as IOfflineProgram;
+                    return GetInstance(ObjectSet, li[0], typeof(S7OfflineProgram)) as IOfflineProgram;
                 }
                 { return null; };
             }
@@ -63,7 +63,7 @@ namespace S7Classic
 
                 for (symbCount = 0; symbCount < s7Symbols.Count; symbCount++)
                 {
-                    symb = GetInstance(s7Symbols.Items.Value, s7Symbols[symbCount]) as ISymbol;
+                    symb = GetInstance(ObjectSet, s7Symbols[symbCount], typeof(S7Symbol)) as ISymbol;
                     // Linked objects that are not symbols are skipped, so the result can be
                     // shorter than the link count, and it is empty rather than null when nothing
                     // matches.
@@ -74,6 +74,24 @@ namespace S7Classic
                 }
                 return symbolList.ToArray();
             }
+        }
+
+        /// <summary>
+        /// Name of the symbol whose address is the given absolute name; blanks are ignored on both
+        /// sides, so "DB10" finds the symbol at "DB 10". Empty when no symbol has that address.
+        /// </summary>
+        public virtual string AbsolutToSymbol(string absolute)
+        {
+            CheckDisposed();
+            string wanted = absolute.Replace(" ", string.Empty);
+            foreach (ISymbol symbol in Symbols)
+            {
+                if (string.Compare(symbol.Address.Replace(" ", string.Empty), wanted, StringComparison.OrdinalIgnoreCase) == 0)
+                {
+                    return symbol.Name;
+                }
+            }
+            return string.Empty;
         }
 
         #region Dispose implementation

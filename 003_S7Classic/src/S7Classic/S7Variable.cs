@@ -263,7 +263,7 @@ namespace S7Classic
                 {
                     addr += m_IBlock.Name + ".";
 
-                    switch (DataType.Id)
+                    switch ((uint)DataType.Id)
                     {
                         case (uint)DATATYPE_CODE.DT_BOOL:
                         case (uint)DATATYPE_CODE.DT_DATE_AND_TIME:
@@ -307,7 +307,7 @@ namespace S7Classic
         {
             get
             {
-                switch (DataType.Id)
+                switch ((uint)DataType.Id)
                 {
                     case (uint)DATATYPE_CODE.DT_BOOL:
                         return (*(byte*)McROperator.GetInitialValue(m_pTypeElement) == 0) ?
@@ -315,7 +315,7 @@ namespace S7Classic
                                 "TRUE";
 
                     case (uint)DATATYPE_CODE.DT_BYTE_Z:
-                        return string.Format("B#16#{0}",
+                        return string.Format("B#16#{0:X}",
                                              *(byte*)McROperator.GetInitialValue(m_pTypeElement));
 
                     case (uint)DATATYPE_CODE.DT_CHAR:
@@ -323,7 +323,7 @@ namespace S7Classic
                                              ((char)*(byte*)McROperator.GetInitialValue(m_pTypeElement)).ToString());
 
                     case (uint)DATATYPE_CODE.DT_WORD:
-                        return string.Format("W#16#{0}",
+                        return string.Format("W#16#{0:X}",
                                              *(ushort*)McROperator.GetInitialValue(m_pTypeElement));
 
                     case (uint)DATATYPE_CODE.DT_INT:
@@ -331,7 +331,7 @@ namespace S7Classic
                                              *(short*)McROperator.GetInitialValue(m_pTypeElement));
 
                     case (uint)DATATYPE_CODE.DT_DWORD:
-                        return string.Format("DW#16#{0}",
+                        return string.Format("DW#16#{0:X}",
                                              (uint)*(int*)McROperator.GetInitialValue(m_pTypeElement));
 
                     case (uint)DATATYPE_CODE.DT_DINT:
@@ -345,15 +345,16 @@ namespace S7Classic
                                              ((decimal)*(float*)McROperator.GetInitialValue(m_pTypeElement)).ToString("e"));
 
                     case (uint)DATATYPE_CODE.DT_DATE:
-                        return string.Format("D#1990-1-1", 0);
+                        return string.Format("D#{0:yyyy-M-d}", new DateTime(1990, 1, 1).AddDays(
+                                             *(ushort*)McROperator.GetInitialValue(m_pTypeElement)));
 
                     case (uint)DATATYPE_CODE.DT_S5Time:
                         return string.Format("S5T#{0}ms",
                                              *(ushort*)McROperator.GetInitialValue(m_pTypeElement));
                     case (uint)DATATYPE_CODE.DT_STRING:
-                        // The stored value is read as a 32-bit address. The characters start two
-                        // bytes past it.
-                        IntPtr pStr = new IntPtr(*(int*)McROperator.GetInitialValue(m_pTypeElement) + 2);
+                        // The stored value is read as an address. The characters start two bytes
+                        // past it.
+                        IntPtr pStr = *(IntPtr*)McROperator.GetInitialValue(m_pTypeElement) + 2;
                         return string.Format("'{0}'", Marshal.PtrToStringAnsi(pStr));
                 }
                 return string.Empty;
@@ -371,7 +372,7 @@ namespace S7Classic
         /// Dispatches on the native data type code. Plain types always succeed. Composite types
         /// return false when the referenced block is not found, but the variable is still created.
         /// </summary>
-        private static bool Parse(IBlock iBlock, S7VarsItem* varsItem,
+        internal static bool Parse(IBlock iBlock, S7VarsItem* varsItem,
             S7VarsSection* section, ushort* position, S7Variable parent, out S7Variable variable)
         {
             switch (McROperator.GetDataTypeCode(varsItem))
@@ -398,6 +399,59 @@ namespace S7Classic
                     break;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The members follow the STRUCT item up to its END_STRUCT item; each is parsed with this
+        /// variable as parent, and *position is left on the END_STRUCT item.
+        /// </summary>
+        private static bool ParseStruct(IBlock iBlock, S7VarsItem* varsItem,
+            S7VarsSection* section, ushort* position, S7Variable parent, out S7Variable variable)
+        {
+            variable = new S7Variable(iBlock);
+            variable.TypeElement = varsItem;
+            variable.m_Parent = parent;
+
+            bool result = true;
+            List<IVariable> list = new List<IVariable>();
+            while (++(*position) < NativeApi.GetItemCount(section))
+            {
+                S7VarsItem* item = NativeApi.GetItem(section, *position);
+                if (McROperator.GetDataTypeCode(item) == (uint)DATATYPE_CODE.DT_END_STRUCT)
+                    break;
+                S7Variable member;
+                result &= Parse(iBlock, item, section, position, variable, out member);
+                list.Add(member);
+            }
+            variable.m_Variables = list.ToArray();
+            return result;
+        }
+
+        /// <summary>
+        /// The item after the ARRAY item declares the element type. The array item gives name,
+        /// offset and bounds; the element item gives the type (and the members of a STRUCT or UDT).
+        /// </summary>
+        private static bool ParseArray(IBlock iBlock, S7VarsItem* varsItem,
+            S7VarsSection* section, ushort* position, S7Variable parent, out S7Variable variable)
+        {
+            S7VarsItem* element = NativeApi.GetItem(section, ++(*position));
+            switch (McROperator.GetDataTypeCode(element))
+            {
+                case (uint)DATATYPE_CODE.DT_DT_UDT:
+                    return ParseArrayOfUdt(iBlock, varsItem, element, section, position, parent, out variable);
+
+                case (uint)DATATYPE_CODE.DT_DT_STRUCT:
+                    bool result = ParseStruct(iBlock, element, section, position, parent, out variable);
+                    variable.ArrayElement = varsItem;
+                    return result;
+
+                default:
+                    variable = new S7Variable(iBlock);
+                    variable.ArrayElement = varsItem;
+                    variable.TypeElement = element;
+                    variable.m_Parent = parent;
+                    return true;
+            }
         }
 
         private static bool ParseDefault(IBlock iBlock, S7VarsItem* varsItem,

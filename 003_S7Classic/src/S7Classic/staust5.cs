@@ -186,7 +186,7 @@ namespace S7Classic
 	/// <summary>
 	/// This class represents a module in a station of the S7 Project Tree.
 	/// </summary>
-	internal class S7Module : S7Object, IModule
+	internal unsafe class S7Module : S7Object, IModule
 	{
 		/// <summary>For internal use only.</summary>
 		protected S7Module(S7ObjectSet objectSet, UIntPtr hObject)
@@ -206,6 +206,32 @@ namespace S7Classic
 		private void DisposeManaged()
 		{
 			CheckDisposed();
+		}
+
+		/// <summary>
+		/// Returns true if this module is a CPU (native CPU attribute).
+		/// </summary>
+		public virtual bool IsCpu
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				short isCpu = 0;
+				return GetAttribute(AutIds.AttrIsCpu, &isCpu) && isCpu != 0;
+			}
+		}
+
+		/// <summary>
+		/// System type of this module (native attribute); SYSTEM_UNKNOWN when it has none.
+		/// </summary>
+		public virtual SYSTEMTYPE SystemType
+		{
+			get
+			{
+				int systemType = 0;
+				GetAttribute(AutIds.AttrSystemType, &systemType);
+				return (SYSTEMTYPE)systemType;
+			}
 		}
 
 		/// <summary>
@@ -343,7 +369,7 @@ namespace S7Classic
 	/// <summary>
 	/// This class represents a station in the S7 Project Tree.
 	/// </summary>
-	internal class S7Station : S7Object, IStation
+	internal unsafe class S7Station : S7Object, IStation
 	{
 		/// <summary>For internal use only.</summary>
 		protected S7Station(S7ObjectSet objectSet, UIntPtr hObject)
@@ -442,7 +468,7 @@ namespace S7Classic
 	/// <summary>
 	/// This class represents an online program in the S7 Project Tree.
 	/// </summary>
-	internal class S7OnlineProgram : S7Object, IOnlineProgram
+	internal unsafe class S7OnlineProgram : S7Object, IOnlineProgram
 	{
 		/// <summary>For internal use only.</summary>
 		protected S7OnlineProgram(S7ObjectSet objectSet, UIntPtr hObject)
@@ -517,7 +543,7 @@ namespace S7Classic
 	/// This class represents a node in the S7 Project Tree.
 	/// A node is a configured interface of a module towards a subnet.
 	/// </summary>
-	internal class S7Node : S7Object, INode
+	internal unsafe class S7Node : S7Object, INode
 	{
 		/// <summary>For internal use only.</summary>
 		protected S7Node(S7ObjectSet objectSet, UIntPtr hObject)
@@ -615,7 +641,7 @@ namespace S7Classic
 	/// <summary>
 	/// This class represents a subnet in the S7 Project Tree.
 	/// </summary>
-	internal class S7Subnet : S7Object, ISubnet
+	internal unsafe class S7Subnet : S7Object, ISubnet
 	{
 		/// <summary>For internal use only.</summary>
 		protected S7Subnet(S7ObjectSet objectSet, UIntPtr hObject)
