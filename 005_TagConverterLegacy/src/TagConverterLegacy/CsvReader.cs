@@ -243,7 +243,7 @@ namespace TagConverterLegacy
                             else
                             {
                                 // ignore space after the quote before the delimiter
-                                while (char.IsWhiteSpace(cPeek) && cPeek != '\r' && cPeek != this._colDelim)
+                                while (char.IsWhiteSpace(cPeek) && cPeek != '\r' && cPeek != '\n' && cPeek != this._colDelim)
                                 {
                                     cPeek = this.ReadChar();
                                 }
