@@ -2,6 +2,7 @@
 // NativeApi and the native types). Objects come from a project file read by S7pFile; handles are
 // small numbers, declaration items live in unmanaged memory as the wrappers dereference them.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
@@ -60,14 +61,18 @@ namespace S7Classic
     internal static unsafe class Module1
     {
         private static readonly List<AutObject> s_Objects = new List<AutObject>();
-        private static readonly Dictionary<int, List<long>> s_Arrays = new Dictionary<int, List<long>>();
+        private static readonly ConcurrentDictionary<int, List<long>> s_Arrays = new ConcurrentDictionary<int, List<long>>();
         private static int s_NextArray, s_NextSet;
 
+        // Projects may be open on several threads (window and conversion): the object table is locked.
         internal static AutObject NewObject(int set, int type, int id, AutObject parent)
         {
             AutObject o = new AutObject { Set = set, Type = type, Id = id, Parent = parent };
-            s_Objects.Add(o);
-            o.Handle = s_Objects.Count;
+            lock (s_Objects)
+            {
+                s_Objects.Add(o);
+                o.Handle = s_Objects.Count;
+            }
             if (parent != null)
                 parent.Children.Add(o);
             return o;
@@ -76,16 +81,18 @@ namespace S7Classic
         internal static AutObject Get(tagTOD* h)
         {
             long i = (long)h;
-            return (i > 0 && i <= s_Objects.Count) ? s_Objects[(int)i - 1] : null;
+            lock (s_Objects)
+                return (i > 0 && i <= s_Objects.Count) ? s_Objects[(int)i - 1] : null;
         }
 
         private static tagTOD* Handle(AutObject o) { return o == null ? null : (tagTOD*)o.Handle; }
 
-        public static void* AUTOpenObjectSet(int mode) { return (void*)++s_NextSet; }
+        public static void* AUTOpenObjectSet(int mode) { return (void*)System.Threading.Interlocked.Increment(ref s_NextSet); }
 
         /// <summary>Frees every object of the set and its declaration memory.</summary>
         public static int AUTCloseObjectSet(void* hOSet)
         {
+            lock (s_Objects)
             for (int i = 0; i < s_Objects.Count; i++)
             {
                 AutObject o = s_Objects[i];
@@ -184,8 +191,13 @@ namespace S7Classic
         }
 
         // Object arrays and relation id arrays: handle-addressed lists.
-        private static int ArrayCreate() { s_Arrays[++s_NextArray] = new List<long>(); return s_NextArray; }
-        private static int ArrayDelete(int h) { return s_Arrays.Remove(h) ? 0 : 1; }
+        private static int ArrayCreate()
+        {
+            int h = System.Threading.Interlocked.Increment(ref s_NextArray);
+            s_Arrays[h] = new List<long>();
+            return h;
+        }
+        private static int ArrayDelete(int h) { List<long> a; return s_Arrays.TryRemove(h, out a) ? 0 : 1; }
         private static int ArraySize(int h) { List<long> a; return s_Arrays.TryGetValue(h, out a) ? a.Count : 0; }
         private static long ArrayGetAt(int h, int i) { return s_Arrays[h][i]; }
         private static int ArrayRemoveAll(int h) { s_Arrays[h].Clear(); return 0; }
@@ -221,11 +233,16 @@ namespace S7Classic
     /// <summary>Numeric filters: items "attribute op1 value" joined by op2 (only equal / and).</summary>
     internal static class SWIG_C_API
     {
-        private static readonly Dictionary<int, List<int[]>> s_Filters = new Dictionary<int, List<int[]>>();
+        private static readonly ConcurrentDictionary<int, List<int[]>> s_Filters = new ConcurrentDictionary<int, List<int[]>>();
         private static int s_Next;
 
-        public static int AUTCreateFilter() { s_Filters[++s_Next] = new List<int[]>(); return s_Next; }
-        public static int AUTDestroyFilter(int h) { return s_Filters.Remove(h) ? 0 : 1; }
+        public static int AUTCreateFilter()
+        {
+            int h = System.Threading.Interlocked.Increment(ref s_Next);
+            s_Filters[h] = new List<int[]>();
+            return h;
+        }
+        public static int AUTDestroyFilter(int h) { List<int[]> f; return s_Filters.TryRemove(h, out f) ? 0 : 1; }
 
         public static int AUTAddFilterNumItem(int h, int parOpen, int attr, int op1, int value, int parClose, short op2)
         {
