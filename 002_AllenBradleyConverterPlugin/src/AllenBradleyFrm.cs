@@ -874,6 +874,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = true;
+                    item.StateImageIndex = 1; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
@@ -886,6 +887,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = false;
+                    item.StateImageIndex = 0; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
