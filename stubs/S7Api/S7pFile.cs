@@ -51,7 +51,7 @@ namespace S7Classic
                 foreach (XmlElement mo in st.SelectNodes("Module"))
                 {
                     AutObject module = New(set, AutIds.TypeModule, mo, ++moduleNo, station, mo.GetAttribute("Name"));
-                    module.Numbers[AutIds.AttrIsCpu] = mo.GetAttribute("Cpu") == "true" ? 1 : 0;
+                    module.Numbers[AutIds.AttrIsCpu] = (mo.GetAttribute("Cpu").Trim().ToLowerInvariant() == "true" || mo.GetAttribute("Cpu").Trim() == "1") ? 1 : 0;
                     module.Numbers[AutIds.AttrSystemType] = (int)(kind == "S7-400" ? SYSTEMTYPE.SYSTEM_S7_400
                         : kind == "WinAC" ? SYSTEMTYPE.SYSTEM_PC : SYSTEMTYPE.SYSTEM_S7_300);
                     station.Link(AutIds.RelStationModules, module);
