@@ -9,4 +9,5 @@ if [ -n "$need" ]; then
 fi
 dotnet build TagConverter.sln -nologo -v q
 dotnet build tests/Tests.csproj -nologo -v q
+bash stubs/S7Api/setup.sh >/dev/null
 bash tests/run.sh
