@@ -36,7 +36,8 @@ namespace TagConverterPlugin
             string destination = String.IsNullOrEmpty(configuration.FilePath) ? Path.GetDirectoryName(m_SourceFile) : configuration.FilePath;
             m_FrontEnd.DestinationPath = m_FrontEnd.textDestination.Text = destination;
             m_FrontEnd.EnableStart(true);
-            m_FrontEnd.Dock = DockStyle.Fill;
+            // the front end's controls have fixed places; a smaller window scrolls
+            AutoScroll = true;
             Controls.Add(m_FrontEnd);
         }
 
@@ -135,11 +136,13 @@ namespace TagConverterPlugin
         }
 
         /// <summary>
-        /// Messages of the front end go to the program's message log; the level is the log state.
+        /// Messages of the front end go to the program's message log: level 0 is information, 3 an
+        /// error, 1 and 2 (the unsupported tags) warnings.
         /// </summary>
         public void Log(string Message, int Level)
         {
-            TagConverterDll.Application.Instance.MessageLog.Log((MessageStateEnum)Level, Message);
+            MessageStateEnum state = Level <= 0 ? MessageStateEnum.Information : (Level >= 3 ? MessageStateEnum.Error : MessageStateEnum.Warning);
+            TagConverterDll.Application.Instance.MessageLog.Log(state, Message);
         }
 
         /// <summary>
