@@ -132,7 +132,8 @@ namespace TagConverter.Tests.Legacy
             IPluginInfo plugin = TagConverterDll.Application.Instance.Plugins.PluginInfos
                 .Single(p => p.ConverterInfos.Any(c => c.Id == new Guid("3C1E6A52-7B0D-4F4B-9E2A-5A0C1D7E9B42")));
             List<string> log = new List<string>();
-            TagConverterDll.Application.Instance.MessageLog.OnMessageLogged += (l, e) => log.Add(e.Message.Text);
+            MessageLogged logged = (l, e) => log.Add(e.Message.Text);
+            TagConverterDll.Application.Instance.MessageLog.OnMessageLogged += logged;
             string other = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".s7p");
             File.WriteAllText(other, "x");
             var expected = new[] { "Modbus.txt:Modbus", "Telemecanique.txt:Telemecanique", "Sample.L5K:ABL5k", "Sample.L5X:ABL5x", "AB.CSV:AB", other + ":" };
@@ -147,6 +148,7 @@ namespace TagConverter.Tests.Legacy
                 page.Dispose();
             }
             TagConverterDll.Application.Instance.Configuration = null;
+            TagConverterDll.Application.Instance.MessageLog.OnMessageLogged -= logged;
             Assert.Equal("Filename provided does not match expected export file type. " + other, log.Last());
             File.Delete(other);
         }
