@@ -108,9 +108,12 @@ namespace TagConverter.Tests.Legacy
             Assert.Equal(new[] { "Setpoint,PLC_1,N7:0,Int", "Pump_Run,PLC_1,B3:0/5,Bool", "Flow,PLC_1,F8:1,Real", "Delay_Acc,PLC_1,T4:0.ACC,Int" },
                 Lines(dir, "Tags.csv").Select(t => string.Join(",", t.Split(',').Take(4))));
             Assert.EndsWith(",Pump 1 \"speed\" setpoint", Lines(dir, "Tags.csv")[0]);
-            string unsupported = Lines(dir, "Unsupported.csv").Single();
-            Assert.StartsWith("Bad_File,PLC_1,Q9:0,", unsupported);
-            Assert.EndsWith("Invalid address type <Q9:0>", unsupported);
+            string[] unsupported = Lines(dir, "Unsupported.csv");
+            Assert.Equal(3, unsupported.Length);
+            Assert.StartsWith("Bad_File,PLC_1,Q9:0,", unsupported[0]);
+            Assert.EndsWith("Invalid address type <Q9:0>", unsupported[0]);
+            Assert.EndsWith("Incorrect number of address elements. <N7>", unsupported[1]);
+            Assert.EndsWith("Could not determine data type for address <T4:0.XYZ>", unsupported[2]);
         }
 
         [Fact]
