@@ -1006,6 +1006,7 @@ namespace TagConverterPlugin
                 foreach (ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = true;
+                    item.StateImageIndex = 1; // Mono leaves the state image as it is when Checked is set
                     listView_OnCheckStateChanged(listView, new ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
@@ -1018,6 +1019,7 @@ namespace TagConverterPlugin
                 foreach (ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = false;
+                    item.StateImageIndex = 0; // Mono leaves the state image as it is when Checked is set
                     listView_OnCheckStateChanged(listView, new ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }

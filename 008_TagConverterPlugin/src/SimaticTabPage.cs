@@ -39,6 +39,7 @@ namespace TagConverterPlugin
             // Overview page: one row per CPU, its check image the state of its module node. The
             // checks are changed on the structure page only.
             overviewListView = new ListViewEx();
+            overviewListView.Name = "overviewListView";
             overviewListView.Dock = DockStyle.Fill;
             overviewListView.View = View.Details;
             overviewListView.FullRowSelect = true;
@@ -63,16 +64,16 @@ namespace TagConverterPlugin
             optionsPanel.Dock = DockStyle.Top;
             optionsPanel.Height = 92;
 
-            filterTextBox = AddTextBox(optionsPanel, "Filter:", 6, 250);
+            filterTextBox = AddTextBox(optionsPanel, "filterTextBox", "Filter:", 6, 250);
             filterTextBox.KeyDown += (sender, e) => { if (e.KeyCode == Keys.Enter) simaticFrm.FilterTags(filterTextBox.Text); };
             AddButton(optionsPanel, 376, 5, Resource.ICON_PE_FILTER, "Filter", (sender, e) => simaticFrm.FilterTags(filterTextBox.Text));
             AddButton(optionsPanel, 404, 5, Resource.ICON_PE_FILTER_RESET, "Reset filter", (sender, e) => { filterTextBox.Text = string.Empty; simaticFrm.ResetFilterTags(); });
 
-            outputTextBox = AddTextBox(optionsPanel, "Output file:", 34, 400);
+            outputTextBox = AddTextBox(optionsPanel, "outputTextBox", "Output file:", 34, 400);
             AddButton(optionsPanel, 526, 33, null, "...", (sender, e) => BrowseOutputFile());
 
             optionsPanel.Controls.Add(new Label { Text = "Comment language:", Location = new Point(6, 65), AutoSize = true });
-            languageComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 62), Width = 160 };
+            languageComboBox = new ComboBox { Name = "languageComboBox", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 62), Width = 160 };
             foreach (ILanguage language in GetLanguages())
             {
                 languageComboBox.Items.Add(language);
@@ -80,9 +81,9 @@ namespace TagConverterPlugin
                     languageComboBox.SelectedItem = language;
             }
             optionsPanel.Controls.Add(languageComboBox);
-            keepCommentsCheckBox = new CheckBox { Text = "Keep comments", Checked = true, Location = new Point(300, 62), AutoSize = true };
+            keepCommentsCheckBox = new CheckBox { Name = "keepCommentsCheckBox", Text = "Keep comments", Checked = true, Location = new Point(300, 62), AutoSize = true };
             optionsPanel.Controls.Add(keepCommentsCheckBox);
-            includeStationCheckBox = new CheckBox { Text = "Include station name", Location = new Point(420, 62), AutoSize = true };
+            includeStationCheckBox = new CheckBox { Name = "includeStationCheckBox", Text = "Include station name", Location = new Point(420, 62), AutoSize = true };
             optionsPanel.Controls.Add(includeStationCheckBox);
 
             Controls.Add(tabControl);
@@ -90,10 +91,10 @@ namespace TagConverterPlugin
             Size = new Size(800, 600);
         }
 
-        static TextBox AddTextBox(Panel panel, string label, int y, int width)
+        static TextBox AddTextBox(Panel panel, string name, string label, int y, int width)
         {
             panel.Controls.Add(new Label { Text = label, Location = new Point(6, y + 3), AutoSize = true });
-            TextBox textBox = new TextBox { Location = new Point(120, y), Width = width };
+            TextBox textBox = new TextBox { Name = name, Location = new Point(120, y), Width = width };
             panel.Controls.Add(textBox);
             return textBox;
         }
