@@ -1381,6 +1381,7 @@ namespace TagConverterPlugin
 			{
 				this.components.Dispose();
 			}
+			if (disposing) SimaticDlg_FormClosed(this, null); // a UserControl has no FormClosed: release the project here
 			base.Dispose(disposing);
 		}
 		#endregion

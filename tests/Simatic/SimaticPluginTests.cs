@@ -170,6 +170,8 @@ namespace TagConverter.Tests.Simatic
             string cov = Path.Combine(dir, "sample.cov");
             List<string> log = new List<string>();
             MessageLogged logged = (l, e) => log.Add(e.Message.Text);
+            // Without the STEP 7 key (stubs/S7Api/setup.sh) the window would stop at the plug-in's message box.
+            Assert.NotNull(Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Siemens\AUTSW\STEP7", "Version", null));
             using (frmMainForm form = new frmMainForm())
             {
                 form.Show();
