@@ -331,8 +331,8 @@ namespace AllenBradleyConverterPlugin
                 }
             }
             else {
-                // Null means GetSymbolInfo found no tags in the controller tables or the main
-                // task, or hit a null reference there. It has already shown its message.
+                // Null means GetSymbolInfo found no tags in any table, or hit a null reference in
+                // the main task. It has already shown its message.
                 this.Close();
                 return;
             }
