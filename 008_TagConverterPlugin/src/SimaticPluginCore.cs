@@ -255,6 +255,7 @@ namespace TagConverterPlugin
 
         void ThreadProc()
         {
+            bool converted = false;
             try
             {
                 Report("S7Log_ConversionStarted", null, (int)MessageStateEnum.Information);
@@ -282,14 +283,16 @@ namespace TagConverterPlugin
                 }
                 Progress(m_Output.SaveFile(), OutputFile);
                 Report("S7Log_ConvertedTags", ": " + m_Tags.Count, (int)MessageStateEnum.Success);
+                converted = true;
             }
             catch (Exception ex)
             {
                 Report("S7Log_ConversionFailed", ": " + ex.Message, (int)MessageStateEnum.Error);
             }
+            // The dialog logs the finish itself when it closes.
             if (m_Progress != null)
                 m_Progress.ClosePB_Cbf();
-            else
+            else if (converted)
                 Report("S7Log_ConversionFinishedSucessfully", null, (int)MessageStateEnum.Success);
         }
 
