@@ -68,9 +68,9 @@ namespace TagConverter.Tests.Core
             try
             {
                 Assert.Equal(PROGRESS_TYPE.CAP_SAVE_XML, result);
-                XElement[] tags = XDocument.Load(file).Root.Elements().ToArray();
+                XElement[] tags = XDocument.Load(file, LoadOptions.PreserveWhitespace).Root.Elements().ToArray();
                 Assert.Equal(3, tags.Length);
-                Assert.Equal(new[] { "T3", "Real", "%MD4", "third" }, tags[2].Elements().Select(e => e.Value));
+                Assert.Equal(new[] { "T2", "Int", "%MW2", "" }, tags[1].Elements().Select(e => e.Value));
                 Assert.Equal(new[] { "name", "type", "addr", "remark" }, tags[0].Elements().Select(e => e.Name.LocalName));
             }
             finally { File.Delete(file); }

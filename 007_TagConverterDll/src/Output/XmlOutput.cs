@@ -35,7 +35,11 @@ namespace TagConverterDll
             XmlElement tag = m_Document.CreateElement("Tag");
             for (int i = 0; i < rowContent.Count && i < m_Schema.Count; i++)
             {
-                tag.AppendChild(m_Document.CreateElement(m_Schema[i])).InnerText = rowContent[i];
+                XmlNode value = tag.AppendChild(m_Document.CreateElement(m_Schema[i]));
+                // An empty value stays an empty element; an empty text node would be indented
+                // and read back as white space.
+                if (!string.IsNullOrEmpty(rowContent[i]))
+                    value.InnerText = rowContent[i];
             }
             m_Document.DocumentElement.AppendChild(tag);
         }
