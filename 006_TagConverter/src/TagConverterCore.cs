@@ -199,7 +199,7 @@ namespace TagConverter
             };
 
             // The dictionary indexer throws KeyNotFoundException for any input format other than
-            // "S7", and it does so before any file is touched.
+            // "S7"; ConsoleCommandParser.Validate refuses those before this is reached.
             if (m_CommandParser != null)
             {
                 /* Get plugin name from InputFormat from commandparser */

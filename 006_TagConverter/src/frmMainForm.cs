@@ -158,6 +158,9 @@ namespace TagConverter
                 PluginInfo = pluginInfo,
                 ConverterInfo = converterInfo
             };
+            // Save keeps what a file holds beside its header, so an overwritten .cov is removed
+            // first and no settings of its former converter remain.
+            File.Delete(covPath);
             Configuration configuration = new Configuration();
             if (!configuration.New(info) || !configuration.Save())
             {
@@ -174,6 +177,7 @@ namespace TagConverter
         {
             CloseConfiguration();
             Application.Instance.MessageLog.Clear();
+            lvLog.Items.Clear();
             ITCPlugin page = new TagConverterCore().OpenCovFile(covPath);
             if (page == null)
             {

@@ -144,8 +144,9 @@ namespace TagConverterDll
         }
 
         /// <summary>
-        /// Refuses a format other than S7, a missing project or output file, and a .cov to open
-        /// that does not exist; each reason is printed.
+        /// Refuses a format other than S7, a project or output file not given, and a .cov to open
+        /// that does not exist; each reason is printed. A project that cannot be read is reported
+        /// by the converter.
         /// </summary>
         public bool ValidateCommandInput()
         {
@@ -155,9 +156,9 @@ namespace TagConverterDll
                 PrintError("Error: ", "Invalid input format '" + InputFormat + "', supported: S7");
                 isOk = false;
             }
-            if (string.IsNullOrEmpty(ProjectFile) || !File.Exists(ProjectFile))
+            if (string.IsNullOrEmpty(ProjectFile))
             {
-                PrintError("Error: ", "Project file '" + ProjectFile + "' not found");
+                PrintError("Error: ", "Project file missing (-p FILE)");
                 isOk = false;
             }
             if (string.IsNullOrEmpty(OutputFile))

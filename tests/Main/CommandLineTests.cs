@@ -31,7 +31,8 @@ namespace TagConverter.Tests.Main
         public void HelpPrintsOptionsAndExitsWithOne()
         {
             Assert.Equal(1, Run("-q -h", out string output));
-            Assert.Contains("--project", output);
+            foreach (string option in new[] { "--quiet", "--help", "--format", "--project", "--output", "--cov", "--newcov" })
+                Assert.Contains(option, output);
         }
 
         [Fact]
