@@ -66,6 +66,11 @@ namespace TagConverterPlugin
         /// </summary>
         public bool HasCollision { get; private set; }
 
+        /// <summary>
+        /// Set when the output file was written; only then is the finish logged.
+        /// </summary>
+        public bool Converted { get; private set; }
+
         public override void ConvertCore(string srcfile, string outfile)
         {
             ProjectFile = srcfile;
@@ -255,7 +260,6 @@ namespace TagConverterPlugin
 
         void ThreadProc()
         {
-            bool converted = false;
             try
             {
                 Report("S7Log_ConversionStarted", null, (int)MessageStateEnum.Information);
@@ -283,7 +287,7 @@ namespace TagConverterPlugin
                 }
                 Progress(m_Output.SaveFile(), OutputFile);
                 Report("S7Log_ConvertedTags", ": " + m_Tags.Count, (int)MessageStateEnum.Success);
-                converted = true;
+                Converted = true;
             }
             catch (Exception ex)
             {
@@ -292,7 +296,7 @@ namespace TagConverterPlugin
             // The dialog logs the finish itself when it closes.
             if (m_Progress != null)
                 m_Progress.ClosePB_Cbf();
-            else if (converted)
+            else if (Converted)
                 Report("S7Log_ConversionFinishedSucessfully", null, (int)MessageStateEnum.Success);
         }
 

@@ -269,10 +269,10 @@ namespace TagConverterPlugin
         }
         public void ClosePB_Cbf()
         {
-            LogToParent_Cbf("S7Log_ConversionFinishedSucessfully", null, 0);
+            if (m_Corefunctions.Converted) LogToParent_Cbf("S7Log_ConversionFinishedSucessfully", null, 0);
             // Close runs on the UI thread and Invoke waits for it, so the form is closed before
-            // the core is disposed. The success message is logged first, while the form can still
-            // marshal it.
+            // the core is disposed. The success message (after a conversion that wrote its file)
+            // is logged first, while the form can still marshal it.
             this.Invoke((MethodInvoker)delegate
             {
                 this.Close();
