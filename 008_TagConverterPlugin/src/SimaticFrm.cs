@@ -168,6 +168,7 @@ namespace TagConverterPlugin
             if (e.Item != null && e.Item.Tag != null)
             {
                 ((CheckNode)e.Item.Tag).State = e.Item.StateImageIndex;
+                TcDll.Application.Instance.Configuration.IsModified = true;
 
                 // Only top-level rows update the tree and the overview. Nested struct members
                 // change only their own node's state.
@@ -253,6 +254,7 @@ namespace TagConverterPlugin
             if (e.Node != null && e.Node.Tag != null)
             {
                 ((CheckNode)e.Node.Tag).State = e.Node.StateImageIndex;
+                TcDll.Application.Instance.Configuration.IsModified = true;
 
                 UpdateCpuView(this.Project, this.NodeManager.Nodes.Lookup(this.Project.UniqueId));
 

@@ -85,6 +85,12 @@ namespace TagConverterPlugin
             optionsPanel.Controls.Add(keepCommentsCheckBox);
             includeStationCheckBox = new CheckBox { Name = "includeStationCheckBox", Text = "Include station name", Location = new Point(420, 62), AutoSize = true };
             optionsPanel.Controls.Add(includeStationCheckBox);
+            // A changed option marks the page modified, so the main window asks to save it.
+            EventHandler modified = (sender, e) => IsModified = true;
+            outputTextBox.TextChanged += modified;
+            keepCommentsCheckBox.CheckedChanged += modified;
+            includeStationCheckBox.CheckedChanged += modified;
+            languageComboBox.SelectedIndexChanged += modified;
 
             Controls.Add(tabControl);
             Controls.Add(optionsPanel);
@@ -196,6 +202,7 @@ namespace TagConverterPlugin
             simaticFrm.NodeManager = new NodeManager();
             simaticFrm.Settings = Settings;
             simaticFrm.SimaticDlg_Load();
+            IsModified = false;
             return true;
         }
 
