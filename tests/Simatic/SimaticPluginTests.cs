@@ -206,6 +206,26 @@ namespace TagConverter.Tests.Simatic
                 Assert.True((bool)Call(form, "OpenConfiguration", cov));
                 Assert.Equal(new[] { 2, 2, 1, 0, 2 }, Flatten(Show(form, "Symbols").TreeView.Nodes).Select(n => n.StateImageIndex));
                 Assert.Equal(new[] { 1, 1, 0 }, ListOf(form).Items.Cast<ListViewItem>().Select(i => i.StateImageIndex));
+
+                // A check change marks the configuration modified (the window then asks to save it).
+                Assert.False(TagConverterDll.Application.Instance.Configuration.IsModified);
+                ClickCheckBox(Show(form, "DB11"));
+                Assert.True(TagConverterDll.Application.Instance.Configuration.IsModified);
+
+                // An output that cannot be written (a folder) logs the failure and no finish.
+                form.Controls.Find("outputTextBox", true).Single().Text = Directory.CreateDirectory(Path.Combine(dir, "folder.xlsx")).FullName;
+                log.Clear();
+                TagConverterDll.Application.Instance.MessageLog.OnMessageLogged += logged;
+                try
+                {
+                    form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "&Convert").PerformClick();
+                }
+                finally
+                {
+                    TagConverterDll.Application.Instance.MessageLog.OnMessageLogged -= logged;
+                }
+                Assert.Contains(log, m => m.StartsWith("Conversion failed"));
+                Assert.DoesNotContain("Conversion finished successfully.", log);
                 Call(form, "CloseConfiguration");
             }
         }
