@@ -8,7 +8,7 @@ using System.Xml.Linq;
 namespace AllenbradelyConverter
 {
     /// <summary>
-    /// An RSLogix 5000 project read from an L5X export (XML): one controller with its tables, the
+    /// A controller project read from an L5X export (XML): one controller with its tables, the
     /// tasks, every tag with its members and elements, and the alias map.
     /// </summary>
     public class IProject : IObject, IDisposable
@@ -19,17 +19,17 @@ namespace AllenbradelyConverter
         public enum ABControllerType
         {
             /// <summary>
-            /// ControlLogix, catalog numbers 1756-...
+            /// Chassis controllers, catalog numbers 1756-...
             /// </summary>
             eABControlLogix,
             /// <summary>
-            /// Every other Logix controller (CompactLogix 1769-/5069-, and the like)
+            /// Every other controller (1769-, 5069- and the like)
             /// </summary>
-            eABCompactLogix
+            eABOther
         }
 
         /// <summary>
-        /// Logix base types and the names the HMI gives them; any other type keeps its Logix name.
+        /// Controller base types and the names the HMI gives them; any other type keeps its name.
         /// </summary>
         private static readonly Dictionary<string, string> HmiTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -50,7 +50,7 @@ namespace AllenbradelyConverter
         private HashSet<string> stringTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "STRING" };
 
         /// <summary>
-        /// RSLogix5000Content/@SoftwareRevision, e.g. 20.01.
+        /// The SoftwareRevision of the export's root element, e.g. 20.01.
         /// </summary>
         public double FileVersionNo
         {
@@ -125,7 +125,7 @@ namespace AllenbradelyConverter
                 project.Name = (string)ctrl.Attribute("Name");
                 project.FileVersionNo = double.Parse((string)content.Attribute("SoftwareRevision") ?? "0", CultureInfo.InvariantCulture);
                 project.EControllerType = ((string)ctrl.Attribute("ProcessorType") ?? string.Empty).StartsWith("1756")
-                    ? ABControllerType.eABControlLogix : ABControllerType.eABCompactLogix;
+                    ? ABControllerType.eABControlLogix : ABControllerType.eABOther;
                 foreach (XElement type in ctrl.Elements("DataTypes").Elements("DataType"))
                 {
                     if ((string)type.Attribute("Family") == "StringFamily")

@@ -30,8 +30,8 @@ namespace AllenbradelyConverter
         }
 
         /// <summary>
-        /// Type with the HMI's name for Logix base types (DINT gives DInt); arrays have IsArray and
-        /// one IDimension per dimension.
+        /// Type with the HMI's name for controller base types (DINT gives DInt); arrays have IsArray
+        /// and one IDimension per dimension.
         /// </summary>
         public IDataType DataType
         {

@@ -42,20 +42,16 @@ namespace AllenbradelyConverter
         /// </summary>
         private const int MaxTagLength = 128;
 
-        private OutputFormats outputFormat;
-        private OutputTypes outputType;
-        private ConnectionTypes connectionType;
-        private IProject.ABControllerType controllerType;
         private string commentLanguage = "en-US";
         private List<string> failedRows = new List<string>();
         private long rowCount;
 
+        /// <summary>
+        /// The format, driver and controller type do not change the sheet: each row names its own
+        /// connection.
+        /// </summary>
         public OOXmlConverter(OutputFormats outputFormat, OutputTypes outputType, ConnectionTypes connectionType, IProject.ABControllerType controllerType)
         {
-            this.outputFormat = outputFormat;
-            this.outputType = outputType;
-            this.connectionType = connectionType;
-            this.controllerType = controllerType;
         }
 
         /// <summary>
@@ -71,7 +67,10 @@ namespace AllenbradelyConverter
         /// Writes xlsxFile anew from the rows in tagFile (append is not supported: the workbook is
         /// always created). Rows the HMI cannot take (fewer than 6 fields, no name, address or name
         /// longer than 128 characters, array end not a number) are not written but kept for
-        /// GetListFailedConversion. Returns false when the files cannot be read or written.
+        /// GetListFailedConversion. The data type is not checked: AllenBradleyProgressDlg has
+        /// already put the tags of types the HMI cannot take into its unsupported rows, and writes
+        /// them through this method too (UnSupportedDataTypes.xlsx). Returns false when the files
+        /// cannot be read or written.
         /// </summary>
         public bool CreateOOXml(string tagFile, string xlsxFile, ConnectionTypes connectionType, OutputFormats outputFormat, OutputTypes outputType, bool append, IProject.ABControllerType controllerType)
         {

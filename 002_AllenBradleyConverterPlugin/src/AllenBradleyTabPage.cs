@@ -206,11 +206,15 @@ namespace AllenBradleyConverterPlugin
 
         /// <summary>
         /// Level 0 is information, 1 and 2 are warnings (unsupported tags, name collisions), 3 an error.
+        /// The main window's status text shows the message too.
         /// </summary>
         public void Log(string Message, int Level)
         {
             MessageStateEnum state = Level <= 0 ? MessageStateEnum.Information : (Level >= 3 ? MessageStateEnum.Error : MessageStateEnum.Warning);
             TagConverterDll.Application.Instance.MessageLog.Log(state, Message);
+            IMainFormComm mainForm = this.FindForm() as IMainFormComm;
+            if (mainForm != null)
+                mainForm.StatusText = Message;
         }
 
         public void Log(string MessageIdentifier, string Params, int Level)

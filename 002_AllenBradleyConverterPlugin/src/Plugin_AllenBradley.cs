@@ -64,7 +64,7 @@ namespace AllenBradleyConverterPlugin
             /// <summary>
             /// Open-file dialog filter in the usual "caption|pattern" form.
             /// </summary>
-            public override string Filter      { get { return "RSLogix 5000 XML export|*.L5X;*.l5x"; } }
+            public override string Filter      { get { return "Allen-Bradley L5X export|*.L5X;*.l5x"; } }
             public override string FileCaption { get { return "TagConverterABFileCaption"; } }
         }
     }

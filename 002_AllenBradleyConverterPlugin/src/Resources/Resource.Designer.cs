@@ -51,7 +51,7 @@ namespace AllenBradleyConverterPlugin.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Converts the tags of an RSLogix 5000 / Studio 5000 L5X export.
+        ///   Looks up a localized string similar to Converts the tags of an Allen-Bradley L5X export (version 20 or later) to TIA Portal HMI tags.
         /// </summary>
         internal static string AB_DESCRIPTION {
             get {
