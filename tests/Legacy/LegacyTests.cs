@@ -84,10 +84,27 @@ namespace TagConverter.Tests.Legacy
             Assert.Equal(3, Lines(dir, "Unsupported.csv").Length);
         }
 
-        [Fact]
-        public void L5XExportToTIAPortalWorkbook()
+        /// <summary>
+        /// The plug-in's tab page for source, with the conversion file PLC_1.cov in dir.
+        /// </summary>
+        private static ITCPlugin OpenPage(string source, string dir)
         {
-            string dir = Convert(new ABL5x(), "Sample.L5X", OutputFormats.TIAPortalV11);
+            IPluginInfo plugin = TagConverterDll.Application.Instance.Plugins.PluginInfos
+                .Single(p => p.ConverterInfos.Any(c => c.Id == new Guid("3C1E6A52-7B0D-4F4B-9E2A-5A0C1D7E9B42")));
+            Configuration configuration = new Configuration();
+            Assert.True(configuration.New(new ConfigurationInfo { Name = "PLC_1", FileName = "PLC_1.cov", FilePath = dir, SourcePath = source, PluginInfo = plugin, ConverterInfo = plugin.ConverterInfos[0] }));
+            TagConverterDll.Application.Instance.Configuration = configuration;
+            return configuration.Converter.TabPage;
+        }
+
+        [Fact]
+        public void L5XExportToTIAPortalWorkbookThroughTheTabPage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            using (ITCPlugin page = OpenPage(Path.Combine(Data, "Sample.L5X"), dir))
+                Assert.True(page.Convert());
+            TagConverterDll.Application.Instance.Configuration = null;
             Assert.False(File.Exists(Path.Combine(dir, "PLC_1_Tags.csv")));
             using (SpreadsheetDocument book = SpreadsheetDocument.Open(Path.Combine(dir, "PLC_1_Tags.xlsx"), false))
             {
@@ -97,6 +114,7 @@ namespace TagConverter.Tests.Legacy
                 Assert.Equal(1 + 7, rows.Elements<Row>().Count());
                 Assert.Equal(new[] { "CONTROLLERTAGS\\Level", "PLC_1", "Real", "Level" },
                     rows.Elements<Row>().ElementAt(1).Elements<Cell>().Select(c => c.InnerText));
+                Assert.Equal("Array [0..9] of DInt", rows.Elements<Row>().ElementAt(5).Elements<Cell>().ElementAt(2).InnerText);
             }
             Assert.True(File.Exists(Path.Combine(dir, "PLC_1_Unsupported.xlsx")));
         }
@@ -111,7 +129,7 @@ namespace TagConverter.Tests.Legacy
             string[] unsupported = Lines(dir, "Unsupported.csv");
             Assert.Equal(3, unsupported.Length);
             Assert.StartsWith("Bad_File,PLC_1,Q9:0,", unsupported[0]);
-            Assert.EndsWith("Invalid address type <Q9:0>", unsupported[0]);
+            Assert.EndsWith("Invalid address type: <Q9:0>", unsupported[0]);
             Assert.EndsWith("Incorrect number of address elements. <N7>", unsupported[1]);
             Assert.EndsWith("Could not determine data type for address <T4:0.XYZ>", unsupported[2]);
         }
@@ -132,8 +150,6 @@ namespace TagConverter.Tests.Legacy
         [Fact]
         public void TabPageHostsTheFrontEndOfTheSourceFile()
         {
-            IPluginInfo plugin = TagConverterDll.Application.Instance.Plugins.PluginInfos
-                .Single(p => p.ConverterInfos.Any(c => c.Id == new Guid("3C1E6A52-7B0D-4F4B-9E2A-5A0C1D7E9B42")));
             List<string> log = new List<string>();
             MessageLogged logged = (l, e) => log.Add(e.Message.Text);
             TagConverterDll.Application.Instance.MessageLog.OnMessageLogged += logged;
@@ -143,10 +159,7 @@ namespace TagConverter.Tests.Legacy
             foreach (string pair in expected)
             {
                 string source = pair.Substring(0, pair.LastIndexOf(':'));
-                Configuration configuration = new Configuration();
-                Assert.True(configuration.New(new ConfigurationInfo { Name = "PLC_1", FileName = "a.cov", FilePath = Data, SourcePath = Path.Combine(Data, source), PluginInfo = plugin, ConverterInfo = plugin.ConverterInfos[0] }));
-                TagConverterDll.Application.Instance.Configuration = configuration;
-                ITCPlugin page = configuration.Converter.TabPage;
+                ITCPlugin page = OpenPage(Path.Combine(Data, source), Data);
                 Assert.Equal(pair, source + ":" + string.Join("", page.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.GetType().Name)));
                 page.Dispose();
             }

@@ -45,11 +45,16 @@ namespace TagConverterLegacy
                     if (line.Trim().Length == 0)
                         continue;
                     string[] fields = line.Split(new string[] { Utils.ListSeparator }, StringSplitOptions.None);
-                    // Name, Connection, DataType, Address (and Comment), the header order of the book
+                    // Name, Connection, DataType, Address (and Comment), the header order of the book;
+                    // an array count above 1 (column 6) makes the type "Array [0..n-1] of type"
+                    int arrayCount;
+                    string dataType = fields.Length > 3 ? fields[3] : "";
+                    if (fields.Length > 5 && int.TryParse(fields[5], out arrayCount) && arrayCount > 1)
+                        dataType = String.Format("Array [0..{0}] of {1}", arrayCount - 1, dataType);
                     List<string> row = new List<string>();
                     row.Add(fields[0]);
                     row.Add(fields.Length > 1 ? fields[1] : "");
-                    row.Add(fields.Length > 3 ? fields[3] : "");
+                    row.Add(dataType);
                     row.Add(fields.Length > 2 ? fields[2] : "");
                     if (keepComments)
                     {

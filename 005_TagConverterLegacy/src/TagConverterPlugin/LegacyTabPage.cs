@@ -76,10 +76,6 @@ namespace TagConverterPlugin
                 Log(GlobalResources.BadSourceFile + " " + m_SourceFile, (int)MessageStateEnum.Error);
                 return false;
             }
-            string destination = m_FrontEnd.textDestination.Text;
-            string connection = m_FrontEnd.textConnection.Text.Replace("\\", "");
-            m_FrontEnd.xlsxTagFileName = Path.Combine(destination, connection + "_Tags.xlsx");
-            m_FrontEnd.xlsxErrTagFileName = Path.Combine(destination, connection + "_Unsupported.xlsx");
             m_FrontEnd.Do_btStart_Click(this, EventArgs.Empty);
             return true;
         }
@@ -151,6 +147,15 @@ namespace TagConverterPlugin
         /// </summary>
         public void Log(string MessageIdentifier, string Params, int Level)
         {
+            // Every run, by the front end's Start button or by Convert, logs this first: the
+            // workbook names are set then, from the connection name and folder the run uses (a
+            // WinCC flexible run clears them).
+            if (MessageIdentifier == "S7Log_ConversionStarted")
+            {
+                string connection = m_FrontEnd.textConnection.Text.Replace("\\", "");
+                m_FrontEnd.xlsxTagFileName = Path.Combine(m_FrontEnd.textDestination.Text, connection + "_Tags.xlsx");
+                m_FrontEnd.xlsxErrTagFileName = Path.Combine(m_FrontEnd.textDestination.Text, connection + "_Unsupported.xlsx");
+            }
             string text = ModbusPlugin.Resources.Resource.ResourceManager.GetString(MessageIdentifier) ?? MessageIdentifier;
             Log(String.IsNullOrEmpty(Params) ? text : text + " " + Params, Level);
         }

@@ -3,8 +3,9 @@ namespace ModbusPlugin.Resources {
 
     /// <summary>
     ///   Strongly-typed access to the messages of the legacy converters (GlobalResources.resx).
-    ///   The texts follow AllenbradelyConverter.GlobalResources; where the legacy code replaces
-    ///   tokens (?TYP?, (?CON?), (?DTP?), &lt;???&gt;) the texts carry those tokens instead of {0}.
+    ///   The texts are those of AllenbradelyConverter.GlobalResources; where the legacy code replaces
+    ///   tokens (?TYP?, (?CON?), (?DTP?), &lt;???&gt;) the texts carry those tokens instead of {0}, and
+    ///   other placeholders are left out, as the legacy code appends its values to the text.
     /// </summary>
     internal class GlobalResources {
 
@@ -38,7 +39,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>Address type ?TYP? will not be converted, mismatch with data type (?DTP?).</summary>
         internal static string AddrTypeVsData { get { return ResourceManager.GetString("AddrTypeVsData", resourceCulture); } }
 
-        /// <summary>Address type ?TYP? is not supported in WinCC.</summary>
+        /// <summary>Tag external access for tag ?TYP? is mismatched with setting imbedded in connection name for tag in WinCC. Be sure to verify access settings.</summary>
         internal static string AddrTypeVsWinCC { get { return ResourceManager.GetString("AddrTypeVsWinCC", resourceCulture); } }
 
         /// <summary>Address type is not supported.</summary>
@@ -50,16 +51,16 @@ namespace ModbusPlugin.Resources {
         /// <summary>Arrayed DataType</summary>
         internal static string ArrayOfDataType { get { return ResourceManager.GetString("ArrayOfDataType", resourceCulture); } }
 
-        /// <summary>Arrays are not supported in WinCC Runtime Professional</summary>
+        /// <summary>Tag was arrayed - not supported in RSLogix Test</summary>
         internal static string ArrayUnsInRTProf { get { return ResourceManager.GetString("ArrayUnsInRTProf", resourceCulture); } }
 
         /// <summary>Filename provided does not match expected export file type.</summary>
         internal static string BadSourceFile { get { return ResourceManager.GetString("BadSourceFile", resourceCulture); } }
 
-        /// <summary>Connection created from</summary>
+        /// <summary>Connection will be created based on S7</summary>
         internal static string ConnCreatedFrom { get { return ResourceManager.GetString("ConnCreatedFrom", resourceCulture); } }
 
-        /// <summary>Constant Initial Values appear to be in use by this tag; they are being left out of the result.</summary>
+        /// <summary>Constant Initial Values appear to be in use by tag; they are being left out of the result. Constant handling is handled specially.</summary>
         internal static string ConstNotSupp { get { return ResourceManager.GetString("ConstNotSupp", resourceCulture); } }
 
         /// <summary>Could not determine data type for address</summary>
@@ -74,7 +75,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>Datatype</summary>
         internal static string Datatype { get { return ResourceManager.GetString("Datatype", resourceCulture); } }
 
-        /// <summary>Data Type is missing or blank.</summary>
+        /// <summary>Data Type is missing or blank.  Tag will not be converted.</summary>
         internal static string DataTypeMissing { get { return ResourceManager.GetString("DataTypeMissing", resourceCulture); } }
 
         /// <summary>Found Controller Tags block.</summary>
@@ -95,28 +96,28 @@ namespace ModbusPlugin.Resources {
         /// <summary>Empty tag address.</summary>
         internal static string EmptyTagAddr { get { return ResourceManager.GetString("EmptyTagAddr", resourceCulture); } }
 
-        /// <summary>Address format is invalid.</summary>
+        /// <summary>Unable to write address output.</summary>
         internal static string ErrAddrFmtInvalid { get { return ResourceManager.GetString("ErrAddrFmtInvalid", resourceCulture); } }
 
         /// <summary>Unable to write connection names.</summary>
         internal static string ErrConnOutputStream { get { return ResourceManager.GetString("ErrConnOutputStream", resourceCulture); } }
 
-        /// <summary>Connection type is not valid for this source.</summary>
+        /// <summary>Connection type must be 0 (None), 1 (Unsolicited) or 2 (Continuous).</summary>
         internal static string ErrConnTypeInvalid { get { return ResourceManager.GetString("ErrConnTypeInvalid", resourceCulture); } }
 
-        /// <summary>Output formatting moot.  Source format might not be supported.</summary>
+        /// <summary>Output formatting moot..  Source format might not be supported</summary>
         internal static string ErrConvFailed { get { return ResourceManager.GetString("ErrConvFailed", resourceCulture); } }
 
         /// <summary>Convert Tags of Selected Program failed</summary>
         internal static string ErrCvtTagsOfPgm { get { return ResourceManager.GetString("ErrCvtTagsOfPgm", resourceCulture); } }
 
-        /// <summary>Input format is not valid for this converter.</summary>
+        /// <summary>Unable to write input address source name.</summary>
         internal static string ErrInFmtInvalid { get { return ResourceManager.GetString("ErrInFmtInvalid", resourceCulture); } }
 
         /// <summary>Converter initialization error</summary>
         internal static string ErrInitInvalid { get { return ResourceManager.GetString("ErrInitInvalid", resourceCulture); } }
 
-        /// <summary>Unable to read input file stream.</summary>
+        /// <summary>Unable to read bufInput file stream.</summary>
         internal static string ErrInputStream { get { return ResourceManager.GetString("ErrInputStream", resourceCulture); } }
 
         /// <summary>Bad L5K blocks!</summary>
@@ -128,28 +129,28 @@ namespace ModbusPlugin.Resources {
         /// <summary>Multiple dimension arrays are not supported.</summary>
         internal static string ErrMultiDimArray { get { return ResourceManager.GetString("ErrMultiDimArray", resourceCulture); } }
 
-        /// <summary>Connection name is missing.</summary>
+        /// <summary>Unable to write Connection name fields.</summary>
         internal static string ErrNoConnName { get { return ResourceManager.GetString("ErrNoConnName", resourceCulture); } }
 
-        /// <summary>Cycle not specified.</summary>
+        /// <summary>Cycle not specified..  No connections will be output</summary>
         internal static string ErrNoCycle { get { return ResourceManager.GetString("ErrNoCycle", resourceCulture); } }
 
         /// <summary>Error</summary>
         internal static string Error { get { return ResourceManager.GetString("Error", resourceCulture); } }
 
-        /// <summary>Output format is not valid for this converter.</summary>
+        /// <summary>Unable to write output address format.</summary>
         internal static string ErrOutFmtInvalid { get { return ResourceManager.GetString("ErrOutFmtInvalid", resourceCulture); } }
 
-        /// <summary>Unable to write tag output stream.</summary>
+        /// <summary>Unable to write program-level tag output stream.</summary>
         internal static string ErrTagOutputStream { get { return ResourceManager.GetString("ErrTagOutputStream", resourceCulture); } }
 
-        /// <summary>Unable to write unsupported tag output stream.</summary>
+        /// <summary>Unable to write controller-level tag output stream.</summary>
         internal static string ErrUTagOutputStream { get { return ResourceManager.GetString("ErrUTagOutputStream", resourceCulture); } }
 
-        /// <summary>Failed to create Connections file</summary>
+        /// <summary>Failed to create buffer for Connections export.</summary>
         internal static string failCreateConnFile { get { return ResourceManager.GetString("failCreateConnFile", resourceCulture); } }
 
-        /// <summary>Failed to create Tag file.</summary>
+        /// <summary>Failed to create buffer for Tag Export.</summary>
         internal static string failCreateTagFile { get { return ResourceManager.GetString("failCreateTagFile", resourceCulture); } }
 
         /// <summary>Open input file for data input failed; invalid path</summary>
@@ -167,7 +168,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>Warning: Variable name had illegal characters removed.</summary>
         internal static string IllegalCharsRem { get { return ResourceManager.GetString("IllegalCharsRem", resourceCulture); } }
 
-        /// <summary>Illegal characters removed from the tag name.</summary>
+        /// <summary>Where the illegal characters needed to be replaced.</summary>
         internal static string IllegalCharsRem2 { get { return ResourceManager.GetString("IllegalCharsRem2", resourceCulture); } }
 
         /// <summary>Incorrect number of address elements.</summary>
@@ -179,7 +180,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>Converting all controller-level Tags.</summary>
         internal static string infoConvTags { get { return ResourceManager.GetString("infoConvTags", resourceCulture); } }
 
-        /// <summary>Creating Connections file</summary>
+        /// <summary>Creating Connections file.</summary>
         internal static string infoCreateConnFile { get { return ResourceManager.GetString("infoCreateConnFile", resourceCulture); } }
 
         /// <summary>Found Data Types section.</summary>
@@ -191,7 +192,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>No Data Types section in this file.</summary>
         internal static string infoNoDTB { get { return ResourceManager.GetString("infoNoDTB", resourceCulture); } }
 
-        /// <summary>Total converted Values:</summary>
+        /// <summary>Total converted Values, out of total</summary>
         internal static string infoTotalConverted { get { return ResourceManager.GetString("infoTotalConverted", resourceCulture); } }
 
         /// <summary>Excluded alias tags.</summary>
@@ -212,10 +213,10 @@ namespace ModbusPlugin.Resources {
         /// <summary>Recursive structures are not supported.</summary>
         internal static string infoUnsRecurs { get { return ResourceManager.GetString("infoUnsRecurs", resourceCulture); } }
 
-        /// <summary>Recursive structures are not supported.</summary>
+        /// <summary>Recursive structures are not supported in RSLogix Developer.</summary>
         internal static string InfRecursionInDTS { get { return ResourceManager.GetString("InfRecursionInDTS", resourceCulture); } }
 
-        /// <summary>Invalid address type</summary>
+        /// <summary>Invalid address type:</summary>
         internal static string InvAddrType { get { return ResourceManager.GetString("InvAddrType", resourceCulture); } }
 
         /// <summary>The input/output tag configuration information is not supported, is skipped in the output.</summary>
@@ -230,7 +231,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>MultiDim array not supported in TIA Tag Table import.</summary>
         internal static string mdaNotSupported { get { return ResourceManager.GetString("mdaNotSupported", resourceCulture); } }
 
-        /// <summary>The data type is not defined in the file, or more than once.</summary>
+        /// <summary>More than one instance per PC is not supported. Only tagconvert window will be restored.</summary>
         internal static string MoreThan1Instance { get { return ResourceManager.GetString("MoreThan1Instance", resourceCulture); } }
 
         /// <summary>No help file installed.</summary>
@@ -239,25 +240,25 @@ namespace ModbusPlugin.Resources {
         /// <summary>not supported</summary>
         internal static string notSupported { get { return ResourceManager.GetString("notSupported", resourceCulture); } }
 
-        /// <summary>Tags converted.</summary>
+        /// <summary>Number of Tags converted:</summary>
         internal static string nTagsConverted { get { return ResourceManager.GetString("nTagsConverted", resourceCulture); } }
 
-        /// <summary>Tags unsupported,</summary>
+        /// <summary>Number of Tags unsupported:</summary>
         internal static string nTagsUnsupported { get { return ResourceManager.GetString("nTagsUnsupported", resourceCulture); } }
 
-        /// <summary>Output directory is not found.</summary>
+        /// <summary>Program is not supported in v15.</summary>
         internal static string OutDirNotFound { get { return ResourceManager.GetString("OutDirNotFound", resourceCulture); } }
 
-        /// <summary>Output directory</summary>
+        /// <summary>Output directory is not found, dir will be created, if allowed</summary>
         internal static string OutPath { get { return ResourceManager.GetString("OutPath", resourceCulture); } }
 
-        /// <summary>Output directory is missing.</summary>
+        /// <summary>Not able to access storage from SetOutputPath function.</summary>
         internal static string OutPathMissing { get { return ResourceManager.GetString("OutPathMissing", resourceCulture); } }
 
-        /// <summary>Panel output only is available for this connection type.</summary>
+        /// <summary>PanelOutput only available when Excel is selected output type.</summary>
         internal static string PanelOutputOnly { get { return ResourceManager.GetString("PanelOutputOnly", resourceCulture); } }
 
-        /// <summary>PL7 tags are not supported on connection &lt;???&gt;.</summary>
+        /// <summary>PL7/ProWorX tags must be Read/Write or Read-only - Constant will not work. Windows NT users cannot access data for this type of tag with Initial Values. &lt;???&gt;</summary>
         internal static string PL7ProIncompat { get { return ResourceManager.GetString("PL7ProIncompat", resourceCulture); } }
 
         /// <summary>Predefined type</summary>
@@ -269,16 +270,16 @@ namespace ModbusPlugin.Resources {
         /// <summary>Resolving DataType string</summary>
         internal static string ResolvingDatatypeStr { get { return ResourceManager.GetString("ResolvingDatatypeStr", resourceCulture); } }
 
-        /// <summary>Access to the file was denied for security reasons.</summary>
+        /// <summary>DataType is not accessible, CSD warns..  Logix data types using this type are not converted.</summary>
         internal static string SecurityFail { get { return ResourceManager.GetString("SecurityFail", resourceCulture); } }
 
         /// <summary>see</summary>
         internal static string See { get { return ResourceManager.GetString("See", resourceCulture); } }
 
-        /// <summary>Can't find the source file.</summary>
+        /// <summary>Can't find the referenced project - exiting.</summary>
         internal static string SrcFileNotFound { get { return ResourceManager.GetString("SrcFileNotFound", resourceCulture); } }
 
-        /// <summary>Name of the source file is missing.</summary>
+        /// <summary>Name of Source DB Export File to Convert</summary>
         internal static string SrcFnameMissing { get { return ResourceManager.GetString("SrcFnameMissing", resourceCulture); } }
 
         /// <summary>Converting Tags from ASCII Source</summary>
@@ -305,10 +306,10 @@ namespace ModbusPlugin.Resources {
         /// <summary>Success</summary>
         internal static string Success { get { return ResourceManager.GetString("Success", resourceCulture); } }
 
-        /// <summary>Tag name created from connection and address.</summary>
+        /// <summary>Tag Export CSV Name Example created for variable</summary>
         internal static string TagNameCreated { get { return ResourceManager.GetString("TagNameCreated", resourceCulture); } }
 
-        /// <summary>Warning: Variable name had digits added to the end of the name.</summary>
+        /// <summary>Warning: Variable name had digits added to start of name.</summary>
         internal static string TagNameModified { get { return ResourceManager.GetString("TagNameModified", resourceCulture); } }
 
         /// <summary>automatic</summary>
@@ -323,7 +324,7 @@ namespace ModbusPlugin.Resources {
         /// <summary>Warning</summary>
         internal static string Warning { get { return ResourceManager.GetString("Warning", resourceCulture); } }
 
-        /// <summary>Data type is unknown or unsupported.</summary>
+        /// <summary>Data type is unknown, other data type codes found in tag..  Line may have been parsed incorrectly.</summary>
         internal static string warnTypUnkUns { get { return ResourceManager.GetString("warnTypUnkUns", resourceCulture); } }
 
         /// <summary>with hidden attribute is unsupported in TIA Portal</summary>
