@@ -190,7 +190,7 @@ namespace TagConverterPlugin
             // Open project
             ProjectFile = TcDll.Application.Instance.Configuration.SourcePath;
             Project = S7Classic.Project.OpenProject(ProjectFile);
-            if (this.Project == null) { ParentTab.Log("Unable to open the STEP 7 project " + ProjectFile, (int)TcDll.Interfaces.MessageStateEnum.Error); return; }
+            if (this.Project == null) { ParentTab.Log("S7Log_ProjectNotOpened", ": " + ProjectFile, (int)TcDll.Interfaces.MessageStateEnum.Error); return; }
 
             // Saved states belong to one project. If the stored tree has no node for this
             // project's id, it is cleared so that states from another project are not applied.
