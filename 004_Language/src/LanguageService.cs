@@ -14,21 +14,14 @@ namespace Language {
         private static readonly List<WeakReference> s_Instances = new List<WeakReference>();
 
         private Dictionary<string, Dictionary<string, string>> m_Texts = new Dictionary<string, Dictionary<string, string>>();
-        private string[] m_Languages = new string[] { };
         private string m_Language = s_ActualLanguageString;
 
         public LanguageService(string name) {
-            Name = name;
             lock (s_Instances) {
                 s_Instances.RemoveAll(r => !r.IsAlive);
                 s_Instances.Add(new WeakReference(this));
             }
         }
-
-        /// <summary>
-        /// Names the user of this instance, e.g. "SimaticProgressDialog".
-        /// </summary>
-        public string Name { get; private set; }
 
         /// <summary>
         /// The current language, e.g. "English (United States)", the same for every instance.
@@ -56,12 +49,11 @@ namespace Language {
 
         /// <summary>
         /// Reads the table at the application's base directory + relPath (e.g.
-        /// "\\Plugins\\SimaticS7.lang"). languages lists the offered languages separated by ';';
-        /// a missing file leaves the table empty, so the identifiers are shown.
+        /// "\\Plugins\\SimaticS7.lang"); the table's header line names its languages, the callers
+        /// also pass them in languages. A missing file leaves the table empty, so the identifiers are shown.
         /// </summary>
         public void ReadInLanguages(string relPath, char separator, string actualLanguage, string languages) {
             m_Language = actualLanguage;
-            m_Languages = languages.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             string path = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + relPath;
             try {
                 m_Texts = LanguageDataBaseConnection.ReadLanguageCSV(path, separator);
@@ -73,15 +65,14 @@ namespace Language {
 
         /// <summary>
         /// The text of id in the current language (the one passed to ReadInLanguages, then each
-        /// shared change), or in the first offered language when the
-        /// table lacks the current one; the id itself when there is no text.
+        /// shared change), or in the table's first language (English) when the current one lacks
+        /// it; the id itself when there is no text.
         /// </summary>
         public string GetLanguageStringByIdentifier(string id) {
             Dictionary<string, string> texts;
-            if (!m_Texts.TryGetValue(m_Language ?? "", out texts) && m_Languages.Length > 0)
-                m_Texts.TryGetValue(m_Languages[0], out texts);
             string text;
-            if (texts != null && id != null && texts.TryGetValue(id, out text))
+            if (id != null && ((m_Texts.TryGetValue(m_Language ?? "", out texts) && texts.TryGetValue(id, out text))
+                || (m_Texts.Count > 0 && m_Texts.Values.First().TryGetValue(id, out text))))
                 return text;
             return id;
         }

@@ -22,8 +22,8 @@ namespace TagConverter.Tests.Core
                 window.ActualLanguageString = "Deutsch (Deutschland)";
                 Assert.Equal(new[] { "Hallo" }, raised);
                 Assert.Equal("Deutsch (Deutschland)", dialog.ActualLanguageString);
-                Assert.Equal("T_ONLYEN", dialog.GetLanguageStringByIdentifier("T_ONLYEN"));
-                // A language the table lacks falls back to the first offered one.
+                // A text or a language the table lacks comes from its first language.
+                Assert.Equal("Only English", dialog.GetLanguageStringByIdentifier("T_ONLYEN"));
                 window.ActualLanguageString = "Italiano (Italia)";
                 Assert.Equal("Hello", dialog.GetLanguageStringByIdentifier("T_HELLO"));
             }
