@@ -18,13 +18,6 @@ namespace AllenBradleyConverterPlugin
         [PluginInfo("5AB1568A-E43D-4848-B112-E0306EB5A1D0")]
         internal sealed class AllenBradleyPluginInfo : PluginInfoBase
         {
-            /// <summary>
-            /// An L5X export is read as a plain file, so no host software is needed.
-            /// </summary>
-            public override bool IsSupported
-            {
-                get { return true; }
-            }
         }
         #endregion
     }

@@ -92,7 +92,6 @@ namespace TagConverter
                     lvConverters.Items.Add(item);
                 }
             }
-            lvConverters.ItemActivate += (s, e) => NewClicked();
 
             // Message log: severity icon, message, date, time.
             lvLog.SmallImageList = new ImageList();

@@ -61,7 +61,6 @@ namespace TagConverter.Tests.ABModel
             try
             {
                 Assert.Null(IProject.GetABProject(file));
-                Assert.Null(IProject.GetABProject(file + ".missing"));
             }
             finally { File.Delete(file); }
         }

@@ -25,14 +25,10 @@ namespace TagConverterLegacy
 
         /// <summary>
         /// Writes xlsxFile from csvFile. Returns false when the list cannot be read or the workbook
-        /// cannot be written, or when append is asked for (an existing workbook is never extended).
+        /// cannot be written.
         /// </summary>
         public bool CreateOOXml(string csvFile, string xlsxFile, ConnectionTypes connectionType, OutputFormats outputFormat, OutputTypes outputType, bool append)
         {
-            if (append || String.IsNullOrEmpty(xlsxFile))
-            {
-                return false;
-            }
             XlsxOutput output = new XlsxOutput();
             try
             {
@@ -68,7 +64,7 @@ namespace TagConverterLegacy
             }
             catch (Exception)
             {
-                try { output.CleanNSAndClose(); } catch (Exception) { }
+                output.CleanNSAndClose();
                 return false;
             }
         }

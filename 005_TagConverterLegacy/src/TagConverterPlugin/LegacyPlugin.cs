@@ -41,8 +41,10 @@ namespace TagConverterPlugin
             }
         }
 
-        // The command line converts STEP 7 projects only; the window page serves both.
-        public override ITCPlugin TabPageCore { get { return TabPage; } }
+        /// <summary>
+        /// The command line converts only STEP 7 projects, so there is no core page.
+        /// </summary>
+        public override ITCPlugin TabPageCore { get { return null; } }
 
         public override bool Convert()
         {
@@ -51,17 +53,15 @@ namespace TagConverterPlugin
 
         public override void ConvertCore(string srcfile, string outfile)
         {
-            TabPage.ConvertCore(srcfile, outfile);
         }
 
         public override ERROR_CODE LoadData()
         {
-            return TabPage.LoadData();
+            return ERROR_CODE.SUCCESS;
         }
 
         public override void ThreadStart()
         {
-            TabPage.ThreadStart();
         }
 
         [ConverterInfo("3C1E6A52-7B0D-4F4B-9E2A-5A0C1D7E9B42")]

@@ -42,11 +42,6 @@ namespace TagConverterPlugin
         }
 
         /// <summary>
-        /// The front end hosted for the source file, or null when none takes it.
-        /// </summary>
-        internal AbstractConverter FrontEnd { get { return m_FrontEnd; } }
-
-        /// <summary>
         /// Asks each front end in turn whether it takes the file, as the old main window did; the
         /// ASCII front end comes last, because it takes every .TXT the two others refuse.
         /// </summary>

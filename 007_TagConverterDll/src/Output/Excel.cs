@@ -49,8 +49,10 @@ namespace TagConverterDll
         }
 
         /// <summary>
-        /// Writes value into the cell at columnIndex (1 is column A) and rowIndex (1-based),
-        /// creating the row and cell in ascending order. A null sheetData is taken from worksheet.
+        /// Writes value as a string into the cell at columnIndex (1 is column A) and rowIndex
+        /// (1-based); a new row or cell is appended, as the callers write rows and cells in
+        /// ascending order. A null sheetData is taken from worksheet. The callers pass false for
+        /// useSharedString and save: XlsxOutput saves the sheet itself.
         /// </summary>
         public static void SetCellValue(SpreadsheetDocument document, Worksheet worksheet, SheetData sheetData, uint columnIndex, uint rowIndex, string value, bool useSharedString, bool save)
         {
@@ -66,11 +68,7 @@ namespace TagConverterDll
             if (!s_Rows.TryGetValue(rowIndex, out row))
             {
                 row = new Row() { RowIndex = rowIndex };
-                Row last = sheetData.LastChild as Row;
-                if (last == null || last.RowIndex.Value < rowIndex)
-                    sheetData.Append(row);
-                else
-                    sheetData.InsertBefore(row, sheetData.Elements<Row>().First(r => r.RowIndex.Value > rowIndex));
+                sheetData.Append(row);
                 s_Rows[rowIndex] = row;
             }
 
@@ -79,30 +77,10 @@ namespace TagConverterDll
             if (cell == null)
             {
                 cell = new Cell() { CellReference = reference };
-                Cell after = row.Elements<Cell>().FirstOrDefault(c => ColumnIndex(c.CellReference.Value) > columnIndex);
-                if (after == null)
-                    row.Append(cell);
-                else
-                    row.InsertBefore(cell, after);
+                row.Append(cell);
             }
-
-            if (useSharedString)
-            {
-                cell.CellValue = new CellValue(SharedStringIndex(document, value).ToString());
-                cell.DataType = CellValues.SharedString;
-            }
-            else
-            {
-                cell.CellValue = new CellValue(value);
-                cell.DataType = CellValues.String;
-            }
-
-            if (save)
-            {
-                worksheet.Save();
-                if (useSharedString)
-                    document.WorkbookPart.SharedStringTablePart.SharedStringTable.Save();
-            }
+            cell.CellValue = new CellValue(value);
+            cell.DataType = CellValues.String;
         }
 
         /// <summary>
@@ -112,25 +90,6 @@ namespace TagConverterDll
         {
             s_CachedSheetData = null;
             s_Rows = new Dictionary<uint, Row>();
-        }
-
-        private static int SharedStringIndex(SpreadsheetDocument document, string value)
-        {
-            SharedStringTablePart part = document.WorkbookPart.SharedStringTablePart;
-            if (part == null)
-            {
-                part = document.WorkbookPart.AddNewPart<SharedStringTablePart>();
-                part.SharedStringTable = new SharedStringTable();
-            }
-            int index = 0;
-            foreach (SharedStringItem item in part.SharedStringTable.Elements<SharedStringItem>())
-            {
-                if (item.InnerText == value)
-                    return index;
-                index++;
-            }
-            part.SharedStringTable.AppendChild(new SharedStringItem(new Text(value)));
-            return index;
         }
 
         /// <summary>
@@ -146,14 +105,6 @@ namespace TagConverterDll
                 columnIndex /= 26;
             }
             return name;
-        }
-
-        private static uint ColumnIndex(string reference)
-        {
-            uint index = 0;
-            foreach (char c in reference.TakeWhile(char.IsLetter))
-                index = index * 26 + (uint)(c - 'A' + 1);
-            return index;
         }
     }
 

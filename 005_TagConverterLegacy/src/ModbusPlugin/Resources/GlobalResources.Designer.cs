@@ -234,9 +234,6 @@ namespace ModbusPlugin.Resources {
         /// <summary>More than one instance per PC is not supported. Only tagconvert window will be restored.</summary>
         internal static string MoreThan1Instance { get { return ResourceManager.GetString("MoreThan1Instance", resourceCulture); } }
 
-        /// <summary>No help file installed.</summary>
-        internal static string NoHelpFile { get { return ResourceManager.GetString("NoHelpFile", resourceCulture); } }
-
         /// <summary>not supported</summary>
         internal static string notSupported { get { return ResourceManager.GetString("notSupported", resourceCulture); } }
 
@@ -269,9 +266,6 @@ namespace ModbusPlugin.Resources {
 
         /// <summary>Resolving DataType string</summary>
         internal static string ResolvingDatatypeStr { get { return ResourceManager.GetString("ResolvingDatatypeStr", resourceCulture); } }
-
-        /// <summary>DataType is not accessible, CSD warns..  Logix data types using this type are not converted.</summary>
-        internal static string SecurityFail { get { return ResourceManager.GetString("SecurityFail", resourceCulture); } }
 
         /// <summary>see</summary>
         internal static string See { get { return ResourceManager.GetString("See", resourceCulture); } }
