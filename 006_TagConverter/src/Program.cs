@@ -83,9 +83,9 @@ namespace TagConverter
                     converter.OpenPrjFile();
                 }
                 converter.Convert();
-                // The conversion file is deleted after converting, including one passed in by the
-                // user.
-                if (File.Exists(commandParser.ConvFile))
+                // The temporary conversion file is deleted after converting; one the user named
+                // with -c or -n stays.
+                if (!commandParser.IsOpenCovFile && !commandParser.IsCreateCovFile && File.Exists(commandParser.ConvFile))
                 {
                     File.Delete(commandParser.ConvFile);
                 }

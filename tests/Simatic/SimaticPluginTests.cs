@@ -90,7 +90,7 @@ namespace TagConverter.Tests.Simatic
 
         /// <summary>
         /// A .cov holding a checked variable, a checked member of a mixed struct and a checked symbol,
-        /// opened on the command line, converts just those.
+        /// opened on the command line, converts just those, and the .cov stays.
         /// </summary>
         [Fact]
         public void SavedSelectionConvertsOnlyItsTags()
@@ -121,6 +121,7 @@ namespace TagConverter.Tests.Simatic
             string file = Path.Combine(dir, "sel.xml");
             Run("-c \"" + cov + "\" -p \"" + project + "\" -o \"" + file + "\"");
             Assert.Equal(new[] { "Tank.Level", "Tank.Pump.On", "Counter" }, Names(file));
+            Assert.True(File.Exists(cov));
         }
 
         private static XElement Node(string name, string id, int state, params XElement[] children)
