@@ -33,42 +33,46 @@ namespace Language {
             StreamReader sr = new StreamReader(fs, Encoding.Unicode);
 
 
-            string readLine = "";
-            while (!sr.EndOfStream) {
-                readLine = EliminateCommentsFromString(sr.ReadLine(), '#');
-                if(readLine!="")
-                    break;
-            }
-            string[] readArray = readLine.Split(new char[] { seperator });
-            foreach (string s in readArray) {
-                if (s != "")
-                    langDic.Add(s, new Dictionary<string, string>());
-            }
-            int numOfLangs = langDic.Count;
+            try {
+                string readLine = "";
+                while (!sr.EndOfStream) {
+                    readLine = EliminateCommentsFromString(sr.ReadLine(), '#');
+                    if(readLine!="")
+                        break;
+                }
+                string[] readArray = readLine.Split(new char[] { seperator });
+                foreach (string s in readArray) {
+                    if (s != "")
+                        langDic.Add(s, new Dictionary<string, string>());
+                }
+                int numOfLangs = langDic.Count;
 
 
-            while (sr.Peek() != -1) {
-                readLine = EliminateCommentsFromString(sr.ReadLine(), '#');
-                if (readLine != "") {
-                    readArray = readLine.Split(new char[] { seperator });
-                    bool key = true;
-                    string keyString = "";
-                    int numTrans = 0;
-                    foreach (string s in readArray) {
-                        if (key) {
-                            keyString = s;
-                            key = false;
-                        }
-                        else {
-                            if (numTrans == numOfLangs)
-                                break;
-                            langDic.ElementAt(numTrans).Value.Add(keyString, s);
-                            numTrans++;
+                while (sr.Peek() != -1) {
+                    readLine = EliminateCommentsFromString(sr.ReadLine(), '#');
+                    if (readLine != "") {
+                        readArray = readLine.Split(new char[] { seperator });
+                        bool key = true;
+                        string keyString = "";
+                        int numTrans = 0;
+                        foreach (string s in readArray) {
+                            if (key) {
+                                keyString = s;
+                                key = false;
+                            }
+                            else {
+                                if (numTrans == numOfLangs)
+                                    break;
+                                langDic.ElementAt(numTrans).Value.Add(keyString, s);
+                                numTrans++;
+                            }
                         }
                     }
                 }
             }
-            fs.Close();
+            finally {
+                fs.Close();
+            }
             return langDic;
         }
     }
