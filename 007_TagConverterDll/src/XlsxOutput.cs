@@ -111,10 +111,12 @@ namespace TagConverterDll
         {
             // Save must run before CleanNSAndClose, because closing disposes the document and the
             // sheet can no longer be saved.
-            Save();
+            bool saved = Save();
             CleanNSAndClose();
 
-            // This value is always returned, even when Save returned false.
+            // A sheet that could not be saved fails the conversion, as a failed xml save does.
+            if (!saved)
+                throw new System.IO.IOException("Unable to save " + m_OutputfileName);
             return PROGRESS_TYPE.CAP_SAVE_XLSL;
         }
 
