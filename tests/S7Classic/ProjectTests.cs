@@ -67,6 +67,15 @@ namespace TagConverter.Tests.S7Classic
         }
 
         [Fact]
+        public void RelationArray_DisposeReleasesTheHandle()
+        {
+            S7RelationArray array = new S7RelationArray();
+            array.Dispose();
+            array.Dispose();
+            Assert.Equal(0, array.op_Implicit());
+        }
+
+        [Fact]
         public void OpenProject_MissingFile_GivesNull()
         {
             Assert.Null(global::S7Classic.Project.OpenProject(Path.Combine(Dir, "missing.s7p")));

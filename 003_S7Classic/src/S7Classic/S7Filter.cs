@@ -27,6 +27,7 @@ namespace S7Classic
             if (m_hFilter != 0)
             {
                 SWIG_C_API.AUTDestroyFilter(m_hFilter);
+                m_hFilter = 0;
             }
         }
 
@@ -71,6 +72,7 @@ namespace S7Classic
                 if (m_hFilter != 0)
                 {
                     SWIG_C_API.AUTDestroyFilter(m_hFilter);
+                    m_hFilter = 0;
                 }
             }
         }

@@ -119,7 +119,11 @@ namespace S7Classic
 
         private void DeleteArray()
         {
-            Module1.AUTObjectArrayDelete(m_hOArray);
+            if (m_hOArray != 0)
+            {
+                Module1.AUTObjectArrayDelete(m_hOArray);
+                m_hOArray = 0;
+            }
         }
 
         #region IDisposable Members

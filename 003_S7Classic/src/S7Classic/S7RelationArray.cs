@@ -19,7 +19,11 @@ namespace S7Classic
         }
         private void ReleaseArray()
         {
-            Module1.AUTRelIDArrayDelete(m_hRArray);
+            if (m_hRArray != 0)
+            {
+                Module1.AUTRelIDArrayDelete(m_hRArray);
+                m_hRArray = 0;
+            }
         }
         public S7RelationArray op_Assign(int source)
         {
