@@ -328,6 +328,14 @@ namespace S7Classic
                         if (DateTime.TryParseExact(t, "yyyy-M-d", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                             *(ushort*)p = (ushort)(date - new DateTime(1990, 1, 1)).Days;
                         break;
+                    case DATATYPE_CODE.DT_S5Time:
+                        // As STEP 7 stores it: three BCD digits (bits 0-11) and the finest time base
+                        // that holds them (bits 12-13: 10 ms, 100 ms, 1 s, 10 s).
+                        int tb = 0, unit = 10;
+                        while (tb < 3 && n / unit > 999) { tb++; unit *= 10; }
+                        long d = n / unit;
+                        *(ushort*)p = (ushort)(tb << 12 | (int)(d / 100 % 10) << 8 | (int)(d / 10 % 10) << 4 | (int)(d % 10));
+                        break;
                     case DATATYPE_CODE.DT_STRING:
                         int max = NativeApi.GetDimension(item->Dims, 0)->End;
                         byte[] chars = System.Text.Encoding.Default.GetBytes(text.Trim('\''));

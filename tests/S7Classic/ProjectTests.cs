@@ -67,6 +67,26 @@ namespace TagConverter.Tests.S7Classic
         }
 
         [Fact]
+        public void InitialValue_ShowsHexDigitsLargeRealsAndS5TimeDurations()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "S7ClassicInitialValues.s7p");
+            File.WriteAllText(path, "<Project Name=\"P\"><Station Name=\"S\"><Module Name=\"CPU\" Cpu=\"true\"><Program Name=\"P\"><Blocks><DB Number=\"1\">"
+                + "<Var Name=\"B\" Type=\"BYTE\" Initial=\"B#16#FF\"/><Var Name=\"D\" Type=\"DWORD\" Initial=\"DW#16#DEADBEEF\"/>"
+                + "<Var Name=\"R\" Type=\"REAL\" Initial=\"1.0e30\"/><Var Name=\"T\" Type=\"S5TIME\" Initial=\"S5T#1500ms\"/>"
+                + "<Var Name=\"L\" Type=\"S5TIME\" Initial=\"S5T#20000ms\"/></DB></Blocks></Program></Module></Station></Project>");
+            try
+            {
+                using (IProject project = global::S7Classic.Project.OpenProject(path))
+                    Assert.Equal(new[] { "B#16#FF", "DW#16#DEADBEEF", 1e30f.ToString("e"), "S5T#1500ms", "S5T#20000ms" },
+                        project.Stations[0].Modules[0].OfflineProgram.ProgramFolder.DBs[0].Variables.Select(v => v.InitialValue));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void RelationArray_DisposeReleasesTheHandle()
         {
             S7RelationArray array = new S7RelationArray();

@@ -339,18 +339,19 @@ namespace S7Classic
                                              *(int*)McROperator.GetInitialValue(m_pTypeElement));
 
                     case (uint)DATATYPE_CODE.DT_REAL:
-                        // Casting to decimal throws OverflowException for NaN, infinity or values
-                        // beyond decimal range.
                         return string.Format("{0}",
-                                             ((decimal)*(float*)McROperator.GetInitialValue(m_pTypeElement)).ToString("e"));
+                                             (*(float*)McROperator.GetInitialValue(m_pTypeElement)).ToString("e"));
 
                     case (uint)DATATYPE_CODE.DT_DATE:
                         return string.Format("D#{0:yyyy-M-d}", new DateTime(1990, 1, 1).AddDays(
                                              *(ushort*)McROperator.GetInitialValue(m_pTypeElement)));
 
                     case (uint)DATATYPE_CODE.DT_S5Time:
+                        // Three BCD digits (bits 0-11) times the time base of bits 12-13: 10 ms,
+                        // 100 ms, 1 s or 10 s.
+                        ushort s5 = *(ushort*)McROperator.GetInitialValue(m_pTypeElement);
                         return string.Format("S5T#{0}ms",
-                                             *(ushort*)McROperator.GetInitialValue(m_pTypeElement));
+                                             ((s5 >> 8 & 0xF) * 100 + (s5 >> 4 & 0xF) * 10 + (s5 & 0xF)) * new int[] { 10, 100, 1000, 10000 }[s5 >> 12 & 3]);
                     case (uint)DATATYPE_CODE.DT_STRING:
                         // The stored value is read as an address. The characters start two bytes
                         // past it.
