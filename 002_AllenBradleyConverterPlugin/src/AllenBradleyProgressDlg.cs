@@ -237,7 +237,8 @@ namespace AllenBradleyConverterPlugin
             SetLanguageBindings();
 
             // GetTempFileName creates an empty file, and FileMode.Create opens it again truncated.
-            // Both writers stay open until ThreadProc closes them.
+            // Both writers stay open until ThreadProc closes them, or the FormClosed handler when
+            // Load closes early; that handler deletes both files.
             TagFileName = System.IO.Path.GetTempFileName();
             System.IO.FileStream FS = new FileStream(TagFileName, FileMode.Create, FileAccess.Write);
             TagWR = new StreamWriter(FS);
@@ -258,10 +259,10 @@ namespace AllenBradleyConverterPlugin
             int dlgWidth = dlg.Width;            //width of the dialog
             int dlgHeight = dlg.Height;         //height of the dialog
 
-            // Only the owner's width and height are used, not its position. Example: an owner of
-            // 1000 x 700 and a dialog of 600 x 180 give Location (200, 260).
-            center.X = parentWidth / 2 - dlgWidth / 2;
-            center.Y = parentHeight / 2 - dlgHeight / 2;
+            // Centred over the owner. Example: an owner of 1000 x 700 at (100, 50) and a dialog
+            // of 600 x 180 give Location (300, 310).
+            center.X = parent.Left + parentWidth / 2 - dlgWidth / 2;
+            center.Y = parent.Top + parentHeight / 2 - dlgHeight / 2;
 
             dlg.Location = center;
         }
@@ -564,7 +565,7 @@ namespace AllenBradleyConverterPlugin
                             try
                             {
 
-                                if (((IObjectId)Project.Tasks.MainTask).UniqueId != null)
+                                if (Project.Tasks.MainTask != null && ((IObjectId)Project.Tasks.MainTask).UniqueId != null)
                                 {
 
                                     SymbolTableNode symMainTasknode = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Tasks.MainTask).UniqueId, new SymbolTableNode());
@@ -606,8 +607,8 @@ namespace AllenBradleyConverterPlugin
                             }
                             catch (NullReferenceException E)
                             {
-                                // Any null reference inside this block, including a MainTask that
-                                // is null, is reported as having no tags to convert.
+                                // Any null reference inside this block is reported as having no
+                                // tags to convert. A missing MainTask is skipped above.
                                 MessageBox.Show("Error message: No HMI tags are available to convert");
                                 this.Close();
                                 Console.WriteLine("Exception: " + E.ToString());
@@ -1074,6 +1075,13 @@ namespace AllenBradleyConverterPlugin
                 this.Output.Save();
                 this.Output.CleanNSAndClose();
             }
+
+            // The worker has closed the writers and read the files by now; after an early close
+            // in Load they are still open.
+            TagWR.Close();
+            UnsupportedTagWR.Close();
+            File.Delete(TagFileName);
+            File.Delete(UnsupportedTagFileName);
         }
 
         #region MultiLanguage Area
