@@ -10,10 +10,11 @@ namespace TagConverterPlugin {
         public Node this[string name] {
             get {
                 // Missing elements are created on read, so looking up a path never returns null
-                // but can change the document.
-                var node = Document.SelectSingleNode(name);
+                // but can change the document. A document holds one root: a name that is not the
+                // root is looked up, and created, under it.
+                var node = Document.SelectSingleNode(name) ?? ( Document.DocumentElement == null ? null : Document.DocumentElement.SelectSingleNode(name) );
                 if ( node == null ) {
-                    node = Document.AppendChild(Document.CreateElement(name));
+                    node = ( Document.DocumentElement ?? (XmlNode)Document ).AppendChild(Document.CreateElement(name));
                 }
                 return new Node(node);
             }

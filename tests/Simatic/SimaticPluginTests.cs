@@ -123,6 +123,26 @@ namespace TagConverter.Tests.Simatic
             Assert.Equal(new[] { "Tank.Level", "Tank.Pump.On", "Counter" }, Names(file));
         }
 
+        /// <summary>
+        /// The settings' indexer creates a name it does not find; beside an existing root it goes under the root.
+        /// </summary>
+        [Fact]
+        public void SettingsCreateAMissingNodeUnderTheRoot()
+        {
+            // The Allen-Bradley plug-in links the same class, hence reflection on the SIMATIC assembly.
+            object settings = Activator.CreateInstance(typeof(global::TagConverterPlugin.SimaticTabPage).Assembly.GetType("TagConverterPlugin.SimaticSettings"));
+            Func<string, System.Xml.XmlNode> lookup = name =>
+            {
+                object node = settings.GetType().GetProperty("Item").GetValue(settings, new object[] { name });
+                return (System.Xml.XmlNode)node.GetType().GetProperty("XmlNode").GetValue(node);
+            };
+            System.Xml.XmlNode root = lookup("Settings");
+            System.Xml.XmlNode options = lookup("Options");
+            Assert.Same(root, options.ParentNode);
+            Assert.Same(options, lookup("Options"));
+            Assert.Same(root, lookup("Settings"));
+        }
+
         private static XElement Node(string name, string id, int state, params XElement[] children)
         {
             return new XElement(name, new XAttribute("Id", id), new XAttribute("State", state), children);
@@ -162,6 +182,34 @@ namespace TagConverter.Tests.Simatic
         private static ListView ListOf(Form form)
         {
             return (ListView)form.Controls.Find("listView", true).Single();
+        }
+
+        /// <summary>
+        /// A project the window cannot open (a missing file) logs why and leaves the page empty.
+        /// </summary>
+        [Fact]
+        public void WindowLogsAProjectItCannotOpen()
+        {
+            List<string> log = new List<string>();
+            MessageLogged logged = (l, e) => log.Add(e.Message.Text);
+            using (frmMainForm form = new frmMainForm())
+            {
+                form.Show();
+                ListView converters = (ListView)form.Controls.Find("lvConverters", true).Single();
+                KeyValuePair<IPluginInfo, IConverterInfo> selection = (KeyValuePair<IPluginInfo, IConverterInfo>)converters.Items.Cast<ListViewItem>().Single(i => i.Text == "SIMATIC STEP 7").Tag;
+                TagConverterDll.Application.Instance.MessageLog.OnMessageLogged += logged;
+                try
+                {
+                    Assert.True((bool)Call(form, "NewConfiguration", selection.Key, selection.Value, Path.Combine(dir, "missing.s7p"), Path.Combine(dir, "missing.cov")));
+                }
+                finally
+                {
+                    TagConverterDll.Application.Instance.MessageLog.OnMessageLogged -= logged;
+                }
+                Assert.Contains(log, m => m.StartsWith("Unable to open the STEP 7 project"));
+                Assert.Empty(((TreeView)form.Controls.Find("treeView", true).Single()).Nodes);
+                Call(form, "CloseConfiguration");
+            }
         }
 
         [Fact]
