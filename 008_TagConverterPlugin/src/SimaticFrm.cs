@@ -605,7 +605,10 @@ namespace TagConverterPlugin
             TraverseTreeNodes(topNode);
         }
 
-        private void TraverseTreeNodes(TreeNode treeNode)
+        /// <summary>
+        /// Returns true once a node is selected, so the search stops at the first match.
+        /// </summary>
+        private bool TraverseTreeNodes(TreeNode treeNode)
         {
             try
             {
@@ -615,16 +618,18 @@ namespace TagConverterPlugin
                 {
                     treeView.SelectedNode = treeNode;
                     treeView.Focus();
-                    return;
+                    return true;
                 }
 
                 foreach (TreeNode n in treeNode.Nodes)
                 {
-                    this.TraverseTreeNodes(n);
+                    if (this.TraverseTreeNodes(n))
+                        return true;
                 }
             }
             catch (Exception ex)
             { }
+            return false;
         }
 
         public void SetCurrentListViewNodes()

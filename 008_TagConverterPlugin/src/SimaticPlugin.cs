@@ -34,6 +34,7 @@ namespace TagConverterPlugin
                         if (importExportKey != null)
                         {
                             string installedVersion = importExportKey.GetValue("Version") as string;
+                            importExportKey.Close();
                             Version version;
                             // A missing, empty or unparsable Version value counts as not
                             // installed; for example "5.3" fails and "5.4" or "5.5" passes.

@@ -72,8 +72,8 @@ namespace TagConverterPlugin
         }
 
         /// <summary>
-        /// This centers the dialog within the parent's size using integer halves. For example, a
-        /// 800x600 parent and a 500x180 dialog give (150, 210).
+        /// This centers the dialog over the parent using integer halves. For example, a 800x600
+        /// parent at (100, 50) and a 500x180 dialog give (250, 260).
         /// </summary>
         private static void centerDialog(Control parent, Form dlg)
         {
@@ -85,8 +85,8 @@ namespace TagConverterPlugin
             Int32 childWidth = dlg.Width;
             Int32 childHeight = dlg.Height;
 
-            location.X = parentWidth / 2 - childWidth / 2;
-            location.Y = parentHeight / 2 - childHeight / 2;
+            location.X = parent.Left + parentWidth / 2 - childWidth / 2;
+            location.Y = parent.Top + parentHeight / 2 - childHeight / 2;
 
             dlg.Location = location;
         }

@@ -100,8 +100,8 @@ namespace TagConverterPlugin {
         }
 
         /// <summary>
-        /// Returns 1 for a null argument; a failure while comparing (such as a null field) yields 0
-        /// rather than throwing.
+        /// Returns 1 for a null argument; a null text sorts first; a failure while comparing (such as
+        /// a null data type) yields 0 rather than throwing.
         /// </summary>
         public int CompareTo(SimaticSymbol comparePart) {
             int nCompareStatus = -1;
@@ -114,7 +114,7 @@ namespace TagConverterPlugin {
                     // ascending or 1 descending.
                     switch (SelectedColumn) {
                         case (int)InstructionColumn.SYMBOL:
-                            nCompareStatus = Name.CompareTo(comparePart.Name);
+                            nCompareStatus = string.Compare(Name, comparePart.Name);
                             break;
                         case (int)InstructionColumn.DATATYPE:
                             // Data types compare by the text of their Id, so the order is by
@@ -122,10 +122,10 @@ namespace TagConverterPlugin {
                             nCompareStatus = DataType.Id.ToString().CompareTo(comparePart.DataType.Id.ToString());
                             break;
                         case (int)InstructionColumn.ADDRESS:
-                            nCompareStatus = Address.CompareTo(comparePart.Address);
+                            nCompareStatus = string.Compare(Address, comparePart.Address);
                             break;
                         case (int)InstructionColumn.COMMENT:
-                            nCompareStatus = Comment.CompareTo(comparePart.Comment);
+                            nCompareStatus = string.Compare(Comment, comparePart.Comment);
                             break;
                     }
                     // Descending order negates the result: a status of 1 becomes -1.

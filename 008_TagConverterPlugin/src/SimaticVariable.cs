@@ -94,11 +94,11 @@ namespace TagConverterPlugin
                 if (comparePart == null)
                     return 1;
 
-                // Compares with string.CompareTo, which is culture-sensitive.
+                // Compares with string.Compare, which is culture-sensitive and sorts a null text first.
                 switch (SelectedColumn)
                 {
                     case 0:
-                        retVal = Name.CompareTo(comparePart.Name);
+                        retVal = string.Compare(Name, comparePart.Name);
                         break;
                     case 1:
                         retVal = Section.ToString().CompareTo(comparePart.Section.ToString());
@@ -107,13 +107,13 @@ namespace TagConverterPlugin
                         retVal = DataType.Id.ToString().CompareTo(comparePart.DataType.Id.ToString());
                         break;
                     case 3:
-                        retVal = Address.CompareTo(comparePart.Address);
+                        retVal = string.Compare(Address, comparePart.Address);
                         break;
                     case 4:
-                        retVal = InitialValue.CompareTo(comparePart.InitialValue);
+                        retVal = string.Compare(InitialValue, comparePart.InitialValue);
                         break;
                     case 5:
-                        retVal = Comment.CompareTo(comparePart.Comment);
+                        retVal = string.Compare(Comment, comparePart.Comment);
                         break;
                 }
 
@@ -126,8 +126,8 @@ namespace TagConverterPlugin
             }
             catch (Exception ex) { ; }
 
-            // Reached only when an exception was thrown, such as a null field on this object, so
-            // such pairs compare as equal.
+            // Reached only when an exception was thrown, such as a null data type on this object,
+            // so such pairs compare as equal.
             return 0;
         }
         #endregion

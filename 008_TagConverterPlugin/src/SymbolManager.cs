@@ -38,13 +38,17 @@ namespace TagConverterPlugin {
         }
 
         /// <summary>
-        /// Parent is set again after Add, which has already set it; an unknown element name makes
-        /// CreateInstance return null and Load throw.
+        /// Parent is set again after Add, which has already set it; a child that is no node (a
+        /// comment, text or an unknown element name, for which CreateInstance returns null) is
+        /// skipped.
         /// </summary>
         public void Load(XmlNode xmlNode) {
             LoadAttributes(xmlNode);
             foreach ( XmlNode childXmlNode in xmlNode.ChildNodes ) {
                 Node node = NodeManager.CreateInstance(childXmlNode.Name);
+                if ( node == null ) {
+                    continue;
+                }
                 node.Load(childXmlNode);
                 node.Parent = this;
                 Nodes.Add(node);
@@ -172,10 +176,13 @@ namespace TagConverterPlugin {
         public bool Load( SimaticSettings settings ) {
 
             try {
-                // Any failure, including an unknown element name, returns false, and the nodes
-                // already added stay in place.
+                // Any failure returns false, and the nodes already added stay in place. A child
+                // that is no node (a comment, text or an unknown element name) is skipped.
                 foreach ( XmlNode xmlNode in settings["Settings"]["Configuration"].XmlNode.ChildNodes ) {
                     Node node = CreateInstance(xmlNode.Name);
+                    if ( node == null ) {
+                        continue;
+                    }
                     node.Load(xmlNode);
                     Nodes.Add(node);
                 }

@@ -127,7 +127,7 @@ namespace Extension.Windows.Forms {
                 CheckBoxState.MixedNormal
             };
             foreach ( var state in states ) {
-                Bitmap bitmap = new Bitmap(16, 16);
+                using ( Bitmap bitmap = new Bitmap(16, 16) )
                 using ( Graphics graphics = Graphics.FromImage(bitmap) ) {
                     // Drawn at y = 2 so that the 13-pixel box sits roughly centred in the 16-pixel
                     // image.

@@ -56,7 +56,7 @@ namespace Extension.Windows.Forms
             {
                 // Drawn at y 2 inside a 16x16 bitmap so the 13-pixel box sits roughly centred
                 // vertically.
-                Bitmap bitmap = new Bitmap(16, 16);
+                using (Bitmap bitmap = new Bitmap(16, 16))
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     //Zeichnet das BitMap.
@@ -92,9 +92,10 @@ namespace Extension.Windows.Forms
         protected override void OnMouseDown(MouseEventArgs e)
         {
             
-            // Only a press on the state image is recorded; a press elsewhere leaves any earlier
-            // node in place.
+            // Only a press on the state image is recorded; a press elsewhere clears any earlier
+            // node.
             TreeViewHitTestInfo treeViewHitTestInfo = this.HitTest(e.Location);
+            MouseDownNode = null;
             if (treeViewHitTestInfo.Node != null)
             {
                 if (treeViewHitTestInfo.Location == TreeViewHitTestLocations.StateImage)
