@@ -929,29 +929,31 @@ namespace AllenBradleyConverterPlugin
             this.TraverseTreeNodes(masterNode);
         }
 
-        private void TraverseTreeNodes(TreeNode treeNode)
+        private bool TraverseTreeNodes(TreeNode treeNode)
         {
             try
             {
-                // The return leaves only this call, and the callers' loops go on. When several
-                // nodes share the text, the last match in depth-first order stays selected.
+                // Returns true once a node is selected, so when several nodes share the text the
+                // first match in depth-first order stays selected.
                 if (treeNode.Text == this.treeNodeSelected.Text)
                 {
                     this.treeView.SelectedNode = treeNode;
                     this.treeView.Focus();
-                    return;
+                    return true;
                 }
                 else
                 {
                     // Exceptions, including the one raised when no node has been selected yet, are
                     // swallowed and leave the selection unchanged.
                     foreach (TreeNode childnode in treeNode.Nodes)
-                        this.TraverseTreeNodes(childnode);
+                        if (this.TraverseTreeNodes(childnode))
+                            return true;
                 }
             }
             catch (Exception)
             {
             }
+            return false;
         }
 
         /// <summary>
