@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using TagConverterDll;
@@ -49,6 +50,38 @@ namespace TagConverter.Tests.Legacy
             return File.ReadAllLines(Path.Combine(dir, "PLC_1_" + file));
         }
 
+        /// <summary>A tag list on a full disk: every write fails.</summary>
+        private class FullDiskWriter : StringWriter
+        {
+            public override void Write(char value) { throw new IOException("disk full"); }
+            public override void Write(string value) { throw new IOException("disk full"); }
+        }
+
+        /// <summary>
+        /// Converts input with the converter as its front end does, for WinCC flexible panels;
+        /// returns ConvertTags' result and the first four columns of the written lines.
+        /// </summary>
+        private static bool Run(TagConverterBase converter, InputFormats format, string input, out string[] tags, out string[] unsupported, TextWriter tagWriter = null)
+        {
+            StringWriter errWriter = new StringWriter();
+            tagWriter = tagWriter ?? new StringWriter();
+            converter.ConnectionName = "PLC_1";
+            converter.SelectedCycle = "1 s";
+            converter.InputFormat = format;
+            converter.OutputFormat = OutputFormats.WinCCflexibleV1x;
+            converter.OutputType = OutputTypes.HMITagsforPanels;
+            converter.InputStream = input == null ? null : new StringReader(input);
+            converter.TagsOutputStream = tagWriter;
+            converter.UnsupportedTagsOutputStream = errWriter;
+            Assert.Equal(ConverterStates.Go, converter.CanConvertTags);
+            bool ok = converter.ConvertTags();
+            Func<TextWriter, string[]> columns = w => w.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(l => string.Join(",", l.Split(',').Take(4))).ToArray();
+            tags = tagWriter is FullDiskWriter ? null : columns(tagWriter);
+            unsupported = columns(errWriter);
+            return ok;
+        }
+
         [Fact]
         public void ModbusListToWinCCflexibleFiles()
         {
@@ -60,6 +93,20 @@ namespace TagConverter.Tests.Legacy
             Assert.EndsWith(",Pump 1 speed setpoint", tags[0]);
             Assert.StartsWith("Pump1_Speed_1,PLC_1,4x41000,+/-Double,", tags[4]);
             Assert.StartsWith("Bad_Type,", Lines(dir, "Unsupported.csv").Single());
+        }
+
+        [Fact]
+        public void ModbusBadAddressIsUnsupportedAndAShortLineFailsTheRun()
+        {
+            string[] tags, unsupported;
+            string good = "1;Speed;INT;40012;;speed\n";
+            Assert.True(Run(new ModbusTagConverter { ConnectionType = ConnectionTypes.Modicon_MODBUS_TCPIP, AdressFormatPattern = AdressFormatPatterns.Modbus_x_0001_x_9999 },
+                InputFormats.TXT, good + "2;Bad;INT;4A012;;text\n3;Empty;INT;;;text\n", out tags, out unsupported));
+            Assert.Equal(new[] { "Speed,PLC_1,4x40012,+/-Int" }, tags);
+            Assert.Equal(new[] { "Bad,PLC_1,4A012,+/-Int", "Empty,PLC_1,,+/-Int" }, unsupported);
+            foreach (string line in new[] { "no separator", "4;Short;INT" })
+                Assert.False(Run(new ModbusTagConverter { ConnectionType = ConnectionTypes.Modicon_MODBUS_TCPIP, AdressFormatPattern = AdressFormatPatterns.Modbus_x_0001_x_9999 },
+                    InputFormats.TXT, good + line + "\n", out tags, out unsupported));
         }
 
         [Fact]
@@ -75,6 +122,19 @@ namespace TagConverter.Tests.Legacy
         }
 
         [Fact]
+        public void TelemecaniqueAddressWithoutNumberIsUnsupportedAndScyConverts()
+        {
+            string[] tags, unsupported;
+            Assert.True(Run(new TelemecaniqueTagConverter { ConnectionType = ConnectionTypes.Modicon_MODBUS_TCPIP }, InputFormats.TXT,
+                "Speed\t%MW100\tINT\t\"speed\"\t\"0\"\nNoNumber\t%MW\tINT\t\"text\"\t\"0\"\n", out tags, out unsupported));
+            Assert.Equal(new[] { "Speed,PLC_1,%MW100,+/-Int" }, tags);
+            Assert.Equal(new[] { "NoNumber,PLC_1,%MW,+/-Int" }, unsupported);
+            Assert.True(Run(new TelemecaniqueTagConverter { ConnectionType = ConnectionTypes.Telemecanique_Uni_Telway }, InputFormats.SCY,
+                "VAR_GLOBAL\nSpeed AT %MW10 : INT;\nEND_VAR\n", out tags, out unsupported));
+            Assert.Equal(new[] { "Speed,PLC_1,%MW10,+/-Int" }, tags);
+        }
+
+        [Fact]
         public void L5KExportToWinCCflexibleFiles()
         {
             string dir = Convert(new ABL5k(), "Sample.L5K", OutputFormats.WinCCflexibleV1x);
@@ -82,6 +142,43 @@ namespace TagConverter.Tests.Legacy
             Assert.Equal(7, tags.Length);
             Assert.Contains(tags, t => t.StartsWith("MainProgram\\Msg,PLC_1,MainProgram:Msg,String,82,"));
             Assert.Equal(3, Lines(dir, "Unsupported.csv").Length);
+        }
+
+        [Fact]
+        public void L5KProgramsStructureArraysAndAFailedWrite()
+        {
+            string[] tags, unsupported;
+            string l5k = "CONTROLLER PLC (ProcessorType := \"1756-L61\")\n\tDATATYPE UDT_M (FamilyType := NoFamily)\n\t\tDINT Speed;\n\tEND_DATATYPE\n"
+                + "\tDATATYPE UDT_L (FamilyType := NoFamily)\n\t\tUDT_M Drives[3];\n\tEND_DATATYPE\n\tTAG\n\t\tLine : UDT_L;\n\t\tMotors : UDT_M[2];\n\tEND_TAG\n"
+                + "\tPROGRAM First (MainRoutineName := \"Main\")\n\tEND_PROGRAM\n\tPROGRAM Second (MainRoutineName := \"Main\")\n\t\tTAG\n\t\t\tCount : DINT;\n\t\tEND_TAG\n\tEND_PROGRAM\nEND_CONTROLLER\n";
+            Assert.True(Run(new ABL5KTagConverter(), InputFormats.L5K, l5k, out tags, out unsupported));
+            Assert.Equal(new[] { "CONTROLLERTAGS\\Line\\Drives\\Speed,PLC_1,Line.Drives[0].Speed,DInt", "CONTROLLERTAGS\\Motors\\Speed,PLC_1,Motors[0].Speed,DInt",
+                "Second\\Count,PLC_1,Second:Count,DInt" }, tags);
+            Assert.False(Run(new ABL5KTagConverter(), InputFormats.L5K, File.ReadAllText(Path.Combine(Data, "Sample.L5K")), out tags, out unsupported, new FullDiskWriter()));
+        }
+
+        [Fact]
+        public void L5XZeroDimensionsStructureArraysAndAFailedWrite()
+        {
+            string[] tags, unsupported;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<RSLogix5000Content><Controller Name=\"PLC\"><DataTypes><DataType Name=\"UDT_M\"><Members><Member Name=\"Speed\" DataType=\"DINT\" Dimension=\"0\"/></Members></DataType>"
+                + "<DataType Name=\"UDT_L\"><Members><Member Name=\"Drives\" DataType=\"UDT_M\" Dimension=\"3\"/></Members></DataType></DataTypes>"
+                + "<Tags><Tag Name=\"Run\" TagType=\"Base\" DataType=\"BOOL\" Dimensions=\"0\"/><Tag Name=\"Line\" TagType=\"Base\" DataType=\"UDT_L\"/>"
+                + "<Tag Name=\"Motors\" TagType=\"Base\" DataType=\"UDT_M\" Dimensions=\"2\"/></Tags></Controller></RSLogix5000Content>");
+            Assert.True(Run(new ABL5XTagConverter { InputXmlDoc = doc }, InputFormats.L5X, null, out tags, out unsupported));
+            Assert.Equal(new[] { "CONTROLLERTAGS\\Run,PLC_1,Run,Bool", "CONTROLLERTAGS\\Line\\Drives\\Speed,PLC_1,Line.Drives[0].Speed,DInt",
+                "CONTROLLERTAGS\\Motors\\Speed,PLC_1,Motors[0].Speed,DInt" }, tags);
+            Assert.Empty(unsupported);
+            Assert.False(Run(new ABL5XTagConverter { InputXmlDoc = doc }, InputFormats.L5X, null, out tags, out unsupported, new FullDiskWriter()));
+        }
+
+        [Fact]
+        public void ABLineEndingInADelimiterAndSpacesKeepsTheNextLine()
+        {
+            string[] tags, unsupported;
+            Assert.True(Run(new ABTagConverter(), InputFormats.CSV, "N7:0,Setpoint, \nF8:1,Flow,Flow rate\n", out tags, out unsupported));
+            Assert.Equal(new[] { "Setpoint,PLC_1,N7:0,Int", "Flow,PLC_1,F8:1,Real" }, tags);
         }
 
         /// <summary>

@@ -326,7 +326,7 @@ namespace TagConverterLegacy
             //sample: 
             //If L5K contains   DATATYPE                            "ST_USERTYPE01"
             //  WCF_TagNamePrefix:   "ST_USERTYPE01"
-            //  WCF_TagAddressPrefix:"GADDR[1]."
+            //  WCF_TagAddressPrefix:"GADDR[0]."
 
             int TagCount = 0;
             int AliasConvertCount = 0;
@@ -522,8 +522,8 @@ namespace TagConverterLegacy
                             {
                                 string myIndexation = string.Empty;
 
-                                //add arrayindex
-                                if (myMembers.Groups["NonBitArraySize"].Captures.Count == 1) myIndexation = "[" + myMembers.Groups["NonBitArraySize"].Value + "]";
+                                //add arrayindex: the members of an array are addressed in its first element
+                                if (myMembers.Groups["NonBitArraySize"].Captures.Count == 1) myIndexation = "[0]";
 
                                 myVarName = myMembers.Groups["NonBitMemberName"].Value;
                                 myL5KTag = myMembers.Groups["NonBitType"].Value;
@@ -640,12 +640,12 @@ namespace TagConverterLegacy
                 myRegex += @"(?:" + @"\bMODULE\b" + @"\s+.*" + @"\bEND_MODULE\b" + @"\s+)*";
 
                 myRegex += @"(?<ControllerTagBlock>" + @"\bTAG\b" + @"\s+.*?" + @"\bEND_TAG\b" + @"\s+)?";
-                // Each PROGRAM repetition adds one ProgramName capture, and one ProgramTagBody
-                // capture only when it has a TAG block. The index pairing below therefore holds
-                // only while every program has a tag block.
+                // Each PROGRAM repetition adds one ProgramName capture and one ProgramTagBody
+                // capture, an empty one when it has no TAG block, so the index pairing below
+                // holds.
                 myRegex += @"(?:" + @"\bPROGRAM\b" + @"\s+(?<ProgramName>\b\w+\b)" + @"\s+";
                 myRegex += @"(?<ProgramAttributes>\(.*?\)\s+)?";
-                myRegex += @"(?<ProgramTagBody>" + @"\bTAG\b" + @"\s+.*?" + @"\bEND_TAG\b" + @"\s+)?";
+                myRegex += @"(?<ProgramTagBody>(?:" + @"\bTAG\b" + @"\s+.*?" + @"\bEND_TAG\b" + @"\s+)?)";
                 myRegex += @".*?" + @"\bEND_PROGRAM\b" + @"\s+)*";
 
                 myRegex += @".*?" + @"\bEND_CONTROLLER\b" + @".*?";
@@ -776,7 +776,7 @@ namespace TagConverterLegacy
             // write to file
             if (myException != null) WriteAction(SeverityLevels.Error, GlobalResources.ErrConvFailed + " " + myException.ToString());
 
-            return true;
+            return myException == null;
         }
 
         /// <summary>
@@ -856,7 +856,7 @@ namespace TagConverterLegacy
                         string myIndexation = string.Empty;
                         if (myTag.Groups["TagArraySize"].Captures.Count == 1)
                         {
-                            myIndexation = @"[" + myTag.Groups["TagArraySize"].Value + "]";
+                            myIndexation = @"[0]";
                         }
 
                         myTagName = myTag.Groups["TagName"].Value;
@@ -988,12 +988,12 @@ namespace TagConverterLegacy
                         // get array
                         string myIndexation = string.Empty;
 
-                        if (myTag.Groups["TagArraySize"].Captures.Count == 1) myIndexation = @"[" + myTag.Groups["TagArraySize"].Value + "]";
+                        if (myTag.Groups["TagArraySize"].Captures.Count == 1) myIndexation = @"[0]";
 
                         string myLocalDataTypeName = myTag.Groups["TagType"].Value;
 
                         // The program address uses the "Program:tag" scope form with a dot after
-                        // it for members, for example "MainProgram:T[3].".
+                        // it for members, for example "MainProgram:T[0].".
                         int iConvertFinish = ConvertDatatypeStructure(myLocalDataTypeName, ProgramName + @"\" + myTagName + @"\", ProgramName + ":" + myTagName + myIndexation + @".");
                         switch (iConvertFinish)
                         {

@@ -424,14 +424,14 @@ namespace TagConverterLegacy
 								string m_Dimension1_Print = string.Empty;
 								if (!string.IsNullOrEmpty(m_Dimension1))
 								{
-									m_Dimension1_Print = "[" + m_Dimension1 + "]";
+									m_Dimension1_Print = "[0]";
 								}
 
 								// This recurses into the member's own structure. The name prefix
 								// gets "\" and the address prefix gets "." per level, e.g. name
 								// "CONTROLLERTAGS\Tank\Level\" and address "Tank.Level.". Array
-								// members carry their dimension in the address, as in
-								// "Tank.Level[4].".
+								// members are addressed in their first element, as in
+								// "Tank.Level[0].".
 								int retVal = ConvertDatatypeStructure(tagOriginalType,
 									WCF_TagNamePrefix + m_VarName + "\\", WCF_TagAdressPrefix + m_VarName + m_Dimension1_Print + ".");
 
@@ -659,15 +659,14 @@ namespace TagConverterLegacy
 				caughtExceptions = oe;
 			}
 
-			// The listed exceptions are only logged. The method still returns true after them.
+			// The listed exceptions are logged and reported as a failed conversion.
 			if (caughtExceptions != null)
 			{
 				WriteAction(SeverityLevels.Error, 
 					Resources.GlobalResources.ErrConvFailed + " " + caughtExceptions.ToString());
 			} // if OK
 
-			// Reaching this point always reports success, even if an exception was caught.
-			return true;
+			return caughtExceptions == null;
 		} // function
 
 		private bool ConvertControllerTags(XmlNodeList ControllerTagBlock)
@@ -710,7 +709,7 @@ namespace TagConverterLegacy
 						isConvertError = true;
 						CitectCangDatatype = " <<< " + Resources.GlobalResources.mdaNotSupported;
 					}
-					else if ((NodeDimensions != null) && ((L5XDatatype.Contains("STRING")) || (L5XDatatype.Contains("BOOL"))))
+					else if ((m_Dimensions.Length > 0) && ((L5XDatatype.Contains("STRING")) || (L5XDatatype.Contains("BOOL"))))
 					{
 						isConvertError = true;
 						CitectCangDatatype =
@@ -734,7 +733,7 @@ namespace TagConverterLegacy
 						string m_DimensionString = string.Empty;
 						if (m_Dimensions.Length > 0)
 						{
-							m_DimensionString = "[" + m_Dimensions + "]";
+							m_DimensionString = "[0]";
 						}
 
 						string tmpL5XDatatype = L5XDatatype;
@@ -866,7 +865,7 @@ namespace TagConverterLegacy
 						string m_DimensionString = string.Empty;
 						if (m_Dimensions.Length > 0)
 						{
-							m_DimensionString = "[" + m_Dimensions + "]";
+							m_DimensionString = "[0]";
 						}
 						string tmpL5XDatatype = L5XDatatype;
 						int retVal = ConvertDatatypeStructure(tmpL5XDatatype,

@@ -906,8 +906,7 @@ namespace TagConverterLegacy
             {
                 CreateConnectionFile();
             }
-            CreateTagStreams();
-            bool bRetVal1 = StartConversion(fiSrc);
+            bool bRetVal1 = CreateTagStreams() && StartConversion(fiSrc);
 
             // The tag writers are closed before the xlsx step, which reads TagFileName and
             // ErrTagFileName back from disk; unflushed data would be lost.
@@ -1550,6 +1549,7 @@ namespace TagConverterLegacy
                 TagWR = new StreamWriter(Tfs);
                 FileStream Etfs = new FileStream(ErrTagFileName, FileMode.Create, FileAccess.Write);
                 ErrTagWR = new StreamWriter(Etfs);
+                bOK = true;
             }
             catch (System.IO.IOException Ex)
             {

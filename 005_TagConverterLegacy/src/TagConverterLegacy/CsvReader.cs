@@ -193,7 +193,7 @@ namespace TagConverterLegacy
             do
             {
                 // is this char or string delimiter ignoring ?
-                while (char.IsWhiteSpace(c) && c != '\r' && c != this._colDelim)
+                while (char.IsWhiteSpace(c) && c != '\r' && c != '\n' && c != this._colDelim)
                 {
                     c = this.ReadChar();
                 }

@@ -192,9 +192,13 @@ namespace TagConverterLegacy
                     // With a count of 6, any semicolons after the fifth stay inside the last
                     // field, so a comment may itself contain semicolons.
                     rows = line.Split(SeparatorChars, 6);
-                    // A line with no semicolon yields a single field and rows[1] then throws
-                    // IndexOutOfRangeException, which the ArgumentException handler does not
-                    // catch.
+                    // A line with fewer than four fields has no address and is no register
+                    // record: the conversion stops and reports failure.
+                    if (rows.Length < 4)
+                    {
+                        ok = false;
+                        break;
+                    }
                     Name = rows[1];
                 }
                 catch (ArgumentException)
@@ -246,11 +250,27 @@ namespace TagConverterLegacy
                //
                 // setze A-Adress-Format
                 //
-                string strStart = Adress.Substring(0, 1) + "x" + Adress.Substring(0, 1);
-                // Throws FormatException on a non-numeric remainder and
-                // ArgumentOutOfRangeException on an empty address; neither is caught here or in
-                // ConvertTXT.
-                int iA = System.Convert.ToInt32(Adress.Remove(0, 1), 10);
+                string strStart = "";
+                int iA = 0;
+                // An empty, one-character or non-numeric address cannot be formatted; it keeps its
+                // text and the line goes to the error list.
+                try
+                {
+                    strStart = Adress.Substring(0, 1) + "x" + Adress.Substring(0, 1);
+                    iA = System.Convert.ToInt32(Adress.Remove(0, 1), 10);
+                }
+                catch (ArgumentException)
+                {
+                    hasError = true;
+                }
+                catch (FormatException)
+                {
+                    hasError = true;
+                }
+                catch (OverflowException)
+                {
+                    hasError = true;
+                }
                 // Left-pads with ten zeros so the Substring below always has enough digits to
                 // take.
                 string strA = "0000000000" + iA.ToString();
@@ -271,7 +291,14 @@ namespace TagConverterLegacy
                 // x_00001_x_65535; e.g. "40012" becomes "4x40012" with 4 digits, higher digits
                 // being cut off.
                 iLen--;
-                Adress = strStart + strA.Substring(strA.Length - iLen, iLen);
+                if (hasError)
+                {
+                    Comment = Comment + " <== " + ModbusPlugin.Resources.GlobalResources.InvAddrType + " <" + Adress + ">";
+                }
+                else
+                {
+                    Adress = strStart + strA.Substring(strA.Length - iLen, iLen);
+                }
                 //
                 // Nicht unterstütze Datentypen erzeugen einen #-Header
                 //

@@ -64,8 +64,6 @@ namespace TagConverterLegacy
             {
                 ConverterStates canConvert = base.DoCanConvertTags;
                 
-                // SCY is accepted by this check, but DoConvertTags only dispatches TXT, so an SCY
-                // input converts nothing and returns false.
                 if (this.InputFormat != InputFormats.TXT && this.InputFormat != InputFormats.SCY)
                 {
                     canConvert |= ConverterStates.InputFormatInvalid;
@@ -106,6 +104,9 @@ namespace TagConverterLegacy
             {
                 case InputFormats.TXT:
                     convertSucessful = ConvertTXT();
+                    break;
+                case InputFormats.SCY:
+                    convertSucessful = ConvertSCY();
                     break;
                 default:
                 break;
@@ -643,9 +644,13 @@ namespace TagConverterLegacy
 			// Everything before the first digit is taken as the address type, for example "%MW"
 			// from "%MW120".
 			int indexNumbers = tagInfo.tagAddress.IndexOfAny(numbers);
-			// If the address holds no digit, IndexOfAny returns -1 and Substring throws
-			// ArgumentOutOfRangeException. That exception derives from ArgumentException, which
-			// ConvertTXT catches, and the whole conversion then stops.
+			// An address without a digit has no number to map and goes to the error list.
+			if (indexNumbers < 0)
+			{
+				tagInfo.comment += " <== " + ModbusPlugin.Resources.GlobalResources.AddrTypNotSup;
+				tagInfo.tagError = true;
+				return;
+			}
 			string tagType = tagInfo.tagAddress.Substring(0, indexNumbers);
 			string rest = tagInfo.tagAddress.Substring(indexNumbers);
 
