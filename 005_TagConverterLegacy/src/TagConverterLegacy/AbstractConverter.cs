@@ -887,6 +887,8 @@ namespace TagConverterLegacy
             // The format is read again from the combo box, because TestTargetFilePaths names the
             // files from it.
             this.outputFormat = OutputFormatsTypeConverter.StringToType(outputFormatComboBox.Text);
+            // The type is read before TestTargetFilePaths, which names the log file from it.
+            OutputType = OutputTypesTypeConverter.StringToType(OutputTypeCombo.Text);
             // Output file names are set here and read by CreateTagStreams and by the xlsx step
             // further down, so this call must come first.
             bool bRetVal = TestTargetFilePaths(OutputFormat);
@@ -895,9 +897,6 @@ namespace TagConverterLegacy
                 log("S7Log_OutputDirectoryNotFound", "xlsx", 3);
                 return;
             }
-            // The type is read after TestTargetFilePaths has run, so the suffix in the log file
-            // name comes from the outputType field as it was before this line.
-            OutputType = OutputTypesTypeConverter.StringToType(OutputTypeCombo.Text);
             if (outputFormat == OutputFormats.NONE || outputType == OutputTypes.NONE)
                 return;
             // Only WinCC flexible gets a separate connection file. The TIA Portal formats go
@@ -1604,10 +1603,12 @@ namespace TagConverterLegacy
                 if (TagConverter.CanCreateConnectionOutput == ConverterStates.OK)
                 {
                     TagConverter.CreateConnectionOutput(SrcFileName);
+                    bOK = true;
                 }
                 else
                 {
                     bOK = false;
+                    WriteError(TagConverter.CanCreateConnectionOutput);
                 }
                 // The connection writer is closed right away because the connection file is
                 // finished before the tag streams are opened.

@@ -306,9 +306,9 @@ namespace TagConverterLegacy
                     // becomes the delimiter for the rest of the stream, including later lines.
                     c = this.ReadChar();
 
-                    // A delimiter directly before the line end adds one empty trailing field, so
-                    // "a,b," gives three fields.
-                    if (c == '\n' || c == '\r')
+                    // A delimiter directly before the line end or the end of stream adds one
+                    // empty trailing field, so "a,b," gives three fields.
+                    if (c == '\n' || c == '\r' || c == 0)
                         field = AddField();
                 }
             }

@@ -109,11 +109,10 @@ namespace TagConverterLegacy
             //
             if (strTest.EndsWith(@".TXT"))
             {
+                StreamReader sr = null;
                 try
                 {
-                    // If ReadLine throws, Close is skipped and the reader stays open until
-                    // collected.
-                    StreamReader sr = new StreamReader(strFileName);
+                    sr = new StreamReader(strFileName);
                     string line;
                     while ((line = sr.ReadLine()) != null)
                     {
@@ -133,7 +132,6 @@ namespace TagConverterLegacy
                             break;
                         }
                     }
-                    sr.Close();
                 }
                 catch (ArgumentException)
                 {
@@ -146,6 +144,11 @@ namespace TagConverterLegacy
                 }
                 catch (IOException)
                 {
+                }
+                finally
+                {
+                    if (sr != null)
+                        sr.Close();
                 }
             }
             return ok;

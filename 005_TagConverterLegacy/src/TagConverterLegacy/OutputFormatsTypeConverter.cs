@@ -44,7 +44,7 @@ namespace TagConverterLegacy
                 OutputFormats result = OutputFormats.UNKNOWN;
                 // Null cannot get here because it failed the string check. Empty text upper-cases
                 // to empty and stays UNKNOWN.
-                string stringValue = (value as string).ToUpper();
+                string stringValue = (value as string).ToUpperInvariant();
                 if (!string.IsNullOrEmpty(stringValue))
                 {
                     // Each case is the upper-cased ConvertTo label, so a new format needs both

@@ -129,10 +129,11 @@ namespace TagConverterLegacy
 
             if (efsFileName.EndsWith(".TXT"))
             {
+                StreamReader inputCheckSR = null;
                 try
                 {
                     // Open the file
-                    StreamReader inputCheckSR = new StreamReader(strFileName);
+                    inputCheckSR = new StreamReader(strFileName);
 
                     // Read all lines from input file
                     string inputLine;
@@ -166,8 +167,6 @@ namespace TagConverterLegacy
                             }
                         }
                     }
-
-                    inputCheckSR.Close();
                 }
                 catch (ArgumentException ex)
                 {
@@ -184,6 +183,11 @@ namespace TagConverterLegacy
                 catch (IOException ex)
                 {
                     WriteAction(SeverityLevels.DebugWarning, ex.Message);
+                }
+                finally
+                {
+                    if (inputCheckSR != null)
+                        inputCheckSR.Close();
                 }
             }
             return isMyFileType;
