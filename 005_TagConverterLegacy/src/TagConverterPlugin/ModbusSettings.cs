@@ -99,13 +99,13 @@ namespace TagConverterPlugin
             get
             {
                 // The name is evaluated as an XPath expression, so a plain section name matches
-                // the first element of that name at the root. A missing section is appended
-                // directly to the document, so a second root section makes XmlDocument throw.
-                XmlNode node = Document.SelectSingleNode(name);
+                // the first element of that name at the root. A document holds one root: a name
+                // that is not the root is looked up, and a missing section created, under it.
+                XmlNode node = Document.SelectSingleNode(name) ?? (Document.DocumentElement == null ? null : Document.DocumentElement.SelectSingleNode(name));
 
                 if (node == null)
                 {
-                    node = Document.AppendChild(Document.CreateElement(name));
+                    node = (Document.DocumentElement ?? (XmlNode)Document).AppendChild(Document.CreateElement(name));
                 }
 
                 return new Node(node);
