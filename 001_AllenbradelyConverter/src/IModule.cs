@@ -37,11 +37,8 @@ namespace AllenbradelyConverter
 
         }
 
-        /// <summary>
-        /// The property is named ParentMode but it stores the parent node field.
-        /// </summary>
         private string strParentNode;
-        public string ParentMode
+        public string ParentNode
         {
             get
             {
