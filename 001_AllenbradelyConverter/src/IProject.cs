@@ -186,7 +186,7 @@ namespace AllenbradelyConverter
                         if (tasks.MainTask == null && task == mainTask)
                             tasks.MainTask = table;
                         else
-                            tasks.TaskGeneral1.Add(table);
+                            tasks.TaskGeneral.Add(table);
                     }
                 }
                 if (tasks.MainTask == null)

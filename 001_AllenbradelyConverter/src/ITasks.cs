@@ -4,7 +4,7 @@ namespace AllenbradelyConverter
 {
     public class ITasks : IObject
     {
-        private List<ISymbolTable> TaskGeneral;
+        private List<ISymbolTable> taskGeneral;
         /// <summary>
         /// MainTask is never set by the constructor, so it stays null until a main task is
         /// assigned.
@@ -16,10 +16,10 @@ namespace AllenbradelyConverter
         /// <summary>
         /// Get or set a List of all general ISymboltables stored in the IProject
         /// </summary>
-        public List<ISymbolTable> TaskGeneral1
+        public List<ISymbolTable> TaskGeneral
         {
-            get { return TaskGeneral; }
-            set { TaskGeneral = value; }
+            get { return taskGeneral; }
+            set { taskGeneral = value; }
         }
         /// <summary>
         /// Symboltable of the main task.
@@ -50,9 +50,8 @@ namespace AllenbradelyConverter
         /// </summary>
         public ITasks()
         {
-            // Unscheduled goes through its setter, but TaskGeneral is set on the field directly,
-            // since its property is named TaskGeneral1.
-            TaskGeneral = new List<ISymbolTable>();
+            // Unscheduled goes through its setter, but TaskGeneral is set on its field directly.
+            taskGeneral = new List<ISymbolTable>();
             // Both lists start out empty, so callers can add to them without a null check, unless
             // a setter later replaces a list with null.
             Unscheduled = new List<ISymbolTable>();

@@ -379,7 +379,7 @@ namespace AllenBradleyConverterPlugin
                                             }
                                         }
 
-                                        foreach (AllenbradelyConverter.ISymbolTable st in task.TaskGeneral1)
+                                        foreach (AllenbradelyConverter.ISymbolTable st in task.TaskGeneral)
                                         {
                                             TreeNode taskProgramTaskNode = new TreeNode(st.SymbolTableName);
                                             taskProgramTaskNode.Tag = ((Node)taskNode.Tag).Nodes.Lookup<SymbolTableNode>(st.UniqueId, new SymbolTableNode());

@@ -665,9 +665,9 @@ namespace AllenBradleyConverterPlugin
 
                             #region Task General1
 
-                            if (Project.Tasks.TaskGeneral1 != null) {
+                            if (Project.Tasks.TaskGeneral != null) {
 
-                                foreach (ISymbolTable taskGen in Project.Tasks.TaskGeneral1)
+                                foreach (ISymbolTable taskGen in Project.Tasks.TaskGeneral)
                                 {
 
                                     SymbolTableNode symTask = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)taskGen).UniqueId, new SymbolTableNode());

@@ -26,7 +26,7 @@ namespace TagConverter.Tests.ABModel
             Assert.Equal("Program:PowerUp.PowerLossCount", controller.ControllerpowerUp.Symbol.Single().Address);
             Assert.Equal("MainProgram", project.Tasks.MainTask.SymbolTableName);
             Assert.Equal(new[] { "Spare" }, project.Tasks.Unscheduled.Select(t => t.SymbolTableName));
-            Assert.Equal("Program:Dosing.Dose", project.Tasks.TaskGeneral1.Single().Symbol.Single().Address);
+            Assert.Equal("Program:Dosing.Dose", project.Tasks.TaskGeneral.Single().Symbol.Single().Address);
 
             ISymbol[] tags = controller.ControllerMain.Symbol.ToArray();
             Assert.Equal(new[] { "StartPB", "Recipe", "Levels", "Pump", "Delay", "Start", "PumpSpeed" }, tags.Select(s => s.Name));
