@@ -232,7 +232,7 @@ namespace AllenBradleyConverterPlugin
         /// </summary>
 
 
-        private void SimaticDlg_FormClosed(object sender, FormClosedEventArgs e)
+        private void AllenBradleyFrm_FormClosed(object sender, FormClosedEventArgs e)
         {
             if (this.Project != null)
             {

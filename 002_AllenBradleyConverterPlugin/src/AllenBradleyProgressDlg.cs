@@ -133,8 +133,8 @@ namespace AllenBradleyConverterPlugin
             this.ShowInTaskbar = false;
             this.Text = "Converting...";
             this.UseWaitCursor = true;
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.SimaticProgressDlg_FormClosed);
-            this.Load += new System.EventHandler(this.SimaticProgressDlg_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.AllenBradleyProgressDlg_FormClosed);
+            this.Load += new System.EventHandler(this.AllenBradleyProgressDlg_Load);
             this.panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
@@ -267,7 +267,7 @@ namespace AllenBradleyConverterPlugin
             dlg.Location = center;
         }
 
-        private void SimaticProgressDlg_Load(object sender, EventArgs e)
+        private void AllenBradleyProgressDlg_Load(object sender, EventArgs e)
         {
             // The dialog must be shown with an Owner, because the owner's size is read here.
             centerDialog(this.Owner, this);
@@ -1066,7 +1066,7 @@ namespace AllenBradleyConverterPlugin
             return lastTag;
         }
 
-        private void SimaticProgressDlg_FormClosed(object sender, FormClosedEventArgs e)
+        private void AllenBradleyProgressDlg_FormClosed(object sender, FormClosedEventArgs e)
         {
             // This also runs when Load closes early after Output was created, so Save is called
             // even when nothing was converted.
