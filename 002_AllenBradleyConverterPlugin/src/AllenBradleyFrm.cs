@@ -253,7 +253,7 @@ namespace AllenBradleyConverterPlugin
                     {
                         // Only state indices 0 and 1 are pushed down to child nodes; other states,
                         // such as partial, leave the children as they are.
-                        if (e.Node.StateImageIndex == 0 || e.Node.StateImageIndex == 1)
+                        if (e.Node.StateImageIndex == (int)CheckNode.CheckState.UNCHECKED || e.Node.StateImageIndex == (int)CheckNode.CheckState.CHECKED)
                         {
                                 this.UpdateChildNodes((CheckNode)e.Node.Tag, e.Node.StateImageIndex);
 
@@ -874,7 +874,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = true;
-                    item.StateImageIndex = 1; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.CHECKED; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
@@ -887,7 +887,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = false;
-                    item.StateImageIndex = 0; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.UNCHECKED; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }

@@ -374,7 +374,7 @@ namespace AllenBradleyConverterPlugin
                     {
                         // Only nodes whose State is 1 or 2 are converted. Any other state, or a
                         // member with no matching node, is skipped and not counted.
-                        if (n.State == 1 || n.State == 2)
+                        if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                         {
                             // Every symbol, task tags included, takes its station from
                             // Project.Controllers. GetSymbolRow reads the controller name for
@@ -441,7 +441,7 @@ namespace AllenBradleyConverterPlugin
                                             CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -489,7 +489,7 @@ namespace AllenBradleyConverterPlugin
                                             CheckNode n = symFaultnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -534,7 +534,7 @@ namespace AllenBradleyConverterPlugin
                                             CheckNode n = symPowerupnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -586,7 +586,7 @@ namespace AllenBradleyConverterPlugin
                                                 CheckNode n = symMainTasknode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
@@ -641,7 +641,7 @@ namespace AllenBradleyConverterPlugin
                                                 CheckNode n = symunscheduled.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
@@ -687,7 +687,7 @@ namespace AllenBradleyConverterPlugin
                                                 CheckNode n = symTask.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
