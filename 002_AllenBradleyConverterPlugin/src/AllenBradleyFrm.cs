@@ -312,7 +312,7 @@ namespace AllenBradleyConverterPlugin
                             e.Node.Nodes.RemoveAt(0);
                             if (e.Node.Tag is PLCNode)
                             {
-                                if ((PLCNode)e.Node.Tag != null)
+                                if (e.Node.Tag != null)
                                 {
                                     IControllers controller = ((IProject)((CheckNode)e.Node.Tag).Tag).Controllers;
                                     TreeNode controllerNode = new TreeNode(controller.ControllerName);

@@ -369,7 +369,7 @@ namespace AllenBradleyConverterPlugin
                 }
                 else
                 {
-                    CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                    CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                     if (n != null)
                     {
                         // Only nodes whose State is 1 or 2 are converted. Any other state, or a
@@ -414,7 +414,7 @@ namespace AllenBradleyConverterPlugin
                     if (PLCnode != null)
                     {
 
-                        ControllerNode cnrnode = PLCnode.Nodes.Lookup<ControllerNode>(((IObjectId)Project.Controllers).UniqueId, new ControllerNode());
+                        ControllerNode cnrnode = PLCnode.Nodes.Lookup<ControllerNode>(Project.Controllers.UniqueId, new ControllerNode());
                         if (cnrnode != null)
                         {
                             if (Project.Controllers.ControllerMain != null) {
@@ -423,7 +423,7 @@ namespace AllenBradleyConverterPlugin
                                 // therefore logged later as a converted table even when no node or
                                 // no tag is found for it.
                                 lConversionTableNames.Add(Project.Controllers.ControllerMain.SymbolTableName);
-                                SymbolTableNode symnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerMain).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerMain.UniqueId, new SymbolTableNode());
                                 if (symnode != null)
                                 {
 
@@ -438,7 +438,7 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
                                                 if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -469,7 +469,7 @@ namespace AllenBradleyConverterPlugin
                             if (Project.Controllers.ControllerFault != null)
                             {
                                 
-                                SymbolTableNode symFaultnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerFault).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symFaultnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerFault.UniqueId, new SymbolTableNode());
                                 lConversionTableNames.Add(Project.Controllers.ControllerFault.SymbolTableName);
                                 
 
@@ -486,7 +486,7 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symFaultnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symFaultnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
                                                 if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -513,7 +513,7 @@ namespace AllenBradleyConverterPlugin
                             if (Project.Controllers.ControllerpowerUp != null)
                             {
 
-                                SymbolTableNode symPowerupnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerpowerUp).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symPowerupnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerpowerUp.UniqueId, new SymbolTableNode());
                                 lConversionTableNames.Add(Project.Controllers.ControllerpowerUp.SymbolTableName);
 
 
@@ -531,7 +531,7 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symPowerupnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symPowerupnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
                                                 if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -556,7 +556,7 @@ namespace AllenBradleyConverterPlugin
 
                         #region Task
 
-                        TaskNode TaskNode = PLCnode.Nodes.Lookup<TaskNode>(((IObjectId)Project.Tasks).UniqueId, new TaskNode());
+                        TaskNode TaskNode = PLCnode.Nodes.Lookup<TaskNode>(Project.Tasks.UniqueId, new TaskNode());
                         if (TaskNode != null)
                         {
 
@@ -565,10 +565,10 @@ namespace AllenBradleyConverterPlugin
                             try
                             {
 
-                                if (Project.Tasks.MainTask != null && ((IObjectId)Project.Tasks.MainTask).UniqueId != null)
+                                if (Project.Tasks.MainTask != null && Project.Tasks.MainTask.UniqueId != null)
                                 {
 
-                                    SymbolTableNode symMainTasknode = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Tasks.MainTask).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symMainTasknode = TaskNode.Nodes.Lookup<SymbolTableNode>(Project.Tasks.MainTask.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(Project.Tasks.MainTask.SymbolTableName);
                                     
                                     if (symMainTasknode != null)
@@ -583,7 +583,7 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symMainTasknode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symMainTasknode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
                                                     if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -624,7 +624,7 @@ namespace AllenBradleyConverterPlugin
                                 foreach (ISymbolTable unschedule in Project.Tasks.Unscheduled)
                                 {
 
-                                    SymbolTableNode symunscheduled = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)unschedule).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symunscheduled = TaskNode.Nodes.Lookup<SymbolTableNode>(unschedule.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(unschedule.SymbolTableName);
 
                                     if (symunscheduled != null)
@@ -638,7 +638,7 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symunscheduled.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symunscheduled.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
                                                     if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -670,7 +670,7 @@ namespace AllenBradleyConverterPlugin
                                 foreach (ISymbolTable taskGen in Project.Tasks.TaskGeneral1)
                                 {
 
-                                    SymbolTableNode symTask = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)taskGen).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symTask = TaskNode.Nodes.Lookup<SymbolTableNode>(taskGen.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(taskGen.SymbolTableName);
                                     
                                     if (symTask != null)
@@ -684,7 +684,7 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symTask.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symTask.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
                                                     if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
@@ -959,7 +959,7 @@ namespace AllenBradleyConverterPlugin
 
 
 
-                string name = ((IObject)symInfo.Symbol).Name;
+                string name = symInfo.Symbol.Name;
                 string address = symInfo.Symbol.Address.Replace(" ", "");
 
 
