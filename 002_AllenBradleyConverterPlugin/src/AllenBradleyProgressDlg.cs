@@ -240,12 +240,10 @@ namespace AllenBradleyConverterPlugin
             // Both writers stay open until ThreadProc closes them, or the FormClosed handler when
             // Load closes early; that handler deletes both files.
             TagFileName = System.IO.Path.GetTempFileName();
-            System.IO.FileStream FS = new FileStream(TagFileName, FileMode.Create, FileAccess.Write);
-            TagWR = new StreamWriter(FS);
+            TagWR = new StreamWriter(new FileStream(TagFileName, FileMode.Create, FileAccess.Write));
 
             UnsupportedTagFileName = System.IO.Path.GetTempFileName();
-            System.IO.FileStream UnsupportedFS = new FileStream(UnsupportedTagFileName, FileMode.Create, FileAccess.Write);
-            UnsupportedTagWR = new StreamWriter(UnsupportedFS);
+            UnsupportedTagWR = new StreamWriter(new FileStream(UnsupportedTagFileName, FileMode.Create, FileAccess.Write));
 
             lConversionTableNames = new List<string>();
         }
@@ -787,10 +785,9 @@ namespace AllenBradleyConverterPlugin
         {
             
             int symbolConvertedCount = 0;
-            string captConv2val = captConvDB;
             logToParent("ABLog_ConversionStarted", null, 0);
            
-            this.InvokeProgressBarMessage(captConv2val);
+            this.InvokeProgressBarMessage(captConvDB);
 
 
             long symbolNotConvertedCount = 0;
