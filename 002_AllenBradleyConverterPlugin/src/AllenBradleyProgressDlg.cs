@@ -799,9 +799,9 @@ namespace AllenBradleyConverterPlugin
                 if (row != null && row.Count > 0)
                 {
                     string rowStr = String.Empty;
-                    foreach (string rowStr1 in row)
+                    foreach (string field in row)
                     {
-                        rowStr = rowStr + rowStr1 + "|";
+                        rowStr = rowStr + field + "|";
                     }
                     // Each field is followed by '|', and the trailing one is cut off here.
                     // Example: fields Tank1, PLC_1, Tank1, DINT, "", "" give
@@ -850,19 +850,19 @@ namespace AllenBradleyConverterPlugin
                 logToParent("AB_CONVERTING2", new List<string>(new[] { (": " + convTableName) }), 0);
             }
 
-            string _symInfoSymbName = null;
+            string symbolName = null;
 
             // This loop runs after the conversion has finished and only drives the progress
             // display, one step per symbol to match the Maximum set in Load. At 10 ms per tag,
             // 8192 tags add about 82 seconds, plus the 1.5 second pause further down.
-            foreach (SymbolInfo _symInfo in Symbolinfo)
-            {   _symInfoSymbName = _symInfo.Symbol.SymbolName;
+            foreach (SymbolInfo symInfo in Symbolinfo)
+            {   symbolName = symInfo.Symbol.SymbolName;
                 this.PerformStep();
                 // TrimEnd removes every trailing '[' from the displayed name, not just one.
-                if(_symInfoSymbName.EndsWith("["))
-                     _symInfoSymbName= _symInfoSymbName.TrimEnd(new []{'['});
+                if(symbolName.EndsWith("["))
+                     symbolName= symbolName.TrimEnd(new []{'['});
 
-                this.InvokeProgressBarMessage(captConv + " " + _symInfoSymbName);
+                this.InvokeProgressBarMessage(captConv + " " + symbolName);
                 System.Threading.Thread.Sleep(10);
             }
 
@@ -980,22 +980,22 @@ namespace AllenBradleyConverterPlugin
 
                 output.Add(address);
                 
-                string AlliasaddHMITagName = name;
+                string hmiTagName = name;
 
                 // An alias takes the data type of the tag at the end of its alias chain. That root
                 // must be a key in SymbolTags, or the indexer throws.
-                if (Project.AlliasTags.ContainsKey(AlliasaddHMITagName))
+                if (Project.AlliasTags.ContainsKey(hmiTagName))
                 {
-                    string rootTag = GetAlliasRootTag(AlliasaddHMITagName);
+                    string rootTag = GetAlliasRootTag(hmiTagName);
         
                     string rootDataType = Project.SymbolTags[rootTag].DataType.Id;
                     output.Add(rootDataType);
                    
 
                 }
-                else if (Project.SymbolTags.ContainsKey(AlliasaddHMITagName))
+                else if (Project.SymbolTags.ContainsKey(hmiTagName))
                 {
-                    string importTypeID = Project.SymbolTags[AlliasaddHMITagName].DataType.Id;
+                    string importTypeID = Project.SymbolTags[hmiTagName].DataType.Id;
 
                     // The type id is also passed through the alias map. When it is not an alias
                     // key, it comes back unchanged.
@@ -1046,18 +1046,18 @@ namespace AllenBradleyConverterPlugin
 
         public bool KeepComments;
 
-        string GetAlliasRootTag(string address)
+        string GetAlliasRootTag(string tagName)
         {
             // Follows alias links until a name is no longer a key. Example: A to B and B to C
             // gives C. A name that is not an alias is returned as it is.
-            string loop = address;
+            string current = tagName;
 
-            string lastTag = address;
+            string lastTag = tagName;
 
-            while (Project.AlliasTags.ContainsKey(loop))
+            while (Project.AlliasTags.ContainsKey(current))
             {
-                lastTag = Project.AlliasTags[loop];
-                loop = lastTag;
+                lastTag = Project.AlliasTags[current];
+                current = lastTag;
             }
 
             return lastTag;
