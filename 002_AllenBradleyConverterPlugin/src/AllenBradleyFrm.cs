@@ -232,7 +232,7 @@ namespace AllenBradleyConverterPlugin
         /// </summary>
 
 
-        private void SimaticDlg_FormClosed(object sender, FormClosedEventArgs e)
+        private void AllenBradleyFrm_FormClosed(object sender, FormClosedEventArgs e)
         {
             if (this.Project != null)
             {
@@ -253,7 +253,7 @@ namespace AllenBradleyConverterPlugin
                     {
                         // Only state indices 0 and 1 are pushed down to child nodes; other states,
                         // such as partial, leave the children as they are.
-                        if (e.Node.StateImageIndex == 0 || e.Node.StateImageIndex == 1)
+                        if (e.Node.StateImageIndex == (int)CheckNode.CheckState.UNCHECKED || e.Node.StateImageIndex == (int)CheckNode.CheckState.CHECKED)
                         {
                                 this.UpdateChildNodes((CheckNode)e.Node.Tag, e.Node.StateImageIndex);
 
@@ -312,7 +312,7 @@ namespace AllenBradleyConverterPlugin
                             e.Node.Nodes.RemoveAt(0);
                             if (e.Node.Tag is PLCNode)
                             {
-                                if ((PLCNode)e.Node.Tag != null)
+                                if (e.Node.Tag != null)
                                 {
                                     IControllers controller = ((IProject)((CheckNode)e.Node.Tag).Tag).Controllers;
                                     TreeNode controllerNode = new TreeNode(controller.ControllerName);
@@ -874,7 +874,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = true;
-                    item.StateImageIndex = 1; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.CHECKED; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
@@ -887,7 +887,7 @@ namespace AllenBradleyConverterPlugin
                 foreach (Extension.Windows.Forms.ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = false;
-                    item.StateImageIndex = 0; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.UNCHECKED; // Mono leaves the state image as it is when Checked is set
                     this.listView_OnCheckStateChanged(this.listView, new Extension.Windows.Forms.ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }

@@ -133,8 +133,8 @@ namespace AllenBradleyConverterPlugin
             this.ShowInTaskbar = false;
             this.Text = "Converting...";
             this.UseWaitCursor = true;
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.SimaticProgressDlg_FormClosed);
-            this.Load += new System.EventHandler(this.SimaticProgressDlg_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.AllenBradleyProgressDlg_FormClosed);
+            this.Load += new System.EventHandler(this.AllenBradleyProgressDlg_Load);
             this.panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
@@ -240,12 +240,10 @@ namespace AllenBradleyConverterPlugin
             // Both writers stay open until ThreadProc closes them, or the FormClosed handler when
             // Load closes early; that handler deletes both files.
             TagFileName = System.IO.Path.GetTempFileName();
-            System.IO.FileStream FS = new FileStream(TagFileName, FileMode.Create, FileAccess.Write);
-            TagWR = new StreamWriter(FS);
+            TagWR = new StreamWriter(new FileStream(TagFileName, FileMode.Create, FileAccess.Write));
 
             UnsupportedTagFileName = System.IO.Path.GetTempFileName();
-            System.IO.FileStream UnsupportedFS = new FileStream(UnsupportedTagFileName, FileMode.Create, FileAccess.Write);
-            UnsupportedTagWR = new StreamWriter(UnsupportedFS);
+            UnsupportedTagWR = new StreamWriter(new FileStream(UnsupportedTagFileName, FileMode.Create, FileAccess.Write));
 
             lConversionTableNames = new List<string>();
         }
@@ -267,7 +265,7 @@ namespace AllenBradleyConverterPlugin
             dlg.Location = center;
         }
 
-        private void SimaticProgressDlg_Load(object sender, EventArgs e)
+        private void AllenBradleyProgressDlg_Load(object sender, EventArgs e)
         {
             // The dialog must be shown with an Owner, because the owner's size is read here.
             centerDialog(this.Owner, this);
@@ -369,12 +367,12 @@ namespace AllenBradleyConverterPlugin
                 }
                 else
                 {
-                    CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                    CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                     if (n != null)
                     {
                         // Only nodes whose State is 1 or 2 are converted. Any other state, or a
                         // member with no matching node, is skipped and not counted.
-                        if (n.State == 1 || n.State == 2)
+                        if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                         {
                             // Every symbol, task tags included, takes its station from
                             // Project.Controllers. GetSymbolRow reads the controller name for
@@ -414,7 +412,7 @@ namespace AllenBradleyConverterPlugin
                     if (PLCnode != null)
                     {
 
-                        ControllerNode cnrnode = PLCnode.Nodes.Lookup<ControllerNode>(((IObjectId)Project.Controllers).UniqueId, new ControllerNode());
+                        ControllerNode cnrnode = PLCnode.Nodes.Lookup<ControllerNode>(Project.Controllers.UniqueId, new ControllerNode());
                         if (cnrnode != null)
                         {
                             if (Project.Controllers.ControllerMain != null) {
@@ -423,7 +421,7 @@ namespace AllenBradleyConverterPlugin
                                 // therefore logged later as a converted table even when no node or
                                 // no tag is found for it.
                                 lConversionTableNames.Add(Project.Controllers.ControllerMain.SymbolTableName);
-                                SymbolTableNode symnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerMain).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerMain.UniqueId, new SymbolTableNode());
                                 if (symnode != null)
                                 {
 
@@ -438,10 +436,10 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -469,7 +467,7 @@ namespace AllenBradleyConverterPlugin
                             if (Project.Controllers.ControllerFault != null)
                             {
                                 
-                                SymbolTableNode symFaultnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerFault).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symFaultnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerFault.UniqueId, new SymbolTableNode());
                                 lConversionTableNames.Add(Project.Controllers.ControllerFault.SymbolTableName);
                                 
 
@@ -486,10 +484,10 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symFaultnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symFaultnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -513,7 +511,7 @@ namespace AllenBradleyConverterPlugin
                             if (Project.Controllers.ControllerpowerUp != null)
                             {
 
-                                SymbolTableNode symPowerupnode = cnrnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Controllers.ControllerpowerUp).UniqueId, new SymbolTableNode());
+                                SymbolTableNode symPowerupnode = cnrnode.Nodes.Lookup<SymbolTableNode>(Project.Controllers.ControllerpowerUp.UniqueId, new SymbolTableNode());
                                 lConversionTableNames.Add(Project.Controllers.ControllerpowerUp.SymbolTableName);
 
 
@@ -531,10 +529,10 @@ namespace AllenBradleyConverterPlugin
                                         }
                                         else
                                         {
-                                            CheckNode n = symPowerupnode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                            CheckNode n = symPowerupnode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                             if (n != null)
                                             {
-                                                if (n.State == 1 || n.State == 2)
+                                                if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                 {
                                                     symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                     symbolTotalCount++;
@@ -556,7 +554,7 @@ namespace AllenBradleyConverterPlugin
 
                         #region Task
 
-                        TaskNode TaskNode = PLCnode.Nodes.Lookup<TaskNode>(((IObjectId)Project.Tasks).UniqueId, new TaskNode());
+                        TaskNode TaskNode = PLCnode.Nodes.Lookup<TaskNode>(Project.Tasks.UniqueId, new TaskNode());
                         if (TaskNode != null)
                         {
 
@@ -565,10 +563,10 @@ namespace AllenBradleyConverterPlugin
                             try
                             {
 
-                                if (Project.Tasks.MainTask != null && ((IObjectId)Project.Tasks.MainTask).UniqueId != null)
+                                if (Project.Tasks.MainTask != null && Project.Tasks.MainTask.UniqueId != null)
                                 {
 
-                                    SymbolTableNode symMainTasknode = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)Project.Tasks.MainTask).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symMainTasknode = TaskNode.Nodes.Lookup<SymbolTableNode>(Project.Tasks.MainTask.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(Project.Tasks.MainTask.SymbolTableName);
                                     
                                     if (symMainTasknode != null)
@@ -583,10 +581,10 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symMainTasknode.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symMainTasknode.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
@@ -624,7 +622,7 @@ namespace AllenBradleyConverterPlugin
                                 foreach (ISymbolTable unschedule in Project.Tasks.Unscheduled)
                                 {
 
-                                    SymbolTableNode symunscheduled = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)unschedule).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symunscheduled = TaskNode.Nodes.Lookup<SymbolTableNode>(unschedule.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(unschedule.SymbolTableName);
 
                                     if (symunscheduled != null)
@@ -638,10 +636,10 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symunscheduled.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symunscheduled.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
@@ -670,7 +668,7 @@ namespace AllenBradleyConverterPlugin
                                 foreach (ISymbolTable taskGen in Project.Tasks.TaskGeneral)
                                 {
 
-                                    SymbolTableNode symTask = TaskNode.Nodes.Lookup<SymbolTableNode>(((IObjectId)taskGen).UniqueId, new SymbolTableNode());
+                                    SymbolTableNode symTask = TaskNode.Nodes.Lookup<SymbolTableNode>(taskGen.UniqueId, new SymbolTableNode());
                                     lConversionTableNames.Add(taskGen.SymbolTableName);
                                     
                                     if (symTask != null)
@@ -684,10 +682,10 @@ namespace AllenBradleyConverterPlugin
                                             }
                                             else
                                             {
-                                                CheckNode n = symTask.Nodes.Lookup<SymbolTableNode>(((IObjectId)subsymbol).UniqueId, new SymbolTableNode());
+                                                CheckNode n = symTask.Nodes.Lookup<SymbolTableNode>(subsymbol.UniqueId, new SymbolTableNode());
                                                 if (n != null)
                                                 {
-                                                    if (n.State == 1 || n.State == 2)
+                                                    if (n.State == (int)CheckNode.CheckState.CHECKED || n.State == (int)CheckNode.CheckState.PARTIAL_CHECKED)
                                                     {
                                                         symbolinfo.Add(new SymbolInfo(subsymbol, n, new ControllerInfo(Project.Controllers, cnrnode)));
                                                         symbolTotalCount++;
@@ -787,10 +785,9 @@ namespace AllenBradleyConverterPlugin
         {
             
             int symbolConvertedCount = 0;
-            string captConv2val = captConvDB;
             logToParent("ABLog_ConversionStarted", null, 0);
            
-            this.InvokeProgressBarMessage(captConv2val);
+            this.InvokeProgressBarMessage(captConvDB);
 
 
             long symbolNotConvertedCount = 0;
@@ -802,9 +799,9 @@ namespace AllenBradleyConverterPlugin
                 if (row != null && row.Count > 0)
                 {
                     string rowStr = String.Empty;
-                    foreach (string rowStr1 in row)
+                    foreach (string field in row)
                     {
-                        rowStr = rowStr + rowStr1 + "|";
+                        rowStr = rowStr + field + "|";
                     }
                     // Each field is followed by '|', and the trailing one is cut off here.
                     // Example: fields Tank1, PLC_1, Tank1, DINT, "", "" give
@@ -853,19 +850,19 @@ namespace AllenBradleyConverterPlugin
                 logToParent("AB_CONVERTING2", new List<string>(new[] { (": " + convTableName) }), 0);
             }
 
-            string _symInfoSymbName = null;
+            string symbolName = null;
 
             // This loop runs after the conversion has finished and only drives the progress
             // display, one step per symbol to match the Maximum set in Load. At 10 ms per tag,
             // 8192 tags add about 82 seconds, plus the 1.5 second pause further down.
-            foreach (SymbolInfo _symInfo in Symbolinfo)
-            {   _symInfoSymbName = _symInfo.Symbol.SymbolName;
+            foreach (SymbolInfo symInfo in Symbolinfo)
+            {   symbolName = symInfo.Symbol.SymbolName;
                 this.PerformStep();
                 // TrimEnd removes every trailing '[' from the displayed name, not just one.
-                if(_symInfoSymbName.EndsWith("["))
-                     _symInfoSymbName= _symInfoSymbName.TrimEnd(new []{'['});
+                if(symbolName.EndsWith("["))
+                     symbolName= symbolName.TrimEnd(new []{'['});
 
-                this.InvokeProgressBarMessage(captConv + " " + _symInfoSymbName);
+                this.InvokeProgressBarMessage(captConv + " " + symbolName);
                 System.Threading.Thread.Sleep(10);
             }
 
@@ -959,7 +956,7 @@ namespace AllenBradleyConverterPlugin
 
 
 
-                string name = ((IObject)symInfo.Symbol).Name;
+                string name = symInfo.Symbol.Name;
                 string address = symInfo.Symbol.Address.Replace(" ", "");
 
 
@@ -983,22 +980,22 @@ namespace AllenBradleyConverterPlugin
 
                 output.Add(address);
                 
-                string AlliasaddHMITagName = name;
+                string hmiTagName = name;
 
                 // An alias takes the data type of the tag at the end of its alias chain. That root
                 // must be a key in SymbolTags, or the indexer throws.
-                if (Project.AlliasTags.ContainsKey(AlliasaddHMITagName))
+                if (Project.AlliasTags.ContainsKey(hmiTagName))
                 {
-                    string rootTag = GetAlliasRootTag(AlliasaddHMITagName);
+                    string rootTag = GetAlliasRootTag(hmiTagName);
         
                     string rootDataType = Project.SymbolTags[rootTag].DataType.Id;
                     output.Add(rootDataType);
                    
 
                 }
-                else if (Project.SymbolTags.ContainsKey(AlliasaddHMITagName))
+                else if (Project.SymbolTags.ContainsKey(hmiTagName))
                 {
-                    string importTypeID = Project.SymbolTags[AlliasaddHMITagName].DataType.Id;
+                    string importTypeID = Project.SymbolTags[hmiTagName].DataType.Id;
 
                     // The type id is also passed through the alias map. When it is not an alias
                     // key, it comes back unchanged.
@@ -1049,24 +1046,24 @@ namespace AllenBradleyConverterPlugin
 
         public bool KeepComments;
 
-        string GetAlliasRootTag(string address)
+        string GetAlliasRootTag(string tagName)
         {
             // Follows alias links until a name is no longer a key. Example: A to B and B to C
             // gives C. A name that is not an alias is returned as it is.
-            string loop = address;
+            string current = tagName;
 
-            string lastTag = address;
+            string lastTag = tagName;
 
-            while (Project.AlliasTags.ContainsKey(loop))
+            while (Project.AlliasTags.ContainsKey(current))
             {
-                lastTag = Project.AlliasTags[loop];
-                loop = lastTag;
+                lastTag = Project.AlliasTags[current];
+                current = lastTag;
             }
 
             return lastTag;
         }
 
-        private void SimaticProgressDlg_FormClosed(object sender, FormClosedEventArgs e)
+        private void AllenBradleyProgressDlg_FormClosed(object sender, FormClosedEventArgs e)
         {
             // This also runs when Load closes early after Output was created, so Save is called
             // even when nothing was converted.
