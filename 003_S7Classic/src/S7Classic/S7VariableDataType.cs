@@ -11,15 +11,6 @@ namespace S7Classic
 	/// </summary>
 	internal class S7VariableDataType : IDataType
 	{
-		/// <summary>
-		/// Raw type ids compared against Id in ToString to choose the suffix that follows the type
-		/// name.
-		/// </summary>
-		private const int StringTypeId = 19;
-		private const int UdtTypeId = 21;
-		private const int FbTypeId = 27;
-		private const int SfbTypeId = 31;
-
 		private S7Variable m_Variable;
 
 		public S7VariableDataType(S7Variable variable)
@@ -105,9 +96,9 @@ namespace S7Classic
 			// The array prefix is built before the element type, so an array of INT with bounds
 			// 1..10 and 0..3 reads "ARRAY[1..10,0..3] OF INT".
 			text += Id.ToString();
-			switch ((int)Id)
+			switch (Id)
 			{
-			case StringTypeId:
+			case DATATYPE.STRING:
 			{
 				// An IN_OUT string gets no length suffix, so its text is only the type name.
 				if (m_Variable.Section == SECTION.INOUT)
@@ -126,9 +117,9 @@ namespace S7Classic
 			}
 			// For UDT, FB and SFB the block number is appended directly after the type name, with
 			// no separator.
-			case UdtTypeId:
-			case FbTypeId:
-			case SfbTypeId:
+			case DATATYPE.FB:
+			case DATATYPE.SFB:
+			case DATATYPE.UDT:
 				text += string.Format("{0}", NativeApi.GetTypeNumber(m_Variable.TypeElement));
 				break;
 			}
