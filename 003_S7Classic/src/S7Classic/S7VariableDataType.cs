@@ -86,10 +86,7 @@ namespace S7Classic
 					{
 						text += ",";
 					}
-					short num = dimensions[i].Begin;
-					string text2 = num.ToString();
-					num = dimensions[i].End;
-					text = string.Concat(text, string.Concat(string.Concat(text2, ".."), num.ToString()));
+					text += dimensions[i].Begin + ".." + dimensions[i].End;
 				}
 				text += "] OF ";
 			}
