@@ -127,17 +127,17 @@ namespace S7Classic
                 // the matching S7 class; only these six kinds are accepted as parents.
                 switch ( S7API.AUTGetObjectType( hObject ) )
                 {
-                    case 1126402:
+                    case AutIds.TypeSymbol:
                         return typeof( S7Symbol );
-                    case 1138945:
+                    case AutIds.TypeFB:
                         return typeof( S7BlockFB );
-                    case 1138952:
+                    case AutIds.TypeSFB:
                         return typeof( S7BlockSFB );
-                    case 1138947:
+                    case AutIds.TypeDB:
                         return typeof( S7BlockDB );
-                    case 1138949:
+                    case AutIds.TypeSDB:
                         return typeof( S7BlockSDB );
-                    case 1327361:
+                    case AutIds.TypeOfflineProgram:
                         return typeof( S7OfflineProgram );
                 }
                 // Any other native type is rejected with a plain Exception, which makes Parent

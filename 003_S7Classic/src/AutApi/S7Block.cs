@@ -189,7 +189,7 @@ namespace S7Classic
                         CheckDisposed();
                         // As with the other links, a folder is returned only when exactly one
                         // object is linked.
-                        S7ObjectArray linkedObjects = LinkedObjects( 29, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelBlockFolder, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( IOfflineProgramFolder ) GetInstance(
                                                                  ObjectSet,

@@ -56,7 +56,7 @@ namespace S7Classic
                         // Each link property below uses its own link kind; a result appears only
                         // when exactly one object is linked, and null covers both none and
                         // several.
-                        S7ObjectArray linkedObjects = LinkedObjects( 17, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelProgramModule, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( IModule ) GetInstance(
                                                    ObjectSet,
@@ -80,7 +80,7 @@ namespace S7Classic
                         CheckDisposed();
                         // A null online program means there was no single online link, not that
                         // the query failed.
-                        S7ObjectArray linkedObjects = LinkedObjects( 102, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelProgramOnlineProgram, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( IOnlineProgram ) GetInstance(
                                                           ObjectSet,
@@ -104,7 +104,7 @@ namespace S7Classic
                         CheckDisposed();
                         // The symbol table link used here differs from the one a symbol uses to
                         // reach its table.
-                        S7ObjectArray linkedObjects = LinkedObjects( 24, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelProgramSymbolTable, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( ISymbolTable ) GetInstance(
                                                         ObjectSet,
@@ -128,7 +128,7 @@ namespace S7Classic
                         CheckDisposed();
                         // This link differs from the one a block uses to reach its folder, though
                         // both wrap as S7OfflineProgramFolder.
-                        S7ObjectArray linkedObjects = LinkedObjects( 30, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelProgramFolder, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( IOfflineProgramFolder ) GetInstance(
                                                                  ObjectSet,

@@ -55,7 +55,7 @@ namespace S7Classic
                         CheckDisposed();
                         // The table is returned only when exactly one object is linked; otherwise
                         // the symbol reports no table.
-                        S7ObjectArray linkedObjects = LinkedObjects( 27, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelSymbolSymbolTable, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( ISymbolTable ) GetInstance(
                                                         ObjectSet,

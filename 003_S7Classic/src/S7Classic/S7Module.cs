@@ -112,7 +112,7 @@ namespace S7Classic
 			get
 			{
 				CheckDisposed();
-				S7ObjectArray s7ObjectArray = LinkedObjects(1315839u, 0);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelModuleStation, 0);
 				// The station is returned only when exactly one object is linked; none or several
 				// give null.
 				if (s7ObjectArray.Count == 1)
@@ -131,7 +131,7 @@ namespace S7Classic
 			get
 			{
 				CheckDisposed();
-				S7ObjectArray s7ObjectArray = LinkedObjects(20u, 0);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelModuleOnlineProgram, 0);
 				if (s7ObjectArray.Count == 1)
 				{
 					// GetInstance may return an object that is not an IOnlineProgram, in which

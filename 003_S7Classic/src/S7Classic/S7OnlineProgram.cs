@@ -31,7 +31,7 @@ namespace S7Classic
 			get
 			{
 				CheckDisposed();
-				S7ObjectArray s7ObjectArray = LinkedObjects(21u, 0);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelOnlineProgramModule, 0);
 				if (s7ObjectArray.Count == 1)
 				{
 					return S7Object.GetInstance(ObjectSet, s7ObjectArray[0], typeof(S7Module)) as IModule;
@@ -48,7 +48,7 @@ namespace S7Classic
 			get
 			{
 				CheckDisposed();
-				S7ObjectArray s7ObjectArray = LinkedObjects(103u, 0);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelOnlineOfflineProgram, 0);
 				if (s7ObjectArray.Count == 1)
 				{
 					return S7Object.GetInstance(ObjectSet, s7ObjectArray[0], typeof(S7OfflineProgram)) as IOfflineProgram;

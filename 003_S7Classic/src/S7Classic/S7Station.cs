@@ -50,7 +50,7 @@ namespace S7Classic
 				CheckDisposed();
 				// The second argument narrows the linked objects; exactly one project must result,
 				// otherwise null.
-				S7ObjectArray s7ObjectArray = LinkedObjects(3u, 1122305);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelStationProject, AutIds.TypeProject);
 				if (s7ObjectArray.Count == 1)
 				{
 					return S7Object.GetInstance(ObjectSet, s7ObjectArray[0], typeof(S7Project)) as IProject;
@@ -67,7 +67,7 @@ namespace S7Classic
 			get
 			{
 				CheckDisposed();
-				S7ObjectArray s7ObjectArray = LinkedObjects(1315838u, 0);
+				S7ObjectArray s7ObjectArray = LinkedObjects(AutIds.RelStationModules, 0);
 				List<IModule> list = new List<IModule>();
 				for (int i = 0; i < s7ObjectArray.Count; i++)
 				{

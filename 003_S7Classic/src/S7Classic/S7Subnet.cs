@@ -40,16 +40,16 @@ namespace S7Classic
 				switch (Type.Id)
 				{
 				case 1331457u:
-					s7ObjectArray = LinkedObjects(7u, 1122305);
+					s7ObjectArray = LinkedObjects(7u, AutIds.TypeProject);
 					break;
 				case 1331458u:
-					s7ObjectArray = LinkedObjects(95u, 1122305);
+					s7ObjectArray = LinkedObjects(95u, AutIds.TypeProject);
 					break;
 				case 1331459u:
-					s7ObjectArray = LinkedObjects(93u, 1122305);
+					s7ObjectArray = LinkedObjects(93u, AutIds.TypeProject);
 					break;
 				case 1331460u:
-					s7ObjectArray = LinkedObjects(97u, 1122305);
+					s7ObjectArray = LinkedObjects(97u, AutIds.TypeProject);
 					break;
 				}
 				if (s7ObjectArray != null && s7ObjectArray.Count == 1)

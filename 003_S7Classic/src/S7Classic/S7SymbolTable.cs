@@ -34,7 +34,7 @@ namespace S7Classic
                 CheckDisposed();
                 // Only exactly one linked object is treated as the owning program; zero or several
                 // links give null.
-                S7ObjectArray li = LinkedObjects(1, 0);
+                S7ObjectArray li = LinkedObjects(AutIds.RelSymbolTableProgram, 0);
                 if (li.Count == 1)
                 {
                     // The cast yields null if the linked object does not implement
@@ -56,7 +56,7 @@ namespace S7Classic
 
                 // Each call reads the links again from the native side and builds new wrappers, so
                 // two calls return different arrays.
-                S7ObjectArray s7Symbols = LinkedObjects(26, 0);
+                S7ObjectArray s7Symbols = LinkedObjects(AutIds.RelSymbolTableSymbols, 0);
                 int symbCount;
                 ISymbol symb;
                 System.Collections.Generic.List<ISymbol> symbolList = new System.Collections.Generic.List<ISymbol>();
