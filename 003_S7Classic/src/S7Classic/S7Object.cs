@@ -58,8 +58,7 @@ namespace S7Classic
         {
             get
             {
-                bool t = m_bDisposed;
-                if (t)
+                if (m_bDisposed)
                 {
                     throw new ObjectDisposedException("Cannot access objects of a disposed project");
                 }
@@ -88,16 +87,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return (uint)Module1.AUTGetObjectID(t);
+                        return (uint)Module1.AUTGetObjectID(m_hObject);
                     }
                     return 0u;
                 }
@@ -113,16 +109,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return new S7Type(Module1.AUTGetObjectType(t));
+                        return new S7Type(Module1.AUTGetObjectType(m_hObject));
                     }
                     return null;
                 }
@@ -139,16 +132,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return (uint)Module1.AUTGetUnitID(t);
+                        return (uint)Module1.AUTGetUnitID(m_hObject);
                     }
                     return 0u;
                 }
@@ -161,16 +151,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return new S7Type(Module1.AUTGetUnitType(t));
+                        return new S7Type(Module1.AUTGetUnitType(m_hObject));
                     }
                     return null;
                 }
@@ -183,16 +170,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return (uint)Module1.AUTGetEnvID(t);
+                        return (uint)Module1.AUTGetEnvID(m_hObject);
                     }
                     return 0u;
                 }
@@ -205,16 +189,13 @@ namespace S7Classic
             {
                 unsafe
                 {
-                    tagTOD* t;
-                    bool @as = m_bDisposed;
-                    if (@as)
+                    if (m_bDisposed)
                     {
                         throw new ObjectDisposedException("Cannot access objects of a disposed project");
                     }
-                    t = m_hObject;
-                    if (t != null)
+                    if (m_hObject != null)
                     {
-                        return new S7Type(Module1.AUTGetEnvType(t));
+                        return new S7Type(Module1.AUTGetEnvType(m_hObject));
                     }
                     return null;
                 }
@@ -229,14 +210,11 @@ namespace S7Classic
         /// </summary>
         public unsafe bool GetAttribute(int tAttrID, byte* pBuffer, int bufferLength)
         {
-            tagTOD* t;
-            bool @as = m_bDisposed;
-            if (@as)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
-            t = m_hObject;
-            if (t != null && Module1.AUTGetLongBinaryAttribute(t, tAttrID, (sbyte*)pBuffer, bufferLength) == 0)
+            if (m_hObject != null && Module1.AUTGetLongBinaryAttribute(m_hObject, tAttrID, (sbyte*)pBuffer, bufferLength) == 0)
             {
                 return true;
             }
@@ -249,14 +227,11 @@ namespace S7Classic
         /// </summary>
         public unsafe bool GetAttribute(int tAttrID, short* pValue)
         {
-            tagTOD* t;
-            bool @as = m_bDisposed;
-            if (@as)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
-            t = m_hObject;
-            if (t != null && Module1.AUTGetShortAttribute(t, tAttrID, pValue) == 0)
+            if (m_hObject != null && Module1.AUTGetShortAttribute(m_hObject, tAttrID, pValue) == 0)
             {
                 return true;
             }
@@ -265,14 +240,11 @@ namespace S7Classic
 
         public unsafe bool GetAttribute(int tAttrID, int* pValue)
         {
-            tagTOD* t;
-            bool @as = m_bDisposed;
-            if (@as)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
-            t = m_hObject;
-            if (t != null && Module1.AUTGetLongAttribute(t, tAttrID, pValue) == 0)
+            if (m_hObject != null && Module1.AUTGetLongAttribute(m_hObject, tAttrID, pValue) == 0)
             {
                 return true;
             }
@@ -335,8 +307,7 @@ namespace S7Classic
 
         protected void CheckDisposed()
         {
-            bool t = m_bDisposed;
-            if (t)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
@@ -346,8 +317,7 @@ namespace S7Classic
         {
             get
             {
-                bool t = m_bDisposed;
-                if (t)
+                if (m_bDisposed)
                 {
                     throw new ObjectDisposedException("Cannot access objects of a disposed project");
                 }
@@ -363,8 +333,7 @@ namespace S7Classic
         /// </summary>
         protected unsafe tagTOD* FindObject(int objType, S7Filter s7Filter)
         {
-            bool t = m_bDisposed;
-            if (t)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
@@ -382,18 +351,16 @@ namespace S7Classic
         /// </summary>
         protected unsafe S7ObjectArray LinkedObjects(uint relId, int objType)
         {
-            S7ObjectArray t;
-            bool @as = m_bDisposed;
-            if (@as)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
-            t = new S7ObjectArray();
-            if (m_hObject != null && Module1.AUTGetLinkedObjects(m_hObject, (int)relId, objType, t.op_Implicit()) == 0)
+            S7ObjectArray linkedObjects = new S7ObjectArray();
+            if (m_hObject != null && Module1.AUTGetLinkedObjects(m_hObject, (int)relId, objType, linkedObjects.op_Implicit()) == 0)
             {
-                return t;
+                return linkedObjects;
             }
-            return t;
+            return linkedObjects;
         }
 
         /// <summary>
@@ -403,17 +370,16 @@ namespace S7Classic
         [SpecialName]
         public unsafe tagTOD* op_Explicit()
         {
-            bool t = m_bDisposed;
-            if (t)
+            if (m_bDisposed)
             {
                 throw new ObjectDisposedException("Cannot access objects of a disposed project");
             }
             return m_hObject;
         }
 
-        protected virtual void Dispose(bool t)
+        protected virtual void Dispose(bool disposing)
         {
-            if (t)
+            if (disposing)
             {
                 Release();
             }
