@@ -30,10 +30,9 @@ namespace S7Classic
         /// </summary>
         public S7ObjectArray op_Assign(int source)
         {
-            int t = m_hOArray;
-            if (t != 0)
+            if (m_hOArray != 0)
             {
-                Module1.AUTObjectArrayDelete(t);
+                Module1.AUTObjectArrayDelete(m_hOArray);
             }
             m_hOArray = source;
             return this;
@@ -109,9 +108,9 @@ namespace S7Classic
             return false;
         }
 
-        protected virtual void Dispose(bool t)
+        protected virtual void Dispose(bool disposing)
         {
-            if (t)
+            if (disposing)
             {
                 DeleteArray();
             }

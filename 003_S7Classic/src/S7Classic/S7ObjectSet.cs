@@ -46,12 +46,10 @@ namespace S7Classic
         /// </summary>
         public unsafe bool AddInstance(S7Object @object)
         {
-            UIntPtr @as;
             UIntPtr hObject = new UIntPtr(@object.op_Explicit());
             if (!m_Instances.ContainsKey(hObject))
             {
-                @as = new UIntPtr(@object.op_Explicit());
-                m_Instances.Add(@as, @object);
+                m_Instances.Add(hObject, @object);
                 return true;
             }
             return false;
@@ -87,9 +85,9 @@ namespace S7Classic
             m_hOSet = null;
         }
 
-        protected virtual void Dispose(bool t)
+        protected virtual void Dispose(bool disposing)
         {
-            if (t)
+            if (disposing)
             {
                 CloseIfOpen();
             }
