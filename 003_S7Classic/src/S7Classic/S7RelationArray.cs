@@ -27,13 +27,12 @@ namespace S7Classic
         }
         public S7RelationArray op_Assign(int source)
         {
-            int num = m_hRArray;
             // A non-zero current handle is deleted before the new one is taken, so this wrapper
             // owns source from here on and Dispose releases it.
-            if (num != 0)
+            if (m_hRArray != 0)
             {
-                Module1.AUTRelIDArrayDelete(num);
-            };
+                Module1.AUTRelIDArrayDelete(m_hRArray);
+            }
             m_hRArray = source;
             return this;
         }
@@ -48,7 +47,7 @@ namespace S7Classic
             else
             {
                 return 0;
-            };
+            }
         }
         public int op_Implicit()
         {
@@ -71,7 +70,7 @@ namespace S7Classic
             else
             {
                 num = 0;
-            };
+            }
             return (uint)num;
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -101,7 +100,7 @@ namespace S7Classic
                 else
                 {
                     num = 0;
-                };
+                }
                 // Both values are compared as int, so a uint above int.MaxValue matches by its bit
                 // pattern. Only the first matching entry is removed, and the method then returns
                 // true.
@@ -110,9 +109,9 @@ namespace S7Classic
                     if (i < Module1.AUTRelIDArraySize(m_hRArray))
                     {
                         Module1.AUTRelIDArrayRemoveAt(m_hRArray, i);
-                    };
+                    }
                     return true;
-                };
+                }
                 i++;
             }
             return false;
@@ -129,7 +128,7 @@ namespace S7Classic
             else
             {
                 return false;
-            };
+            }
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool RemoveAt(int index)
@@ -142,15 +141,15 @@ namespace S7Classic
             else
             {
                 return false;
-            };
+            }
         }
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The native list is released only when this is called with true, as Dispose() does.
-            if (t)
+            if (disposing)
             {
                 ReleaseArray();
-            };
+            }
         }
         public void Dispose()
         {
