@@ -101,7 +101,7 @@ namespace S7Classic
                             // instead of an exception.
                             object_ = (GetInstance( ObjectSet,
                                                     linkedObjects[ index ],
-                                                    typeof( S7AlarmObject ) as Type ) as IAlarmObject);
+                                                    typeof( S7AlarmObject ) ) as IAlarmObject);
                             // Entries that could not be wrapped are dropped, so the array can be
                             // shorter than the linked set and is empty rather than null when
                             // nothing links.

@@ -67,7 +67,7 @@ namespace S7Classic
                             return ( IAlarmHeader ) GetInstance(
                                                         ObjectSet,
                                                         linkedObjects[ 0 ],
-                                                        typeof( S7AlarmHeader ) as Type );
+                                                        typeof( S7AlarmHeader ) );
                         return null;
                     }
                 } // get

@@ -194,7 +194,7 @@ namespace S7Classic
                             return ( IOfflineProgramFolder ) GetInstance(
                                                                  ObjectSet,
                                                                  linkedObjects[ 0 ],
-                                                                 typeof( S7OfflineProgramFolder ) as Type );
+                                                                 typeof( S7OfflineProgramFolder ) );
                         return null;
                     }
                 } // get

@@ -61,7 +61,7 @@ namespace S7Classic
                             return ( IModule ) GetInstance(
                                                    ObjectSet,
                                                    linkedObjects[ 0 ],
-                                                   typeof( S7Module ) as Type );
+                                                   typeof( S7Module ) );
                         return null;
                     }
                 } // get
@@ -85,7 +85,7 @@ namespace S7Classic
                             return ( IOnlineProgram ) GetInstance(
                                                           ObjectSet,
                                                           linkedObjects[ 0 ],
-                                                          typeof( S7OnlineProgram ) as Type );
+                                                          typeof( S7OnlineProgram ) );
                         return null;
                     }
                 } // get
@@ -109,7 +109,7 @@ namespace S7Classic
                             return ( ISymbolTable ) GetInstance(
                                                         ObjectSet,
                                                         linkedObjects[ 0 ],
-                                                        typeof( S7SymbolTable ) as Type );
+                                                        typeof( S7SymbolTable ) );
                         return null;
                     }
                 } // get
@@ -133,7 +133,7 @@ namespace S7Classic
                             return ( IOfflineProgramFolder ) GetInstance(
                                                                  ObjectSet,
                                                                  linkedObjects[ 0 ],
-                                                                 typeof( S7OfflineProgramFolder ) as Type );
+                                                                 typeof( S7OfflineProgramFolder ) );
                         return null;
                     }
                 } // get

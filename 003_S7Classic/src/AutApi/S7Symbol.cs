@@ -60,7 +60,7 @@ namespace S7Classic
                             return ( ISymbolTable ) GetInstance(
                                                         ObjectSet,
                                                         linkedObjects[ 0 ],
-                                                        typeof( S7SymbolTable ) as Type );
+                                                        typeof( S7SymbolTable ) );
                         return null;
                     }
                 } // get

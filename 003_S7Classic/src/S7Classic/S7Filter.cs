@@ -90,11 +90,11 @@ namespace S7Classic
         {
             if (m_hFilter != 0)
                 if (SWIG_C_API.AUTAddFilterNumItem(m_hFilter,
-                                               (bParOpen ? (int)1 : (int)0),
+                                               (bParOpen ? 1 : 0),
                                                (int)attribId,
                                                (int)op1Id,
                                                (int)value,
-                                               (bParClose ? (int)1 : (int)0),
+                                               (bParClose ? 1 : 0),
                                                (short)op2Id) == 0)
                     return true;
                 else
