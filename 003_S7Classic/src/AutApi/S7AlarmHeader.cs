@@ -93,20 +93,20 @@ namespace S7Classic
                         // the linked set is narrowed by it as well as by the link kind.
                         S7ObjectArray linkedObjects = LinkedObjects( 106, 17960962 );
                         List<IAlarmObject> alarmObjects = new List<IAlarmObject>();
-                        IAlarmObject object_;
+                        IAlarmObject alarmObject;
                         for ( int index = 0; index < linkedObjects.Count; index++ )
                         {
                             // Every linked object is wrapped as an alarm object regardless of its
                             // native type; the cast with "as" turns a mismatched wrapper into null
                             // instead of an exception.
-                            object_ = (GetInstance( ObjectSet,
+                            alarmObject = (GetInstance( ObjectSet,
                                                     linkedObjects[ index ],
                                                     typeof( S7AlarmObject ) ) as IAlarmObject);
                             // Entries that could not be wrapped are dropped, so the array can be
                             // shorter than the linked set and is empty rather than null when
                             // nothing links.
-                            if (object_ != null)
-                                alarmObjects.Add( object_ );
+                            if (alarmObject != null)
+                                alarmObjects.Add( alarmObject );
                         }
                         return alarmObjects.ToArray();
                     }

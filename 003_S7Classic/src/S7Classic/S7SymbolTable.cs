@@ -34,14 +34,14 @@ namespace S7Classic
                 CheckDisposed();
                 // Only exactly one linked object is treated as the owning program; zero or several
                 // links give null.
-                S7ObjectArray li = LinkedObjects(AutIds.RelSymbolTableProgram, 0);
-                if (li.Count == 1)
+                S7ObjectArray linkedObjects = LinkedObjects(AutIds.RelSymbolTableProgram, 0);
+                if (linkedObjects.Count == 1)
                 {
                     // The cast yields null if the linked object does not implement
                     // IOfflineProgram.
-                    return GetInstance(ObjectSet, li[0], typeof(S7OfflineProgram)) as IOfflineProgram;
+                    return GetInstance(ObjectSet, linkedObjects[0], typeof(S7OfflineProgram)) as IOfflineProgram;
                 }
-                { return null; };
+                return null;
             }
         }
 
