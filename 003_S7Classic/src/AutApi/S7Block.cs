@@ -53,12 +53,11 @@ namespace S7Classic
             private IVariable[] GetVariables( BLOCKTYPE blockType, ushort blockNumber )
             {
                 List<IVariable> variables = new List<IVariable>();
-                S7Object object_ = m_Object;
-                if ( object_ is IBlock )
+                if ( m_Object is IBlock )
                 {
                     // Variables are resolved through the owning block's program folder, so a block
                     // with no single folder link yields an empty list.
-                    IOfflineProgramFolder programFolder = (object_ as IBlock).ProgramFolder;
+                    IOfflineProgramFolder programFolder = (m_Object as IBlock).ProgramFolder;
                     if ( programFolder != null )
                     {
                         // The block is looked up again by type and number in the folder, which may
@@ -83,7 +82,7 @@ namespace S7Classic
                                         case SECTION.OUTPUT:
                                         case SECTION.INOUT:
                                         case SECTION.STATIC:
-                                            (( S7Variable ) variable).Block = ( object_ as IBlock );
+                                            (( S7Variable ) variable).Block = ( m_Object as IBlock );
                                             variables.Add( variable );
                                             break;
                                     }
