@@ -55,12 +55,12 @@ namespace S7Classic
                         CheckDisposed();
                         // The table is returned only when exactly one object is linked; otherwise
                         // the symbol reports no table.
-                        S7ObjectArray linkedObjects = LinkedObjects( 27, 0 );
+                        S7ObjectArray linkedObjects = LinkedObjects( AutIds.RelSymbolSymbolTable, 0 );
                         if ( linkedObjects.Count == 1 )
                             return ( ISymbolTable ) GetInstance(
                                                         ObjectSet,
                                                         linkedObjects[ 0 ],
-                                                        typeof( S7SymbolTable ) as Type );
+                                                        typeof( S7SymbolTable ) );
                         return null;
                     }
                 } // get
