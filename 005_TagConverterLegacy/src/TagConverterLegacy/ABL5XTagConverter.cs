@@ -678,7 +678,7 @@ namespace TagConverterLegacy
 				bool isConvertError = false;
 				bool skipThisTag = true;
 				string m_VarName = string.Empty;
-				string CitectCangDatatype = string.Empty;
+				string CitectReasonForRejection = string.Empty;
 				string L5XDatatype = "";
 
 				m_VarName = e.Attributes.GetNamedItem("Name").Value;
@@ -701,25 +701,25 @@ namespace TagConverterLegacy
 						WriteAction(SeverityLevels.Info, 
 							Resources.GlobalResources.ArrayUnsInRTProf + " <" + m_VarName + "[" + m_Dimensions + "]");
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
 					}
 					else if (m_Dimensions.Contains(","))
 					{
 						// multidim array
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.mdaNotSupported;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.mdaNotSupported;
 					}
 					else if ((m_Dimensions.Length > 0) && ((L5XDatatype.Contains("STRING")) || (L5XDatatype.Contains("BOOL"))))
 					{
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.ArrayOfDataType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					// skip specific unsupported types
 					else if (Enum.IsDefined(typeof(enUnsupportedL5XTypes), L5XDatatype))
 					{
 						isConvertError = true;
-						CitectCangDatatype = 
+						CitectReasonForRejection = 
 							" <<< " + 
 							Resources.GlobalResources.PredefinedType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
@@ -750,7 +750,7 @@ namespace TagConverterLegacy
 									Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. "
 									+ Resources.GlobalResources.MoreThan1Instance);
 								isConvertError = true;
-								CitectCangDatatype = " <<< " + Resources.GlobalResources.CouldNotIdDT
+								CitectReasonForRejection = " <<< " + Resources.GlobalResources.CouldNotIdDT
 									+ " <" + tmpL5XDatatype + ">. " + Resources.GlobalResources.MoreThan1Instance;
 								break;
 							case 2:
@@ -758,7 +758,7 @@ namespace TagConverterLegacy
 									Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " +
 									Resources.GlobalResources.hasNoMembers);
 								isConvertError = true;
-								CitectCangDatatype = 
+								CitectReasonForRejection = 
 									" <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " +
 									Resources.GlobalResources.hasNoMembers;
 								break;
@@ -770,14 +770,14 @@ namespace TagConverterLegacy
 				{
 					//Y UNSUPPORTED
 					isConvertError = true;
-					CitectCangDatatype =
+					CitectReasonForRejection =
 						" <<< "+ Resources.GlobalResources.AliasTagNotSup;
 				}
 				//##Other tag types
 				else
 				{
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.unkTag;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.unkTag;
 				}
 
 				string arrayDimEqualsTo = string.Empty;
@@ -796,7 +796,7 @@ namespace TagConverterLegacy
 
 				WriteExportLine(
 					"CONTROLLERTAGS\\" + m_VarName, m_VarName, L5XDatatype,
-					arrayDimEqualsTo, isConvertError, CitectCangDatatype);
+					arrayDimEqualsTo, isConvertError, CitectReasonForRejection);
 			} //foreach
 			return true;
 		} //function
@@ -808,7 +808,7 @@ namespace TagConverterLegacy
 				bool isConvertError = false;
 				bool skipThisTag = true;
 				string m_VarName = string.Empty;
-				string CitectCangDatatype = string.Empty;
+				string CitectReasonForRejection = string.Empty;
 
 				m_VarName = NodeTagEach.Attributes.GetNamedItem("Name").Value;
 				XmlNode NodeTagType = NodeTagEach.Attributes.GetNamedItem("TagType");
@@ -834,25 +834,25 @@ namespace TagConverterLegacy
 						WriteAction(SeverityLevels.Info, 
 							Resources.GlobalResources.ArrayUnsInRTProf + " <" + m_VarName + "[" + m_Dimensions + "]");
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
 					}
 					else if (m_Dimensions.Contains(","))
 					{
 						// multidim array
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.mdaNotSupported;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.mdaNotSupported;
 					}
 					else if ((m_Dimensions.Length > 0) && (L5XDatatype.Contains("STRING") || L5XDatatype.Contains("BOOL")))
 					{
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.ArrayOfDataType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					else if (Enum.IsDefined(typeof(enUnsupportedL5XTypes), L5XDatatype))
 					{
 						//Y UNSUPPORTED
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.PredefinedType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					else if (DataTypeTable.ContainsKey(L5XDatatype))
@@ -881,14 +881,14 @@ namespace TagConverterLegacy
 									Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. "
 									+ Resources.GlobalResources.MoreThan1Instance);
 								isConvertError = true;
-								CitectCangDatatype =
+								CitectReasonForRejection =
 									" <<< " + Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. " + Resources.GlobalResources.MoreThan1Instance;
 								break;
 							case 2:
 								WriteAction(SeverityLevels.Info, 
 									Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers);
 								isConvertError = true;
-								CitectCangDatatype = " <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers;
+								CitectReasonForRejection = " <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers;
 								break;
 						}
 					}
@@ -898,13 +898,13 @@ namespace TagConverterLegacy
 				{
 					//Y UNSUPPORTED
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.AliasTagNotSup;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.AliasTagNotSup;
 				}
 				//## Other tag types
 				else
 				{
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.unkTag;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.unkTag;
 				}
 
 				string arrayDimEqualsTo = string.Empty;
@@ -927,7 +927,7 @@ namespace TagConverterLegacy
 					L5XDatatype,
 					arrayDimEqualsTo,
 					isConvertError,
-					CitectCangDatatype);
+					CitectReasonForRejection);
 			} //foreach
 			return true;
 		} //function
