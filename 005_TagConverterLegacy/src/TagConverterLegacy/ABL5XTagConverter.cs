@@ -310,7 +310,7 @@ namespace TagConverterLegacy
 			{
 				convStatTotalConv++;
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
 				string CitectReasonForRejection = string.Empty;
 
@@ -440,7 +440,7 @@ namespace TagConverterLegacy
 									// On 0 the members were already written by the recursive call,
 									// so the structure member itself gets no line of its own.
 									case 0:
-										skipThisTag = false;
+										writeThisTag = false;
 										break;
 									case 1:
 										WriteAction(SeverityLevels.Info, 
@@ -489,9 +489,9 @@ namespace TagConverterLegacy
 					arrayDimEqualsTo = m_Dimension1;
 				}
 
-				// skipThisTag is false only after a successful structure expansion. All other
+				// writeThisTag is false only after a successful structure expansion. All other
 				// members, accepted or rejected, fall through and get exactly one line.
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					WCF_TagNamePrefix + m_VarName,
@@ -676,7 +676,7 @@ namespace TagConverterLegacy
 			foreach (XmlNode e in ControllerTagBlock)
 			{
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
 				string CitectReasonForRejection = string.Empty;
 				string L5XDatatype = "";
@@ -743,7 +743,7 @@ namespace TagConverterLegacy
 						switch (retVal)
 						{
 							case 0:
-								skipThisTag = false;
+								writeThisTag = false;
 								break;
 							case 1:
 								WriteAction(SeverityLevels.Info, 
@@ -792,7 +792,7 @@ namespace TagConverterLegacy
 					}
 				}
 
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					"CONTROLLERTAGS\\" + m_VarName, m_VarName, L5XDatatype,
@@ -806,7 +806,7 @@ namespace TagConverterLegacy
 			foreach (XmlNode NodeTagEach in nodesPgmTags)
 			{
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
 				string CitectReasonForRejection = string.Empty;
 
@@ -874,7 +874,7 @@ namespace TagConverterLegacy
 						switch (retVal)
 						{
 							case 0:
-								skipThisTag = false;
+								writeThisTag = false;
 								break;
 							case 1:
 								WriteAction(SeverityLevels.Info, 
@@ -919,7 +919,7 @@ namespace TagConverterLegacy
 					arrayDimEqualsTo = m_Dimensions;
 				}
 
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					ProgramName + "\\" + m_VarName,
