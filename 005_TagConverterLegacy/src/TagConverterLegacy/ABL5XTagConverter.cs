@@ -605,34 +605,34 @@ namespace TagConverterLegacy
 						return false;
 					}
 
-					string foundControllername="";
+					string foundProgramName="";
 					string queryForTagBlockOfProgram = "";
 					XmlNodeList tagsOfPgm;
 					foreach (XmlNode PrgElem in ProgramElements)
 					{
 						//Query2: find Tag children of Program
-						foundControllername = PrgElem.Attributes.GetNamedItem("Name").Value;
+						foundProgramName = PrgElem.Attributes.GetNamedItem("Name").Value;
 						// The program name is inserted into the XPath without escaping. A name
 						// that contains a double quote would break this query.
-						queryForTagBlockOfProgram = "//Program[@Name = \"" + foundControllername + "\"]/Tags/Tag";
+						queryForTagBlockOfProgram = "//Program[@Name = \"" + foundProgramName + "\"]/Tags/Tag";
 						tagsOfPgm = InputXmlDoc.SelectNodes(queryForTagBlockOfProgram);
 						if (tagsOfPgm.Count > 0)
 						{
 							WriteAction(SeverityLevels.Info, 
 								Resources.GlobalResources.CvtTagsOfPgm + " " 
-								+ foundControllername + "...");
-							if (!ConvertProgramTags(tagsOfPgm, foundControllername))
+								+ foundProgramName + "...");
+							if (!ConvertProgramTags(tagsOfPgm, foundProgramName))
 							{
 								WriteAction(SeverityLevels.Error, 
 									Resources.GlobalResources.ErrCvtTagsOfPgm + " "
-									+ foundControllername);
+									+ foundProgramName);
 								return false;
 							}
 						}
 						else
 						{
 							WriteAction(SeverityLevels.Debug, 
-								Resources.GlobalResources.DetNoTagsInPgm + " " + foundControllername);
+								Resources.GlobalResources.DetNoTagsInPgm + " " + foundProgramName);
 							continue;
 						} // elsif numTagBlocksFound
 					} // foreach PrgElem
