@@ -144,7 +144,7 @@ namespace TagConverterLegacy
 		private void WriteExportLine(string VarName, string VarAddress,
 			string L5XDatatype, string ArrayElements, bool IsConvertError, string Comment)
 		{
-			string strNewCangListLine = string.Empty;
+			string strNewTagListLine = string.Empty;
 			string citectDatatype = string.Empty;
 			string stringLen = string.Empty;
 
@@ -218,7 +218,7 @@ namespace TagConverterLegacy
 			}
 
 			Comment = Comment.Trim();
-			strNewCangListLine = CreateTagOutputLine(
+			strNewTagListLine = CreateTagOutputLine(
 				VarName, connectionName,
 				VarAddress, citectDatatype,
 				stringLen, ArrayElements,
@@ -230,12 +230,12 @@ namespace TagConverterLegacy
 			// incremented.
 			if (IsConvertError)
 			{
-				ErrTagWR.WriteLine(strNewCangListLine);
+				ErrTagWR.WriteLine(strNewTagListLine);
 				iErrCount++;
 			}
 			else
 			{
-				TagWR.WriteLine(strNewCangListLine);
+				TagWR.WriteLine(strNewTagListLine);
 				iCount++;
 			}
 		} // function
