@@ -211,13 +211,13 @@ namespace TagConverterLegacy
             string Comment)
         {
             //get opc datatype
-            string myAddress = string.Empty;
-            string myWriteXConvType = string.Empty;
+            string myDataType = string.Empty;
+            string myStringLength = string.Empty;
 
             if (IsConvertError)
             {
                 //for unconverted tags use datatype from L5k
-                myAddress = L5KDatatype;
+                myDataType = L5KDatatype;
 
                 //plugin don't handle comma after ArrayElements
                 ArrayElements = ArrayElements.Replace(",", "_");
@@ -228,19 +228,19 @@ namespace TagConverterLegacy
                 // here becomes an error line even if the caller set no error.
                 if (DataTypeTable.ContainsKey(L5KDatatype.ToUpperInvariant()))
                 {
-                    myAddress = DataTypeTable[L5KDatatype.ToUpperInvariant()].ToString();
+                    myDataType = DataTypeTable[L5KDatatype.ToUpperInvariant()].ToString();
 
                     //extra address for string:  82  ... 50hex
                     if (L5KDatatype.ToUpperInvariant() == "STRING")
                     {
-                        myWriteXConvType = "82";
+                        myStringLength = "82";
                     }
                 }
                 else
                 {
                     IsConvertError = true;
-                    myAddress = L5KDatatype;
-                    Comment = Comment + " <<< " + GlobalResources.Datatype + " <" + myAddress + "> " + GlobalResources.warnTypUnkUns;
+                    myDataType = L5KDatatype;
+                    Comment = Comment + " <<< " + GlobalResources.Datatype + " <" + myDataType + "> " + GlobalResources.warnTypUnkUns;
                 }
 
 
@@ -251,7 +251,7 @@ namespace TagConverterLegacy
                 if (VarAddress.Length > 128)
                 {
                     IsConvertError = true;
-                    myAddress = L5KDatatype;
+                    myDataType = L5KDatatype;
                     vlog = GlobalResources.LenOver128 + " <" + VarAddress + ">.";
                     WriteAction(SeverityLevels.DebugWarning, vlog);
                     Comment = Comment + " <<< " + GlobalResources.LenOver128;
@@ -302,7 +302,7 @@ namespace TagConverterLegacy
             Comment = Comment.Trim();
 
             //create output
-            string strOutput = CreateTagOutputLine(VarName, connectionName, VarAddress, myAddress, myWriteXConvType, ArrayElements, "2",
+            string strOutput = CreateTagOutputLine(VarName, connectionName, VarAddress, myDataType, myStringLength, ArrayElements, "2",
                 this.selectedCycle, "", "", "", "", "", "", "", "", "", "", "", Comment);
 
             //write output
