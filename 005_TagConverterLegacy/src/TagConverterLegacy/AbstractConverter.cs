@@ -805,38 +805,38 @@ namespace TagConverterLegacy
                 return;
             }
             FileInfo fiSrc = null;
-            Exception ExBla = null;
+            Exception ExLast = null;
             try
             {
                 fiSrc = new FileInfo(SrcFileName);
             }
             catch (ArgumentException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (UnauthorizedAccessException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (PathTooLongException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (SecurityException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (System.NotSupportedException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
 
             // A SecurityException has already been shown in a message box by CheckException, so
             // only the other exceptions go to the log.
-            if (ExBla != null)
+            if (ExLast != null)
             {
-                if (!CheckException(ExBla))
-                    log(ExBla.Message, 3);
+                if (!CheckException(ExLast))
+                    log(ExLast.Message, 3);
                 return;
             }
             if (!fiSrc.Exists)
@@ -858,22 +858,22 @@ namespace TagConverterLegacy
             }
             catch (ArgumentException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (PathTooLongException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (SecurityException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
-            // ExBla is still null at this point, because any earlier exception already returned,
+            // ExLast is still null at this point, because any earlier exception already returned,
             // so a non-null value here comes only from the DirectoryInfo constructor.
-            if (ExBla != null)
+            if (ExLast != null)
             {
-                log(ExBla.Message, 3);
-                WriteAction(SeverityLevels.Error, GlobalResources.OutPath + ": " + ExBla.Message);
+                log(ExLast.Message, 3);
+                WriteAction(SeverityLevels.Error, GlobalResources.OutPath + ": " + ExLast.Message);
                 return;
             }
 
@@ -1488,7 +1488,7 @@ namespace TagConverterLegacy
         {
             bool bOK = false;
 
-            Exception ExBla = null;
+            Exception ExLast = null;
 
             // open input file stream
             try
@@ -1513,33 +1513,33 @@ namespace TagConverterLegacy
             }
             catch (System.IO.IOException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (ArgumentException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (UnauthorizedAccessException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (SecurityException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (System.NotSupportedException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
-            if (ExBla != null)
+            if (ExLast != null)
             {
-                MessageBox.Show(ExBla.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(ExLast.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 WriteAction(SeverityLevels.Error, GlobalResources.failOpenInput);
                 return false;
             }
             
             // open output file streams
-            ExBla = null;
+            ExLast = null;
             try
             {
                 // If the second file fails to open, the first writer stays open in TagWR.
@@ -1552,27 +1552,27 @@ namespace TagConverterLegacy
             }
             catch (System.IO.IOException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (ArgumentException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (UnauthorizedAccessException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (SecurityException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (System.NotSupportedException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
-            if (ExBla != null)
+            if (ExLast != null)
             {
-                MessageBox.Show(ExBla.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ExLast.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 bOK = false;
                 WriteAction(SeverityLevels.Error, GlobalResources.failCreateTagFile);
             }
@@ -1587,7 +1587,7 @@ namespace TagConverterLegacy
         {
             bool bOK = false;
 
-            Exception ExBla = null;
+            Exception ExLast = null;
             try
             {
                 WriteAction(SeverityLevels.Info, GlobalResources.infoCreateConnFile + " " + ConnFileName);
@@ -1617,25 +1617,25 @@ namespace TagConverterLegacy
             }
             catch (System.IO.IOException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (ArgumentException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (UnauthorizedAccessException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (SecurityException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
             catch (System.NotSupportedException Ex)
             {
-                ExBla = Ex;
+                ExLast = Ex;
             }
-            if (ExBla != null)
+            if (ExLast != null)
             {
                 bOK = false;
                 WriteAction(SeverityLevels.Error, GlobalResources.failCreateConnFile + " " + ConnFileName + "!");
