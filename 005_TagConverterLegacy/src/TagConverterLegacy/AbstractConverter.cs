@@ -788,7 +788,7 @@ namespace TagConverterLegacy
         public void Do_btStart_Click(object sender, System.EventArgs e)
         {
             listBoxAction.Rows.Clear();
-            log("S7Log_ConversionStarted", (string)null, 0);
+            log("S7Log_ConversionStarted", null, 0);
             sdItemDic.Clear();
             tagConverter = null;
             //No localization
@@ -1020,7 +1020,7 @@ namespace TagConverterLegacy
                         // ignore
                     }
                     #endregion temporary files
-                    log("S7Log_ConversionFinished", (string)null, 0);
+                    log("S7Log_ConversionFinished", null, 0);
                 }
             }
             else
@@ -1799,9 +1799,7 @@ namespace TagConverterLegacy
             System.Globalization.CultureInfo info = new System.Globalization.CultureInfo(strShortLang);
             if (info != null)
             {
-                string strDisplayName = info.DisplayName;
-                string strEnglish = info.EnglishName;
-                retString = strDisplayName;
+                retString = info.DisplayName;
             }
             return retString;
         }
@@ -1815,7 +1813,7 @@ namespace TagConverterLegacy
         {
             // TagConverter is null in this base class, so this handler only does something in
             // subclasses that return a converter.
-            if (this != null && TagConverter != null)
+            if (TagConverter != null)
             {
                 {
                     string newSelValue = OutputTypeCombo.Text;
