@@ -182,7 +182,7 @@ namespace TagConverterLegacy
             string line;
             string Name = "";
             char[] SeparatorChars = {';'};
-            string[] rows = new string[6];
+            string[] fields = new string[6];
 
             bool ok = true;
             while ((line = this.InputSR.ReadLine()) != null)
@@ -194,15 +194,15 @@ namespace TagConverterLegacy
                 {
                     // With a count of 6, any semicolons after the fifth stay inside the last
                     // field, so a comment may itself contain semicolons.
-                    rows = line.Split(SeparatorChars, 6);
+                    fields = line.Split(SeparatorChars, 6);
                     // A line with fewer than four fields has no address and is no register
                     // record: the conversion stops and reports failure.
-                    if (rows.Length < 4)
+                    if (fields.Length < 4)
                     {
                         ok = false;
                         break;
                     }
-                    Name = rows[1];
+                    Name = fields[1];
                 }
                 catch (ArgumentException)
                 {
@@ -216,7 +216,7 @@ namespace TagConverterLegacy
                 {
                     Name = Name.Substring(1, Name.Length - 2);
                 }
-                WriteExportLine(Name, rows);
+                WriteExportLine(Name, fields);
                 iCount++;
             }
             return ok;
