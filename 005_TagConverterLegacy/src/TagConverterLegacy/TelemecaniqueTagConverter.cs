@@ -280,12 +280,12 @@ namespace TagConverterLegacy
 		/// <returns>Extracted TagInfo</returns>
 		private TagInfo AnalyzeTXTLine(string input)
 		{
-			string[] numbersplitted = input.Split(new char[] { '\t' });
+			string[] fields = input.Split(new char[] { '\t' });
 			TagInfo tagInfo = new TagInfo();
 
 			// Lines with fewer than five tab fields, empty lines included, come out as error tags.
 			// They are written to the error list instead of stopping the conversion.
-			if (numbersplitted.Length < 5)
+			if (fields.Length < 5)
 			{
 				tagInfo.tagError = true;
 				return tagInfo;
@@ -293,28 +293,28 @@ namespace TagConverterLegacy
 
 			// Lines whose first field begins with '%' have address and name in swapped columns
 			// compared with the older layout.
-			if (numbersplitted[0].StartsWith("%"))
+			if (fields[0].StartsWith("%"))
 			{
 				// New flash format
-				tagInfo.tagAddress = numbersplitted[0].Trim();
-				tagInfo.tagName = numbersplitted[1].Trim();
+				tagInfo.tagAddress = fields[0].Trim();
+				tagInfo.tagName = fields[1].Trim();
 				tagInfo.isPL7Tag = true;
 			}
 			else
 			{
 				// Old flash format
-				tagInfo.tagAddress = numbersplitted[1].Trim();
-				tagInfo.tagName = numbersplitted[0].Trim();
+				tagInfo.tagAddress = fields[1].Trim();
+				tagInfo.tagName = fields[0].Trim();
 			}
-			tagInfo.dataType = numbersplitted[2].Trim();
-			tagInfo.comment = numbersplitted[3].Trim();
+			tagInfo.dataType = fields[2].Trim();
+			tagInfo.comment = fields[3].Trim();
 			// The surrounding quote characters are stripped by cutting the first and last
 			// character. A field of length 0 or 1 is left unchanged.
 			if (tagInfo.comment.Length > 1)
 			{
 				tagInfo.comment = tagInfo.comment.Substring(1, tagInfo.comment.Length - 2);
 			}
-			tagInfo.startValue = numbersplitted[4].Trim();
+			tagInfo.startValue = fields[4].Trim();
 			if (tagInfo.startValue.Length > 1)
 			{
 				tagInfo.startValue = tagInfo.startValue.Substring(1, tagInfo.startValue.Length - 2);
