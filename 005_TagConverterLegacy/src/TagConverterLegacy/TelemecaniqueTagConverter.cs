@@ -125,9 +125,9 @@ namespace TagConverterLegacy
             bool isMyFileType = false;
 
             // String to upper case, remove all spaces at end
-            string efsFileName = strFileName.ToUpperInvariant().TrimEnd();
+            string fileName = strFileName.ToUpperInvariant().TrimEnd();
 
-            if (efsFileName.EndsWith(".TXT"))
+            if (fileName.EndsWith(".TXT"))
             {
                 StreamReader inputCheckSR = null;
                 try
