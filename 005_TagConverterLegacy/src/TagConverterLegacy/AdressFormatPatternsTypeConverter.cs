@@ -14,8 +14,7 @@ namespace TagConverterLegacy
         public static AdressFormatPatterns StringToType(string resourceText)
         {
             TypeConverter converter = new AdressFormatPatternsTypeConverter();
-            object resultObj = converter.ConvertFromString(resourceText);
-            return ((AdressFormatPatterns)resultObj);
+            return ((AdressFormatPatterns)converter.ConvertFromString(resourceText));
         }
         public static String TypeToString(AdressFormatPatterns adressFormat)
         {

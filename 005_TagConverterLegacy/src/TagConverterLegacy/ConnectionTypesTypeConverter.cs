@@ -18,8 +18,7 @@ namespace TagConverterLegacy
         public static ConnectionTypes StringToType(string resourceText)
         {
             TypeConverter converter = new ConnectionTypesTypeConverter();
-            object resultObj = converter.ConvertFromString(resourceText);
-            return ((ConnectionTypes)resultObj);
+            return ((ConnectionTypes)converter.ConvertFromString(resourceText));
         }
         public static String TypeToString(ConnectionTypes connectionType)
         {
