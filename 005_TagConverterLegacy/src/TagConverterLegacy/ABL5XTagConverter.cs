@@ -144,7 +144,7 @@ namespace TagConverterLegacy
 		private void WriteExportLine(string VarName, string VarAddress,
 			string L5XDatatype, string ArrayElements, bool IsConvertError, string Comment)
 		{
-			string strNewCangListLine = string.Empty;
+			string strNewTagListLine = string.Empty;
 			string citectDatatype = string.Empty;
 			string stringLen = string.Empty;
 
@@ -218,7 +218,7 @@ namespace TagConverterLegacy
 			}
 
 			Comment = Comment.Trim();
-			strNewCangListLine = CreateTagOutputLine(
+			strNewTagListLine = CreateTagOutputLine(
 				VarName, connectionName,
 				VarAddress, citectDatatype,
 				stringLen, ArrayElements,
@@ -230,12 +230,12 @@ namespace TagConverterLegacy
 			// incremented.
 			if (IsConvertError)
 			{
-				ErrTagWR.WriteLine(strNewCangListLine);
+				ErrTagWR.WriteLine(strNewTagListLine);
 				iErrCount++;
 			}
 			else
 			{
-				TagWR.WriteLine(strNewCangListLine);
+				TagWR.WriteLine(strNewTagListLine);
 				iCount++;
 			}
 		} // function
@@ -310,7 +310,7 @@ namespace TagConverterLegacy
 			{
 				convStatTotalConv++;
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
 				string CitectReasonForRejection = string.Empty;
 
@@ -440,7 +440,7 @@ namespace TagConverterLegacy
 									// On 0 the members were already written by the recursive call,
 									// so the structure member itself gets no line of its own.
 									case 0:
-										skipThisTag = false;
+										writeThisTag = false;
 										break;
 									case 1:
 										WriteAction(SeverityLevels.Info, 
@@ -489,9 +489,9 @@ namespace TagConverterLegacy
 					arrayDimEqualsTo = m_Dimension1;
 				}
 
-				// skipThisTag is false only after a successful structure expansion. All other
+				// writeThisTag is false only after a successful structure expansion. All other
 				// members, accepted or rejected, fall through and get exactly one line.
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					WCF_TagNamePrefix + m_VarName,
@@ -605,34 +605,34 @@ namespace TagConverterLegacy
 						return false;
 					}
 
-					string foundControllername="";
+					string foundProgramName="";
 					string queryForTagBlockOfProgram = "";
 					XmlNodeList tagsOfPgm;
 					foreach (XmlNode PrgElem in ProgramElements)
 					{
 						//Query2: find Tag children of Program
-						foundControllername = PrgElem.Attributes.GetNamedItem("Name").Value;
+						foundProgramName = PrgElem.Attributes.GetNamedItem("Name").Value;
 						// The program name is inserted into the XPath without escaping. A name
 						// that contains a double quote would break this query.
-						queryForTagBlockOfProgram = "//Program[@Name = \"" + foundControllername + "\"]/Tags/Tag";
+						queryForTagBlockOfProgram = "//Program[@Name = \"" + foundProgramName + "\"]/Tags/Tag";
 						tagsOfPgm = InputXmlDoc.SelectNodes(queryForTagBlockOfProgram);
 						if (tagsOfPgm.Count > 0)
 						{
 							WriteAction(SeverityLevels.Info, 
 								Resources.GlobalResources.CvtTagsOfPgm + " " 
-								+ foundControllername + "...");
-							if (!ConvertProgramTags(tagsOfPgm, foundControllername))
+								+ foundProgramName + "...");
+							if (!ConvertProgramTags(tagsOfPgm, foundProgramName))
 							{
 								WriteAction(SeverityLevels.Error, 
 									Resources.GlobalResources.ErrCvtTagsOfPgm + " "
-									+ foundControllername);
+									+ foundProgramName);
 								return false;
 							}
 						}
 						else
 						{
 							WriteAction(SeverityLevels.Debug, 
-								Resources.GlobalResources.DetNoTagsInPgm + " " + foundControllername);
+								Resources.GlobalResources.DetNoTagsInPgm + " " + foundProgramName);
 							continue;
 						} // elsif numTagBlocksFound
 					} // foreach PrgElem
@@ -676,9 +676,9 @@ namespace TagConverterLegacy
 			foreach (XmlNode e in ControllerTagBlock)
 			{
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
-				string CitectCangDatatype = string.Empty;
+				string CitectReasonForRejection = string.Empty;
 				string L5XDatatype = "";
 
 				m_VarName = e.Attributes.GetNamedItem("Name").Value;
@@ -701,25 +701,25 @@ namespace TagConverterLegacy
 						WriteAction(SeverityLevels.Info, 
 							Resources.GlobalResources.ArrayUnsInRTProf + " <" + m_VarName + "[" + m_Dimensions + "]");
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
 					}
 					else if (m_Dimensions.Contains(","))
 					{
 						// multidim array
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.mdaNotSupported;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.mdaNotSupported;
 					}
 					else if ((m_Dimensions.Length > 0) && ((L5XDatatype.Contains("STRING")) || (L5XDatatype.Contains("BOOL"))))
 					{
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.ArrayOfDataType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					// skip specific unsupported types
 					else if (Enum.IsDefined(typeof(enUnsupportedL5XTypes), L5XDatatype))
 					{
 						isConvertError = true;
-						CitectCangDatatype = 
+						CitectReasonForRejection = 
 							" <<< " + 
 							Resources.GlobalResources.PredefinedType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
@@ -743,14 +743,14 @@ namespace TagConverterLegacy
 						switch (retVal)
 						{
 							case 0:
-								skipThisTag = false;
+								writeThisTag = false;
 								break;
 							case 1:
 								WriteAction(SeverityLevels.Info, 
 									Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. "
 									+ Resources.GlobalResources.MoreThan1Instance);
 								isConvertError = true;
-								CitectCangDatatype = " <<< " + Resources.GlobalResources.CouldNotIdDT
+								CitectReasonForRejection = " <<< " + Resources.GlobalResources.CouldNotIdDT
 									+ " <" + tmpL5XDatatype + ">. " + Resources.GlobalResources.MoreThan1Instance;
 								break;
 							case 2:
@@ -758,7 +758,7 @@ namespace TagConverterLegacy
 									Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " +
 									Resources.GlobalResources.hasNoMembers);
 								isConvertError = true;
-								CitectCangDatatype = 
+								CitectReasonForRejection = 
 									" <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " +
 									Resources.GlobalResources.hasNoMembers;
 								break;
@@ -770,14 +770,14 @@ namespace TagConverterLegacy
 				{
 					//Y UNSUPPORTED
 					isConvertError = true;
-					CitectCangDatatype =
+					CitectReasonForRejection =
 						" <<< "+ Resources.GlobalResources.AliasTagNotSup;
 				}
 				//##Other tag types
 				else
 				{
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.unkTag;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.unkTag;
 				}
 
 				string arrayDimEqualsTo = string.Empty;
@@ -792,11 +792,11 @@ namespace TagConverterLegacy
 					}
 				}
 
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					"CONTROLLERTAGS\\" + m_VarName, m_VarName, L5XDatatype,
-					arrayDimEqualsTo, isConvertError, CitectCangDatatype);
+					arrayDimEqualsTo, isConvertError, CitectReasonForRejection);
 			} //foreach
 			return true;
 		} //function
@@ -806,9 +806,9 @@ namespace TagConverterLegacy
 			foreach (XmlNode NodeTagEach in nodesPgmTags)
 			{
 				bool isConvertError = false;
-				bool skipThisTag = true;
+				bool writeThisTag = true;
 				string m_VarName = string.Empty;
-				string CitectCangDatatype = string.Empty;
+				string CitectReasonForRejection = string.Empty;
 
 				m_VarName = NodeTagEach.Attributes.GetNamedItem("Name").Value;
 				XmlNode NodeTagType = NodeTagEach.Attributes.GetNamedItem("TagType");
@@ -834,25 +834,25 @@ namespace TagConverterLegacy
 						WriteAction(SeverityLevels.Info, 
 							Resources.GlobalResources.ArrayUnsInRTProf + " <" + m_VarName + "[" + m_Dimensions + "]");
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.ArrayUnsInRTProf;
 					}
 					else if (m_Dimensions.Contains(","))
 					{
 						// multidim array
 						isConvertError = true;
-						CitectCangDatatype = " <<< " + Resources.GlobalResources.mdaNotSupported;
+						CitectReasonForRejection = " <<< " + Resources.GlobalResources.mdaNotSupported;
 					}
 					else if ((m_Dimensions.Length > 0) && (L5XDatatype.Contains("STRING") || L5XDatatype.Contains("BOOL")))
 					{
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.ArrayOfDataType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					else if (Enum.IsDefined(typeof(enUnsupportedL5XTypes), L5XDatatype))
 					{
 						//Y UNSUPPORTED
 						isConvertError = true;
-						CitectCangDatatype =
+						CitectReasonForRejection =
 							" <<< " + Resources.GlobalResources.PredefinedType + " <" + L5XDatatype + "> " + Resources.GlobalResources.notSupported;
 					}
 					else if (DataTypeTable.ContainsKey(L5XDatatype))
@@ -874,21 +874,21 @@ namespace TagConverterLegacy
 						switch (retVal)
 						{
 							case 0:
-								skipThisTag = false;
+								writeThisTag = false;
 								break;
 							case 1:
 								WriteAction(SeverityLevels.Info, 
 									Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. "
 									+ Resources.GlobalResources.MoreThan1Instance);
 								isConvertError = true;
-								CitectCangDatatype =
+								CitectReasonForRejection =
 									" <<< " + Resources.GlobalResources.CouldNotIdDT + " <" + tmpL5XDatatype + ">. " + Resources.GlobalResources.MoreThan1Instance;
 								break;
 							case 2:
 								WriteAction(SeverityLevels.Info, 
 									Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers);
 								isConvertError = true;
-								CitectCangDatatype = " <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers;
+								CitectReasonForRejection = " <<< " + Resources.GlobalResources.Datatype + " <" + tmpL5XDatatype + "> " + Resources.GlobalResources.hasNoMembers;
 								break;
 						}
 					}
@@ -898,13 +898,13 @@ namespace TagConverterLegacy
 				{
 					//Y UNSUPPORTED
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.AliasTagNotSup;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.AliasTagNotSup;
 				}
 				//## Other tag types
 				else
 				{
 					isConvertError = true;
-					CitectCangDatatype = " <<< " + Resources.GlobalResources.unkTag;
+					CitectReasonForRejection = " <<< " + Resources.GlobalResources.unkTag;
 				}
 
 				string arrayDimEqualsTo = string.Empty;
@@ -919,7 +919,7 @@ namespace TagConverterLegacy
 					arrayDimEqualsTo = m_Dimensions;
 				}
 
-				if (!skipThisTag) continue;
+				if (!writeThisTag) continue;
 
 				WriteExportLine(
 					ProgramName + "\\" + m_VarName,
@@ -927,7 +927,7 @@ namespace TagConverterLegacy
 					L5XDatatype,
 					arrayDimEqualsTo,
 					isConvertError,
-					CitectCangDatatype);
+					CitectReasonForRejection);
 			} //foreach
 			return true;
 		} //function
