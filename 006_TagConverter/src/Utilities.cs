@@ -47,8 +47,7 @@ namespace TagConverter
         public static string GetRootDirectory()
         {
             // Directory of the running executable, not the current working directory.
-            string strRootDirectory = Path.GetDirectoryName(Application.ExecutablePath);
-            return strRootDirectory;
+            return Path.GetDirectoryName(Application.ExecutablePath);
         }
     }
 }
