@@ -342,10 +342,10 @@ namespace TagConverterDll
         {
             // Each list becomes one spreadsheet row (SetCellValue takes column, then row): index 0
             // goes to row 2, index 1 to row 3, so row 1 stays free for the header labels.
-            uint uiColum = (uint)(index + 2);
+            uint uiRow = (uint)(index + 2);
             // Items run along the row from column 1, so the first item sits under the first header
             // label.
-            uint uiRow = 1;
+            uint uiColumn = 1;
 
             // The SheetData lookup is cached on the first row and reused for every later CreateRow
             // call.
@@ -360,9 +360,9 @@ namespace TagConverterDll
                 // stay under their own header.
                 if (item != string.Empty)
                 {
-                    Excel.SetCellValue(Document, HmiTagSheetData, sheetData, uiRow, uiColum, item, false, false);
+                    Excel.SetCellValue(Document, HmiTagSheetData, sheetData, uiColumn, uiRow, item, false, false);
                 }
-                uiRow++;
+                uiColumn++;
             }
         }
 
