@@ -18,7 +18,7 @@ namespace TagConverterDll
     {
         #region Properties
 
-        private static string s_RowChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+        private static string s_ColumnChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         private SheetData sheetData;
 
         #region Excel Members
@@ -292,12 +292,12 @@ namespace TagConverterDll
             while (index / 26 > 0)
             {
                 int mod = index % 26;
-                prefix = s_RowChars[mod] + prefix;
+                prefix = s_ColumnChars[mod] + prefix;
                 // Subtracting one after the division makes the next digit zero-based as well, so
                 // 26 becomes "A" + "A" rather than "BA".
                 index = ((index - mod) / 26) - 1;
             }
-            return s_RowChars[index] + prefix;
+            return s_ColumnChars[index] + prefix;
 
         }
         #region CreateColumns - 2nd Version (Lookup Table & Count)
