@@ -24,7 +24,7 @@ namespace TagConverterDll
         #region Excel Members
 
         private SpreadsheetDocument Document { get; set; }
-        private Worksheet HmiTagSheetData { get; set; } 
+        private Worksheet HmiTagSheet { get; set; } 
 
         #endregion
 
@@ -72,7 +72,7 @@ namespace TagConverterDll
             // Every call creates a new workbook and "Hmi Tags" sheet and overwrites Document
             // without checking whether one is already open.
             Document        = Excel.CreateWorkbook(m_OutputfileName);
-            HmiTagSheetData = Excel.AddWorksheet(Document, "Hmi Tags");
+            HmiTagSheet     = Excel.AddWorksheet(Document, "Hmi Tags");
 
             if (CreateSymbols)
             {
@@ -96,7 +96,7 @@ namespace TagConverterDll
 
                 // Header labels go along row 1 starting at column 1, one label per column, in the
                 // order of headerList.
-                Excel.SetCellValue(Document, HmiTagSheetData, null, uHeaderCounter, 1, ColumnName, false, false);
+                Excel.SetCellValue(Document, HmiTagSheet, null, uHeaderCounter, 1, ColumnName, false, false);
 
                 uHeaderCounter++;
             }
@@ -144,7 +144,7 @@ namespace TagConverterDll
                 return false;
 
             Document = Excel.CreateWorkbook(filePath);
-            HmiTagSheetData = Excel.AddWorksheet(Document, "Hmi Tags");
+            HmiTagSheet = Excel.AddWorksheet(Document, "Hmi Tags");
 
             if (createSymbols)
             {
@@ -153,7 +153,7 @@ namespace TagConverterDll
 
             // With keepComments false only four headers are written, so the comment column never
             // appears.
-            WriteHeadersTags(HmiTagSheetData, langID, keepComments);
+            WriteHeadersTags(HmiTagSheet, langID, keepComments);
 
             return true;
         }
@@ -310,7 +310,7 @@ namespace TagConverterDll
             // create this to store the 'header' withthe columns name
             Row headerRow = new Row() { RowIndex = 1 };
             // Row 1 holds the column names, so data rows have to start at row 2.
-            HmiTagSheetData.Append(headerRow);
+            HmiTagSheet.Append(headerRow);
 
             Cell cell;
 
@@ -351,7 +351,7 @@ namespace TagConverterDll
             // call.
             if (sheetData == null)
             {
-                sheetData = HmiTagSheetData.GetFirstChild<SheetData>();
+                sheetData = HmiTagSheet.GetFirstChild<SheetData>();
             }
 
             foreach (string item in Items)
@@ -360,7 +360,7 @@ namespace TagConverterDll
                 // stay under their own header.
                 if (item != string.Empty)
                 {
-                    Excel.SetCellValue(Document, HmiTagSheetData, sheetData, uiColumn, uiRow, item, false, false);
+                    Excel.SetCellValue(Document, HmiTagSheet, sheetData, uiColumn, uiRow, item, false, false);
                 }
                 uiColumn++;
             }
@@ -385,7 +385,7 @@ namespace TagConverterDll
 
                         try
                         {
-                            HmiTagSheetData.Save();
+                            HmiTagSheet.Save();
 
                             return true;
                         }
