@@ -54,13 +54,12 @@ namespace TagConverterDll
             {
                 // Only the concrete class's own attribute is read; inherit false ignores one
                 // placed on a base converter.
-                object[] o = GetType().GetCustomAttributes(typeof(Converter), false);
+                object[] attributes = GetType().GetCustomAttributes(typeof(Converter), false);
                 // Exactly one attribute is required; zero, or more if the attribute allows
                 // multiples, throws.
-                if (o.Length == 1)
+                if (attributes.Length == 1)
                 {
-                    Converter v = (Converter)o[0];
-                    return v.Id;
+                    return ((Converter)attributes[0]).Id;
                 }
                 else
                     throw new Exception("Missing Converter Attribute");

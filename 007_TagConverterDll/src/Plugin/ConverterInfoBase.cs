@@ -14,9 +14,9 @@ namespace TagConverterDll
         {
             get
             {
-                object[] o = GetType().GetCustomAttributes(typeof(ConverterInfo), false);
-                if (o.Length == 1)
-                    return ((ConverterInfo)o[0]).Id;
+                object[] attributes = GetType().GetCustomAttributes(typeof(ConverterInfo), false);
+                if (attributes.Length == 1)
+                    return ((ConverterInfo)attributes[0]).Id;
                 else
                     throw new Exception("Missing ConverterInfo Attribute");
             }

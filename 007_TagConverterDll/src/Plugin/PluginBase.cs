@@ -14,9 +14,9 @@ namespace TagConverterDll
         {
             get
             {
-                object[] o = GetType().GetCustomAttributes(typeof(Plugin), false);
-                if (o.Length == 1)
-                    return ((Plugin)o[0]).Id;
+                object[] attributes = GetType().GetCustomAttributes(typeof(Plugin), false);
+                if (attributes.Length == 1)
+                    return ((Plugin)attributes[0]).Id;
                 else
                     throw new Exception("Missing Plugin Attribute");
             }

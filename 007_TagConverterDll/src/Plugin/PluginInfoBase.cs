@@ -17,9 +17,9 @@ namespace TagConverterDll
         {
             get
             {
-                object[] o = GetType().GetCustomAttributes(typeof(PluginInfo), false);
-                if (o.Length == 1)
-                    return ((PluginInfo)o[0]).Id;
+                object[] attributes = GetType().GetCustomAttributes(typeof(PluginInfo), false);
+                if (attributes.Length == 1)
+                    return ((PluginInfo)attributes[0]).Id;
                 else
                     throw new Exception("Missing PluginInfo Attribute");
             }
