@@ -142,7 +142,7 @@ namespace TagConverterDll.Interfaces
 		WRONG_FILE_EXTENSION,
 		NULL_FILE,
 		NO_DIR_PRESENT,
-		// Names used by 006 and 008 for the same codes
+		// Names used by TagConverter and the SIMATIC STEP 7 plug-in for the same codes
 		Okay = SUCCESS,
 		INVALID_FILE_EXT = WRONG_FILE_EXTENSION, InvalidExtension = WRONG_FILE_EXTENSION,
 		INVALID_OUTPUT_DIRECTORY = NO_DIR_PRESENT, InvalidDirectory = NO_DIR_PRESENT
@@ -207,7 +207,7 @@ namespace TagConverterDll.Interfaces
         /// This is the value that XlsxOutput.SaveFile returns after an xlsx file is saved.
         /// </summary>
         CAP_SAVE_XLSL,
-        // Names used by 008 for the same steps
+        // Names used by the SIMATIC STEP 7 plug-in for the same steps
         variable = CAP_COV, postprocessVarTags = CAP_COV2, exportTags = CAP_WRITE,
         CSV = CAP_SAVE, XML = CAP_SAVE_XML, BMP = CAP_SAVE_XLSL
     }
