@@ -18,13 +18,13 @@ namespace TagConverterDll
     {
         #region Properties
 
-        private static string s_RowChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+        private static string s_ColumnChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         private SheetData sheetData;
 
         #region Excel Members
 
         private SpreadsheetDocument Document { get; set; }
-        private Worksheet HmiTagSheetData { get; set; } 
+        private Worksheet HmiTagSheet { get; set; } 
 
         #endregion
 
@@ -72,7 +72,7 @@ namespace TagConverterDll
             // Every call creates a new workbook and "Hmi Tags" sheet and overwrites Document
             // without checking whether one is already open.
             Document        = Excel.CreateWorkbook(m_OutputfileName);
-            HmiTagSheetData = Excel.AddWorksheet(Document, "Hmi Tags");
+            HmiTagSheet     = Excel.AddWorksheet(Document, "Hmi Tags");
 
             if (CreateSymbols)
             {
@@ -96,7 +96,7 @@ namespace TagConverterDll
 
                 // Header labels go along row 1 starting at column 1, one label per column, in the
                 // order of headerList.
-                Excel.SetCellValue(Document, HmiTagSheetData, null, uHeaderCounter, 1, ColumnName, false, false);
+                Excel.SetCellValue(Document, HmiTagSheet, null, uHeaderCounter, 1, ColumnName, false, false);
 
                 uHeaderCounter++;
             }
@@ -144,7 +144,7 @@ namespace TagConverterDll
                 return false;
 
             Document = Excel.CreateWorkbook(filePath);
-            HmiTagSheetData = Excel.AddWorksheet(Document, "Hmi Tags");
+            HmiTagSheet = Excel.AddWorksheet(Document, "Hmi Tags");
 
             if (createSymbols)
             {
@@ -153,7 +153,7 @@ namespace TagConverterDll
 
             // With keepComments false only four headers are written, so the comment column never
             // appears.
-            WriteHeadersTags(HmiTagSheetData, langID, keepComments);
+            WriteHeadersTags(HmiTagSheet, langID, keepComments);
 
             return true;
         }
@@ -292,12 +292,12 @@ namespace TagConverterDll
             while (index / 26 > 0)
             {
                 int mod = index % 26;
-                prefix = s_RowChars[mod] + prefix;
+                prefix = s_ColumnChars[mod] + prefix;
                 // Subtracting one after the division makes the next digit zero-based as well, so
                 // 26 becomes "A" + "A" rather than "BA".
                 index = ((index - mod) / 26) - 1;
             }
-            return s_RowChars[index] + prefix;
+            return s_ColumnChars[index] + prefix;
 
         }
         #region CreateColumns - 2nd Version (Lookup Table & Count)
@@ -310,7 +310,7 @@ namespace TagConverterDll
             // create this to store the 'header' withthe columns name
             Row headerRow = new Row() { RowIndex = 1 };
             // Row 1 holds the column names, so data rows have to start at row 2.
-            HmiTagSheetData.Append(headerRow);
+            HmiTagSheet.Append(headerRow);
 
             Cell cell;
 
@@ -342,16 +342,16 @@ namespace TagConverterDll
         {
             // Each list becomes one spreadsheet row (SetCellValue takes column, then row): index 0
             // goes to row 2, index 1 to row 3, so row 1 stays free for the header labels.
-            uint uiColum = (uint)(index + 2);
+            uint uiRow = (uint)(index + 2);
             // Items run along the row from column 1, so the first item sits under the first header
             // label.
-            uint uiRow = 1;
+            uint uiColumn = 1;
 
             // The SheetData lookup is cached on the first row and reused for every later CreateRow
             // call.
             if (sheetData == null)
             {
-                sheetData = HmiTagSheetData.GetFirstChild<SheetData>();
+                sheetData = HmiTagSheet.GetFirstChild<SheetData>();
             }
 
             foreach (string item in Items)
@@ -360,9 +360,9 @@ namespace TagConverterDll
                 // stay under their own header.
                 if (item != string.Empty)
                 {
-                    Excel.SetCellValue(Document, HmiTagSheetData, sheetData, uiRow, uiColum, item, false, false);
+                    Excel.SetCellValue(Document, HmiTagSheet, sheetData, uiColumn, uiRow, item, false, false);
                 }
-                uiRow++;
+                uiColumn++;
             }
         }
 
@@ -385,7 +385,7 @@ namespace TagConverterDll
 
                         try
                         {
-                            HmiTagSheetData.Save();
+                            HmiTagSheet.Save();
 
                             return true;
                         }
