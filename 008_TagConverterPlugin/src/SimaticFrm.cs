@@ -600,9 +600,7 @@ namespace TagConverterPlugin
         {
             treeView.ExpandAll();
 
-            System.Windows.Forms.TreeNode topNode = treeView.Nodes[0];
-
-            TraverseTreeNodes(topNode);
+            TraverseTreeNodes(treeView.Nodes[0]);
         }
 
         /// <summary>
@@ -1116,9 +1114,7 @@ namespace TagConverterPlugin
 
                 foreach (IVariable childVar in iVar.Variables)
                 {
-                    IVariable iChildVar = childVar;
-
-                    AddVariableToSimaticList(iChildVar, sVar.SubVariable);
+                    AddVariableToSimaticList(childVar, sVar.SubVariable);
                 }
             }
 
