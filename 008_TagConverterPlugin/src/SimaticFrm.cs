@@ -264,7 +264,7 @@ namespace TagConverterPlugin
                 {
                     // Only the two plain check states are pushed down. Mixed (2) and error (3) are
                     // never copied to children.
-                    if (e.Node.StateImageIndex == 0 || e.Node.StateImageIndex == 1)
+                    if (e.Node.StateImageIndex == (int)CheckNode.CheckState.UNCHECKED || e.Node.StateImageIndex == (int)CheckNode.CheckState.CHECKED)
                     {
                         UpdateChildNodes((CheckNode)e.Node.Tag, e.Node.StateImageIndex);
 
@@ -390,8 +390,8 @@ namespace TagConverterPlugin
                             e.Node.Nodes.Clear();
                             e.Node.ImageIndex = 4;
                             e.Node.SelectedImageIndex = 4;
-                            ((CheckNode)e.Node.Tag).State = 3;
-                            e.Node.StateImageIndex = 3;
+                            ((CheckNode)e.Node.Tag).State = (int)CheckNode.CheckState.NOT_AVAILABLE;
+                            e.Node.StateImageIndex = (int)CheckNode.CheckState.NOT_AVAILABLE;
                         }
                     }
 
@@ -451,8 +451,8 @@ namespace TagConverterPlugin
                             e.Node.Nodes.Clear();
                             e.Node.ImageIndex = 4;
                             e.Node.SelectedImageIndex = 4;
-                            ((CheckNode)e.Node.Tag).State = 3;
-                            e.Node.StateImageIndex = 3;
+                            ((CheckNode)e.Node.Tag).State = (int)CheckNode.CheckState.NOT_AVAILABLE;
+                            e.Node.StateImageIndex = (int)CheckNode.CheckState.NOT_AVAILABLE;
                         }
                     }
                 }
@@ -483,7 +483,7 @@ namespace TagConverterPlugin
                     try
                     {
                         // Nodes in the error state (3) keep an empty list.
-                        if (((CheckNode)e.Node.Tag).State != 3)
+                        if (((CheckNode)e.Node.Tag).State != (int)CheckNode.CheckState.NOT_AVAILABLE)
                         {
                             listView.Columns.AddRange(this.ColumnsVariables);
                             // Tells SaveAndLoadSymbols that a block was loaded in this same
@@ -497,8 +497,8 @@ namespace TagConverterPlugin
                         e.Node.Nodes.Clear();
                         e.Node.ImageIndex = 4;
                         e.Node.SelectedImageIndex = 4;
-                        ((CheckNode)e.Node.Tag).State = 3;
-                        e.Node.StateImageIndex = 3;
+                        ((CheckNode)e.Node.Tag).State = (int)CheckNode.CheckState.NOT_AVAILABLE;
+                        e.Node.StateImageIndex = (int)CheckNode.CheckState.NOT_AVAILABLE;
                     }
                 }
 
@@ -506,7 +506,7 @@ namespace TagConverterPlugin
                 {
                     try
                     {
-                        if (((CheckNode)e.Node.Tag).State != 3)
+                        if (((CheckNode)e.Node.Tag).State != (int)CheckNode.CheckState.NOT_AVAILABLE)
                         {
                             listView.Columns.AddRange(this.ColumnsSymbols);
                             SaveAndLoadSymbols((S7Classic.ISymbolTable)((Node)e.Node.Tag).Tag, (CheckNode)e.Node.Tag, IsNewVariables);
@@ -517,8 +517,8 @@ namespace TagConverterPlugin
                         e.Node.Nodes.Clear();
                         e.Node.ImageIndex = 4;
                         e.Node.SelectedImageIndex = 4;
-                        ((CheckNode)e.Node.Tag).State = 3;
-                        e.Node.StateImageIndex = 3;
+                        ((CheckNode)e.Node.Tag).State = (int)CheckNode.CheckState.NOT_AVAILABLE;
+                        e.Node.StateImageIndex = (int)CheckNode.CheckState.NOT_AVAILABLE;
                     }
                 }
             }
@@ -854,12 +854,12 @@ namespace TagConverterPlugin
                 {
                     if (((CheckNode)childNode).State != state)
                     {
-                        ((CheckNode)node).State = 2;
+                        ((CheckNode)node).State = (int)CheckNode.CheckState.PARTIAL_CHECKED;
                         node = node.Parent;
 
                         while ((node != null) && (node is CheckNode))
                         {
-                            ((CheckNode)node).State = 2; node = node.Parent;
+                            ((CheckNode)node).State = (int)CheckNode.CheckState.PARTIAL_CHECKED; node = node.Parent;
                         }
 
                         return;
@@ -919,9 +919,9 @@ namespace TagConverterPlugin
         private void overviewListView_OnCheckStateChanging(ListViewEx listViewEx, ListViewEx.CheckStateChangingEventArgs e)
         {
             // A click on a mixed item (2) that would check it (1) clears it (0) instead.
-            if (e.OldState == 2 && e.NewState == 1)
+            if (e.OldState == (int)CheckNode.CheckState.PARTIAL_CHECKED && e.NewState == (int)CheckNode.CheckState.CHECKED)
             {
-                e.NewState = 0;
+                e.NewState = (int)CheckNode.CheckState.UNCHECKED;
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace TagConverterPlugin
                 foreach (ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = true;
-                    item.StateImageIndex = 1; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.CHECKED; // Mono leaves the state image as it is when Checked is set
                     listView_OnCheckStateChanged(listView, new ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }
@@ -1024,7 +1024,7 @@ namespace TagConverterPlugin
                 foreach (ListViewItemEx item in this.listView.SelectedItems)
                 {
                     item.Checked = false;
-                    item.StateImageIndex = 0; // Mono leaves the state image as it is when Checked is set
+                    item.StateImageIndex = (int)CheckNode.CheckState.UNCHECKED; // Mono leaves the state image as it is when Checked is set
                     listView_OnCheckStateChanged(listView, new ListViewEx.CheckStateChangedEventArgs(item));
                 }
             }

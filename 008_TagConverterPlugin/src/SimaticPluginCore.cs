@@ -134,7 +134,7 @@ namespace TagConverterPlugin
 
         static bool IsChecked(CheckNode node)
         {
-            return node.State == 1 || node.State == 2;
+            return node.State == (int)CheckNode.CheckState.CHECKED || node.State == (int)CheckNode.CheckState.PARTIAL_CHECKED;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace TagConverterPlugin
                         continue;
                     ModuleNode moduleNode = stationNode.Nodes.Lookup<ModuleNode>(module.UniqueId, new ModuleNode());
                     if (wholeProject)
-                        moduleNode.State = 1;
+                        moduleNode.State = (int)CheckNode.CheckState.CHECKED;
                     IOfflineProgram program = module.OfflineProgram;
                     if (!IsChecked(moduleNode) || program == null)
                         continue;

@@ -139,8 +139,8 @@ namespace TagConverterPlugin {
                 if ( Owner != null &&
                      Owner is CheckNode &&
                      defaultNode is CheckNode &&
-                     (Owner as CheckNode).State == 1 ) {
-                    (defaultNode as CheckNode).State = 1;
+                     (Owner as CheckNode).State == (int)CheckNode.CheckState.CHECKED ) {
+                    (defaultNode as CheckNode).State = (int)CheckNode.CheckState.CHECKED;
                 }
                 Add(defaultNode);
                 return defaultNode;
@@ -256,7 +256,7 @@ namespace TagConverterPlugin {
         public enum CheckState { UNCHECKED = 0, CHECKED = 1, PARTIAL_CHECKED = 2, NOT_AVAILABLE = 3 }
 
         protected CheckNode() {
-            State = 0;
+            State = (int)CheckState.UNCHECKED;
         }
 
         public int State {
@@ -274,7 +274,7 @@ namespace TagConverterPlugin {
         public override bool Save(XmlNode parent) {
 
             // Unchecked nodes, together with their whole subtree, are left out of the file.
-            if ( State == 0 ) {
+            if ( State == (int)CheckState.UNCHECKED ) {
             } else {
                 return base.Save(parent);
             }
@@ -284,8 +284,8 @@ namespace TagConverterPlugin {
         protected override void SaveAttributes(XmlDocument xmlDocument, XmlNode xmlNode) {
             base.SaveAttributes(xmlDocument, xmlNode);
             // HACK: Save State 3→0
-            if ( State == 3 ) {
-                xmlNode.Attributes.Append(xmlDocument.CreateAttribute("State")).Value = ( 0 ).ToString();
+            if ( State == (int)CheckState.NOT_AVAILABLE ) {
+                xmlNode.Attributes.Append(xmlDocument.CreateAttribute("State")).Value = ( (int)CheckState.UNCHECKED ).ToString();
             } else {
                 xmlNode.Attributes.Append(xmlDocument.CreateAttribute("State")).Value = State.ToString();
             }
