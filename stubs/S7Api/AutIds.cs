@@ -1,6 +1,6 @@
 // Stands in for the STEP 7 automation API: its object type codes, relation ids and attribute ids.
 // The ones the repo names are copied from their callers; the ones it lacks are chosen here, once,
-// and used by both S7Classic (003) and the stand-in.
+// and used by both S7Classic and the stand-in.
 namespace S7Classic
 {
     internal static class AutIds

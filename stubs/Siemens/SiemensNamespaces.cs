@@ -1,5 +1,5 @@
 // Stands in for the Siemens engineering/automation assemblies whose namespaces the SIMATIC plug-in
-// (008) imports: SimaticConverter.cs and SimaticSymbol.cs name them in using directives only, no type
+// (TagConverterPlugin) imports: SimaticConverter.cs and SimaticSymbol.cs name them in using directives only, no type
 // or member of them is used, so empty namespace declarations are all that is needed.
 namespace Siemens.Engineering { }
 namespace Siemens.Engineering.CrossReferencing { }

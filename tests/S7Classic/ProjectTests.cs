@@ -7,7 +7,7 @@ using Xunit;
 
 namespace TagConverter.Tests.S7Classic
 {
-    /// <summary>S7Classic (003) reading a STEP 7 project through the stand-in of the automation API.</summary>
+    /// <summary>S7Classic reading a STEP 7 project through the stand-in of the automation API.</summary>
     public class ProjectTests
     {
         private static readonly string Dir = Path.GetDirectoryName(typeof(ProjectTests).Assembly.Location);
