@@ -661,7 +661,7 @@ namespace AllenBradleyConverterPlugin
                             }
                             #endregion
 
-                            #region Task General1
+                            #region Task General
 
                             if (Project.Tasks.TaskGeneral != null) {
 
