@@ -30,11 +30,11 @@ namespace TagConverterPlugin
                     {
                         // Read-only open; a missing key returns null, which falls through to the
                         // message and false.
-                        RegistryKey importExportKey = rootKey.OpenSubKey(@"SOFTWARE\Siemens\AUTSW\STEP7", false);
-                        if (importExportKey != null)
+                        RegistryKey step7Key = rootKey.OpenSubKey(@"SOFTWARE\Siemens\AUTSW\STEP7", false);
+                        if (step7Key != null)
                         {
-                            string installedVersion = importExportKey.GetValue("Version") as string;
-                            importExportKey.Close();
+                            string installedVersion = step7Key.GetValue("Version") as string;
+                            step7Key.Close();
                             Version version;
                             // A missing, empty or unparsable Version value counts as not
                             // installed; for example "5.3" fails and "5.4" or "5.5" passes.
